@@ -1,0 +1,9 @@
+namespace CydeRio.Core
+{
+	public class UpdateableState : Updateable
+	{	
+		public UpdateableState ()
+		{
+		}		
+	}
+}

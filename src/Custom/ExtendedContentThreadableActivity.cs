@@ -1,0 +1,35 @@
+using Android.App;
+using Android.OS;
+using Android.Content;
+using Android.Runtime;
+using Android.Views;
+using Android.Webkit;
+using Android.Widget;
+using Android.Graphics;
+using Android.Speech;
+using Uri = Android.Net.Uri;
+using Java.Io;
+using Square.Picasso;
+using CydeRio.Core;
+using CydeRio.UI.CoreV5;
+
+namespace BrateLin
+{
+	[Activity (Label = "")]			
+	public class ExtendedContentThreadableActivity : ThreadableListPanel
+	{
+
+		protected override void OnCommentAdded (CHThread b)
+		{
+			if (mContent.ContainsActionId (10)) {
+
+				UserAction action = mContent.GetActionById (10);
+				if (!action.UserCompleted && CydeRio_App.INSTANCE.currentUser.IsLoggedIn ()) {
+					action.Complete (mContent.Id, false);
+				}
+			}
+
+			base.OnCommentAdded (b);
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace CydeRio.UI.CoreV5
+{
+    public class ContentGridPanel
+    {
+        public ContentGridPanel()
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using Android.Runtime;
+
+namespace BrateLin
+{
+    [Preserve]
+    public delegate void ScreenChangedEventHandler(object sender, ScreenChangedEventArgs e);
+}

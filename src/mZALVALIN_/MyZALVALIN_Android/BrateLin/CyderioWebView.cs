@@ -1,0 +1,66 @@
+using System;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Util;
+using Android.Webkit;
+
+namespace BrateLin
+{
+	public class CydeRioWebView : WebView
+	{
+		protected int mHeight;
+
+		public CydeRioWebView(Context context) : base(context)
+		{
+			Initialize();
+		}
+
+		public CydeRioWebView(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+			Initialize();
+		}
+
+		public CydeRioWebView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
+		{
+			Initialize();
+		}
+
+		private void Initialize()
+		{
+
+		}
+
+		protected override void OnSizeChanged(int w, int h, int oldw, int oldh)
+		{
+			
+            //only adjust size if were api 20 or earlier, it seems that if we allow this after api 20 
+            //then the background of the webview will be white causing a nasty wahite flash
+            if ((int)Build.VERSION.SdkInt >= 21)
+            {
+                base.OnSizeChanged(w, h, oldw, oldh);
+                return;
+            }
+
+            
+			if (h > 0)
+			{
+                //only adjust size if were API 20 and earlier,  it seems that if we allow this after api 20 
+                //then the background of the webview will be white causing a nasty wahite flash
+                
+                if (h < oldh && oldh != 0)
+                {
+					base.OnSizeChanged(w, h, oldw, oldh);
+                }
+                else
+                {
+                    Console.WriteLine("Would love to resize a bunch but sam says no!");
+                }
+			}
+			else
+			{
+				base.OnSizeChanged(w, h, oldw, oldh);
+			}
+		}
+	}
+}
