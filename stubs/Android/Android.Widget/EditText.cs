@@ -1,0 +1,8 @@
+// Stand-in for Android.Widget.EditText (Mono.Android).
+namespace Android.Widget
+{
+    public class EditText : Java.Lang.Object
+    {
+        public string Text { get; set; }
+    }
+}
