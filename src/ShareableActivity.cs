@@ -6,8 +6,6 @@ using CydeRio;
 using CydeRio.Core;
 using Android.Content.PM;
 using Android.Webkit;
-using CydeRio.UI.Droid.Core;
-using BrateLin.Helpers;
 using Android.Widget;
 using Android.OS;
 using Android.Runtime;

@@ -17,7 +17,6 @@ using Newtonsoft.Json;
 using CydeRio.Core;
 
 using Plugin.Media.Abstractions;
-using Android.Graphics.Drawables.Shapes;
 using System.Runtime;
 using Android.Media;
 
@@ -32,6 +31,14 @@ namespace BrateLin
 
 	public static class Utils
 	{
+		public static int PixelsToDp(this int pixels)
+		{
+			return AndroidTools.PixelsToDp(pixels);
+		}
+		public static Bitmap GetResizedBitmap(this Bitmap bm, int newHeight, int newWidth)
+		{
+			return AndroidTools.GetResizedBitmap(bm, newHeight, newWidth);
+		}
 		public static T CastedViewWithTag<T>(this Activity vc, int aTag)
 		{
 			return (T)Convert.ChangeType(vc.FindViewById(16908290).FindViewWithTag(aTag.ToString()), typeof(T));

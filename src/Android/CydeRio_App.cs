@@ -1,10 +1,7 @@
 using System;
-using CydeRio.UI.CoreV5.Utils;
-using CydeRio.UI.CoreV5;
 using System.Collections.Generic;
 using Android.Widget;
 using BrateLin;
-using CydeRio_iOS;
 using System.Web;
 using Android.Support.V4.App;
 using Android.OS;
@@ -21,7 +18,6 @@ using Android.Runtime;
 using Java.Lang;
 using CydeRio.Core;
 using static Android.Widget.EditText;
-using static CydeRio.UI.CoreV5.ContentListPanel;
 using Android.Provider;
 
 namespace CydeRio.Core

@@ -1,5 +1,3 @@
-using CydeRio.UI.CoreV5.Utils;
-using CydeRio.UI.CoreV5;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using System.Security.Cryptography;

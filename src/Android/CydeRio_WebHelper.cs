@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CydeRio.UI.CoreV5;
-using CydeRio.UI.CoreV5.Utils;
 using RestSharp;
 using Newtonsoft.Json.Linq;
 

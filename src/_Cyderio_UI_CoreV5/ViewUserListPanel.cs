@@ -16,8 +16,6 @@ using BrateLin.Activities;
 using Square.Picasso;
 using System.Collections.Specialized;
 using BrateLin;
-using CydeRio.UI.Core;
-using MyZALVALIN_Android;
 using Android.Support.V4.Content;
 using Android.Support.V4.App;
 

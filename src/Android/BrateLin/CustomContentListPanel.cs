@@ -9,7 +9,6 @@ using Android.Widget;
 using CydeRio.UI.CoreV5;
 using BrateLin;
 using Newtonsoft.Json.Linq;
-using CydeRio_iOS;
 
 namespace CydeRio.Core
 {
@@ -156,7 +155,7 @@ namespace CydeRio.Core
             if (aContent.RawData["iterator_id"] != null && (string)aContent.RawData["iterator_id"] != "-1")
             {
                 int surveyIndex = (int)AppScreensEnum.Survey;
-                ViewStringUrl("/" + surveyIndex.ToString() + "/" + aContent.RawData["iterator_id"]);
+                ViewStringUrl("/" + surveyIndex.ToString() + "/" + aContent.RawData["iterator_id"], null);
                 return;
             }
             base.ViewContentUrl(aContent);

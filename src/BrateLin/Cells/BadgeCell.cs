@@ -2,7 +2,6 @@ using Android.Views;
 using Android.Widget;
 using CydeRio.Core;
 using Square.Picasso;
-using MyZALVALIN;
 
 namespace BrateLin
 {

@@ -20,7 +20,6 @@ using System.Collections.Specialized;
 using System.Web;
 using Android.Runtime;
 using Android.Util;
-using Android.Hardware.Camera2;
 using Android.Views.InputMethods;
 using Android.Views.Animations;
 using Android.Animation;
@@ -304,7 +303,7 @@ namespace BrateLin.Activities
 			
 			if (url.IndexOf ("cyderio_response://") > -1) {
 				NameValueCollection aCollection = new NameValueCollection ();
-				HttpUtility.ParseQueryString (url, Encoding.UTF8, aCollection);
+				aCollection.Add(HttpUtility.ParseQueryString(url.Substring(url.IndexOf('?') + 1), Encoding.UTF8));
 
 				EmbeddableMessageReceived (url, aCollection);
 				return true;

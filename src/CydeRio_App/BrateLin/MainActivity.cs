@@ -38,6 +38,7 @@ namespace BrateLin
     public class MainActivity : ActivityGroup , IHud, Application.IActivityLifecycleCallbacks
     {
         public static MainActivity INSTANCE;
+        public static Typeface FONT_REGULAR, FONT_SEMIBOLD, FONT_BOLD;
 
         public PushNotificationsManager mPushManager;
         public Bundle LaunchParams;
@@ -1594,7 +1595,7 @@ namespace BrateLin
 
         private class PushwooshRegistrationListener : Java.Lang.Object, ICallback
         {
-            public void Process(Result result)
+            public void Process(Pushwoosh.Function.Result result)
             {
                 if (result.IsSuccess)
                 {

@@ -20,7 +20,6 @@ using Plugin.Media.Abstractions;
 using Square.Picasso;
 using Android;
 using Android.Support.V4.App;
-using Android.Locations;
 using Android.Provider;
 using Android.Graphics;
 using Newtonsoft.Json.Linq;

@@ -19,7 +19,6 @@ using Android.Support.V4.App;
 using Android.Net;
 using System.Collections.Specialized;
 
-using Android.Media.Session;
 
 
 

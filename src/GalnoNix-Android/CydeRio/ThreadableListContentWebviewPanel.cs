@@ -10,7 +10,6 @@ using Android.Webkit;
 using Android.Widget;
 using CydeRio.Core;
 using BrateLin;
-using Xamarin.Android.Net;
 using Android.Hardware;
 using Android.Graphics;
 using Newtonsoft.Json;

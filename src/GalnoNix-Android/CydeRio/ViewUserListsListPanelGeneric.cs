@@ -9,10 +9,8 @@ using Android.Views;
 using Android.Webkit;
 using Android.Widget;
 using Android.Support.V4.App;
-using Java.Interop;
 using Android.Graphics;
 
-using Android.Gestures;
 using Android.Graphics.Drawables;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
@@ -21,7 +19,6 @@ using CydeRio.Core;
 using BrateLin;
 
 using BrateLin.Activities;
-using BrateLin.Panels;
 
 using Android.Views.Animations;
 

@@ -13,7 +13,13 @@ namespace CydeRio.Core {
 
         // config
         public static string APP_API_LOCATION = "https://www.app.example/api/";
+        public static string APP_API_ROOT = "https://www.app.example/api/";
         public static string APP_WEB_LOCATION = "https://www.app.example/";
+        public static string APP_SHARE_LOCATION = "https://www.app.example/#/";
+        public static string APP_EMBEDLOCATION = "https://www.app.example/embed/";
+        public static string APP_STYLESHEET = "";
+        public static string APP_EXTERNALACCOUNTUPDATE = "https://www.app.example/account";
+        public static string S3_IMAGEBUCKET_LOCATION = "https://storage.googleapis.com/example-bucket/";
         public static string MATCH_STRING = "app\\.example(\\/#/)?(\\/(MB)?)?\\/(news|user|competition|qualifyingcontent|lists|shoppingentry)\\/(\\d+)(\\/\\d+)?";
         public static string APP_LOGO_LOCATION = "https://storage.googleapis.com/example-bucket/storage/apps/hub/assets/app_logo_horizontal.png";
         public static string FACEBOOK_URL = "https://www.facebook.com/exampleapp";
@@ -79,5 +85,28 @@ namespace CydeRio.Core {
         public static bool ATTACHABLE_PHOTOS = true; //and take a photo
 
         public static bool REWARD_PLAY_SOUNDS = true;
+
+        // Navigation: the start page, and a deep link waiting to be opened (push, intent).
+        public static string APP_OPENURL = "/" + (int)PageTypes.FEATURED;
+        public static string APP_CUSTOMURL;
+
+        public static List<Tag> TAGS = new List<Tag>();
+        public static int HELP_RESOURCE_ID;
+        public static int ABOUT_PARTNER_ID;
+        public static int STORE_RESOURCE_ID;
+        public static int HOVERVIEWCOUNT = 3;
+        public static string MAX_COMMENT_LENGTH = "500";
+        public static bool MAX_COMMENT_LENGTH_ENABLED = false;
+        public static bool TAGGING_ENABLED = false;
+        public static string ANDROID_COPY_PASTE_BLOCK = "";
+        public static string LOADCOMPLETEUSERDATA = "false";
+        public static string LOADDETAILEDUSERDATA = "false";
+        public static string FACEBOOK_ONCOMPLETESTRING_ANDROID = "dialog/close_window";
+        public static string TWITTER_ONCOMPLETESTRING_ANDROID = "intent/tweet/complete";
+
+        public enum SHARE_TYPE
+        {
+            ITERATORSINGLE = (int)PageTypes.ROADMAP
+        }
     }
 }

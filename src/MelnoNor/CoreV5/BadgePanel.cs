@@ -4,10 +4,8 @@ using System;
 using System.Linq;
 using Android.Webkit;
 using Android.Graphics;
-using CydeRio.UI.Core;
 using CydeRio.Core;
 using BrateLin;
-using BrateLin.Controllers;
 using Android.Widget;
 using Android.Views;
 using Android.Content.PM;
@@ -22,6 +20,7 @@ namespace CydeRio.UI.CoreV5
 	[Activity(Label = "", HardwareAccelerated=true)]
 	public class BadgePanel : BaseActivity, IBackablePopup
 	{
+		protected WebView mWebView;
 		public OnUserInput_Emtpy onClose;
 
 		public const int CLOSEBUTTON = 10;

@@ -1,6 +1,5 @@
 using System;
 using Android.App;
-using Android.Appwidget;
 using Android.OS;
 using Android.Runtime;
 using Android.Util;
@@ -10,7 +9,6 @@ using Android.Widget;
 using CydeRio.Core;
 using BrateLin.Adapters;
 using BrateLin;
-using CydeRio.UI.Core;
 using System.Collections.Generic;
 using Android.Content;
 using BrateLin.Activities;

@@ -13,6 +13,7 @@ namespace CydeRio.Core
         protected SynchronizationContext mSyncContext;
 
         protected CydeRio_App mApp;
+        protected CydeRio_App mApplication { get { return mApp; } }
 
         protected IHud mHud;
 

@@ -4,8 +4,6 @@ using Android.Media;
 using Android.Webkit;
 using Android.Widget;
 using Android.App;
-using Android.Renderscripts;
-using Android.Media.Session;
 using System.Text;
 using Android.Net;
 using Android.Database;
@@ -189,7 +187,7 @@ namespace CydeRio.Core
                 {
 
                     NameValueCollection wCollection = new NameValueCollection();
-                    System.Web.HttpUtility.ParseQueryString(url, Encoding.UTF8, wCollection);
+                    wCollection.Add(System.Web.HttpUtility.ParseQueryString(url.Substring(url.IndexOf('?') + 1), Encoding.UTF8));
                     if (TheActivity != null)
                     {
                         TheActivity.EmbeddableMessageReceived(url, wCollection);

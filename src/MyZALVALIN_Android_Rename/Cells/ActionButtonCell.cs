@@ -2,13 +2,10 @@ using System;
 using System.Linq;
 using Android.Graphics;
 using Android.OS;
-using Android.Transitions;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
 using CydeRio.Core;
-using CydeRio.UI.Core;
-using MyZALVALIN;
 using Square.Picasso;
 using Animation = Android.Views.Animations.Animation;
 

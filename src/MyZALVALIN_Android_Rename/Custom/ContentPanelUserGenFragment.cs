@@ -13,7 +13,6 @@ using Android.Views;
 using Android.Webkit;
 using Android.Widget;
 using CydeRio.Core;
-using CydeRio.UI.Core;
 
 namespace BrateLin
 {

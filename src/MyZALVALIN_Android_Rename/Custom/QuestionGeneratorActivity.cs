@@ -15,14 +15,12 @@ using Android.Text.Method;
 using Android.Views;
 using Android.Widget;
 using Android.Hardware;
-using Android.Locations;
 using Android.Util;
 using Android.Webkit;
 using CydeRio.Core;
 using BrateLin.Activities;
 
 using Square.Picasso;
-using CydeRio.UI.Core;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

@@ -5,7 +5,6 @@ using Android.Views;
 using Android.Views.InputMethods;
 using Android.Webkit;
 using Android.Widget;
-using Java.Interop;
 using Plugin.Media;
 using Plugin.Vibrate.Abstractions;
 using System;

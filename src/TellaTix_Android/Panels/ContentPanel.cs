@@ -2,7 +2,6 @@ using System;
 using System.Collections.Specialized;
 using Android.Content;
 using Android.Content.Res;
-using Android.Net.Wifi;
 using Android.OS;
 using Android.Runtime;
 using Android.Webkit;

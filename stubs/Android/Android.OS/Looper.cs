@@ -36,7 +36,7 @@ namespace Android.OS
 
         public bool IsCurrentThread { get { return System.Threading.Thread.CurrentThread == mThread; } }
 
-        static long Now() { return Environment.TickCount64; }
+        static long Now() { return System.Environment.TickCount64; }
 
         internal void Enqueue(Action aAction, long aDelayMs, object aToken)
         {
@@ -55,6 +55,8 @@ namespace Android.OS
 
         void Run()
         {
+            // await on the main thread comes back to it, as in Xamarin.Android
+            SynchronizationContext.SetSynchronizationContext(new LooperSynchronizationContext(this));
             while (true)
             {
                 Action next = null;
@@ -112,6 +114,16 @@ namespace Android.OS
         }
 
         public void Invoke(Action aAction) { Invoke<object>(() => { aAction(); return null; }); }
+    }
+
+    /// <summary>Posts continuations to the looper (Xamarin.Android's UI synchronization context).</summary>
+    sealed class LooperSynchronizationContext : SynchronizationContext
+    {
+        readonly Looper mLooper;
+        public LooperSynchronizationContext(Looper aLooper) { mLooper = aLooper; }
+        public override void Post(SendOrPostCallback d, object state) { mLooper.Enqueue(() => d(state), 0, null); }
+        public override void Send(SendOrPostCallback d, object state) { mLooper.Invoke(() => d(state)); }
+        public override SynchronizationContext CreateCopy() { return this; }
     }
 
     public class Handler

@@ -9,7 +9,6 @@ using Android.Views;
 using Android.Widget;
 using CydeRio.Core;
 using System;
-using System.Collections.Async;
 using System.Collections.Generic;
 
 namespace BrateLin.Adapters

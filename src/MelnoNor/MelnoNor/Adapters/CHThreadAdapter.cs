@@ -6,7 +6,6 @@ using Android.App;
 using System.Collections.Generic;
 using CydeRio.Core;
 using Android.Webkit;
-using System.Collections.Async;
 using System.Collections.Concurrent;
 
 namespace BrateLin.Adapters

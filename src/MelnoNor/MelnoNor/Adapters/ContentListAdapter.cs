@@ -11,7 +11,6 @@ using CydeRio.Core;
 using Java.Lang;
 using Square.Picasso;
 using System;
-using System.Collections.Async;
 using System.Collections.Generic;
 using Console = System.Console;
 

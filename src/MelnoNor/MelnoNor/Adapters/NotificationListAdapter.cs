@@ -12,7 +12,6 @@ using Android.Widget;
 using CydeRio.Core;
 using Square.Picasso;
 using System;
-using System.Collections.Async;
 using System.Collections.Generic;
 using Notification = CydeRio.Core.Notification;
 

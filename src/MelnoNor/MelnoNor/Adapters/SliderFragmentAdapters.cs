@@ -7,7 +7,6 @@ using Android.Views;
 
 using System;
 using System.Collections.Generic;
-using System.Collections.Async;
 using System.Collections.Concurrent;
 using CydeRio.Core;
 

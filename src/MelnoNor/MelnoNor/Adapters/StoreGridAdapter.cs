@@ -7,7 +7,6 @@ using Android.Widget;
 
 using System;
 using System.Collections.Generic;
-using System.Collections.Async;
 using CydeRio.Core;
 using Android.Runtime;
 using Square.Picasso;

@@ -1,6 +1,5 @@
 using System;
 using Newtonsoft.Json.Linq;
-using CydeRio_Defaults;
 using Newtonsoft.Json;
 
 namespace CydeRio.Core {

@@ -68,6 +68,14 @@ namespace CydeRio.Core
 		{
 		}
 
+		public SortType(string aLang, SOURCE_CONTENT aSource)
+		{
+			Lang = aLang;
+			Source = aSource;
+
+			NumPerPage = 50;
+		}
+
 		public SortType(string aLang, SOURCE_CONTENT aSource, int aActionId)
 		{
 			Lang = aLang;

@@ -12,7 +12,6 @@ using Android.Views.InputMethods;
 using Android.Util;
 using Android.Net;
 using Android.Webkit;
-using Com.Pushwoosh.Function.Richmedia;
 using BrateLin.Activities;
 
 namespace CydeRio.UI.CoreV5

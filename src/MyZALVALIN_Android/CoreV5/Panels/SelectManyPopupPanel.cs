@@ -7,7 +7,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using BrateLin;
-using CydeRio.Apps;
 
 namespace CydeRio.UI.CoreV5
 {

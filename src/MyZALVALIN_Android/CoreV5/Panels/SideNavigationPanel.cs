@@ -3,7 +3,6 @@ using Android.Widget;
 using BrateLin.Adapters;
 using CydeRio.Core;
 using Square.Picasso;
-using CydeRio.Apps;
 using BrateLin;
 using Android.Content;
 using Android.Graphics;

@@ -7,7 +7,6 @@ using Android.Widget;
 using Android.App;
 using CydeRio.Core;
 using BrateLin;
-using CydeRio.Apps;
 
 namespace CydeRio.UI.CoreV5
 {

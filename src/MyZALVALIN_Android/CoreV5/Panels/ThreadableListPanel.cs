@@ -14,7 +14,6 @@ using Android.Net;
 using Newtonsoft.Json.Linq;
 using Android.Support.V4.Widget;
 using Android.Text.Method;
-using Android.Locations;
 using Android.Text;
 using Android.Support.V4.App;
 

@@ -16,7 +16,6 @@ using System;
 using Square.Picasso;
 using Android.Support.V4.Widget;
 using BrateLin;
-using CydeRio.Apps;
 
 namespace CydeRio.UI.CoreV5
 {

@@ -20,7 +20,6 @@ using Newtonsoft.Json.Linq;
 
 namespace BrateLin
 {
-    public delegate void OnUserInput_Emtpy();
 
     public class CydeRioEditText : EditText
     {

@@ -168,7 +168,7 @@ namespace BrateLin
             if (url.IndexOf("cyderio_response://") > -1)
             {
                 NameValueCollection lParamCollection = new NameValueCollection();
-                HttpUtility.ParseQueryString(url, Encoding.UTF8, lParamCollection);
+                lParamCollection.Add(HttpUtility.ParseQueryString(url.Substring(url.IndexOf('?') + 1), Encoding.UTF8));
                 EmbeddableMessageReceived(url, lParamCollection);
                 return true;
             }

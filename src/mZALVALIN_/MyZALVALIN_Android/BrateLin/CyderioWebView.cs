@@ -7,21 +7,37 @@ using Android.Webkit;
 
 namespace BrateLin
 {
-	public class CydeRioWebView : WebView
+	public class SwipeableWebView : WebView
 	{
 		protected int mHeight;
 
-		public CydeRioWebView(Context context) : base(context)
+		public event OnUserInput_Emtpy OnScrolled;
+
+		public int GetScrollHeight
+		{
+			get { return ComputeVerticalScrollRange(); }
+		}
+
+		protected override void OnScrollChanged(int l, int t, int oldl, int oldt)
+		{
+			base.OnScrollChanged(l, t, oldl, oldt);
+			if (OnScrolled != null)
+			{
+				OnScrolled();
+			}
+		}
+
+		public SwipeableWebView(Context context) : base(context)
 		{
 			Initialize();
 		}
 
-		public CydeRioWebView(Context context, IAttributeSet attrs) : base(context, attrs)
+		public SwipeableWebView(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 			Initialize();
 		}
 
-		public CydeRioWebView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
+		public SwipeableWebView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
 		{
 			Initialize();
 		}

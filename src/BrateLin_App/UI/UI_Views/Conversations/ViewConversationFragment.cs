@@ -1,5 +1,4 @@
 using Android.OS;
-using Android.Text.Format;
 using Android.Views;
 using Android.Widget;
 using CydeRio.Core;

@@ -13,16 +13,13 @@ using Android.Views.Animations;
 using Android.Widget;
 using BrateLin;
 using BrateLin.Activities;
-using CydeRio.Attributes;
 using CydeRio.Core;
-using CydeRio.UI.Core;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Plugin.Vibrate;
 using Android.Support.V4.View;
 using Android.Support.V4.Widget;
 using Java.Lang;
-using PushNotificationProject.Droid;
 using Enum = System.Enum;
 
 namespace CydeRio.UI.CoreV5

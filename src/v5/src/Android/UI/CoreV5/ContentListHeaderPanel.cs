@@ -10,7 +10,6 @@ using Android.Views;
 using Android.Webkit;
 using Android.Widget;
 using Android.Support.V4.App;
-using Android.Support.V4.Graphics.Drawable;
 
 using CydeRio.Core;
 using BrateLin;

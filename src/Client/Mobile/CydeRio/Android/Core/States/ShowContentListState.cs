@@ -244,7 +244,7 @@ namespace CydeRio.Core
                         {
                             OnContentLoaded(aContent);
                         },
-                        (int aError, string aMessage) =>
+                        (string aMessage) =>
                         {
                             OnError(aMessage);
                         });
@@ -257,7 +257,7 @@ namespace CydeRio.Core
                         {
                             OnContentLoaded(aContent);
                         },
-                        (int aError, string aMessage) =>
+                        (string aMessage) =>
                         {
                             OnError(aMessage);
                         });
@@ -271,7 +271,7 @@ namespace CydeRio.Core
                         {
                             OnContentLoaded(aContent);
                         },
-                        (int aError, string aMessage) =>
+                        (string aMessage) =>
                         {
                             OnError(aMessage);
                         });
@@ -286,7 +286,7 @@ namespace CydeRio.Core
                             {
                                 OnContentLoaded(aContent);
                             },
-                            (int aError, string aMessage) =>
+                            (string aMessage) =>
                             {
                                 OnError(aMessage);
                             });
@@ -308,7 +308,7 @@ namespace CydeRio.Core
                         {
                             OnContentLoaded(aContent);
                         },
-                        (int aError, string aMessage) =>
+                        (string aMessage) =>
                         {
                             OnError(aMessage);
                         });
@@ -331,7 +331,7 @@ namespace CydeRio.Core
                             {
                                 OnContentLoaded(aContent);
                             },
-                           (int aError, string aMessage) =>
+                           (string aMessage) =>
                            {
                                OnError(aMessage);
                            });
@@ -345,7 +345,7 @@ namespace CydeRio.Core
                         {
                             OnContentLoaded(aContent);
                         },
-                        (int aError, string aMessage) =>
+                        (string aMessage) =>
                         {
                             OnError(aMessage);
                         });
@@ -359,7 +359,7 @@ namespace CydeRio.Core
                         {
                             OnContentLoaded(aContent);
                         },
-                        (int aError, string aMessage) =>
+                        (string aMessage) =>
                         {
                             OnError(aMessage);
                         });
@@ -372,7 +372,7 @@ namespace CydeRio.Core
     			    {
     			        OnContentLoaded( aContent );
     			    },
-    			    (int aError, string aMessage ) =>
+    			    (string aMessage) =>
 			        {
 				        OnError( aMessage );
 			        });
@@ -388,7 +388,7 @@ namespace CydeRio.Core
                         {
                             OnContentLoaded( aContent );
                         },
-                        (int aError, string aMessage ) =>
+                        (string aMessage) =>
                         {
                             OnError( aMessage );
                         });                    
@@ -413,7 +413,7 @@ namespace CydeRio.Core
                             {
                                 OnContentLoaded( aContent );
                             },
-                            (int aError, string aMessage ) =>
+                            (string aMessage) =>
                             {
                                 OnError( aMessage );
                             });
@@ -437,7 +437,7 @@ namespace CydeRio.Core
 					        {
 						        OnContentLoaded( aContent );
 					        },
-					        (int aError, string aMessage ) =>
+					        (string aMessage) =>
 					        {
 						        OnError( aMessage );
 					        });                    
@@ -460,7 +460,7 @@ namespace CydeRio.Core
 					        {
 						        OnContentLoaded( aContent );
 					        },
-					        (int aError, string aMessage ) =>
+					        (string aMessage) =>
 					        {
 						        OnError( aMessage );
 					        });
@@ -483,7 +483,7 @@ namespace CydeRio.Core
 					        {
 						        OnContentLoaded( aContent );
 					        },
-					        (int aError, string aMessage ) =>
+					        (string aMessage) =>
 					        {
 						        OnError( aMessage );
 					        });
@@ -506,7 +506,7 @@ namespace CydeRio.Core
 					        {
 						        OnContentLoaded( aContent );
 					        },
-					        (int aError, string aMessage ) =>
+					        (string aMessage) =>
 					        {
 						        OnError( aMessage );
 					        });
@@ -528,7 +528,7 @@ namespace CydeRio.Core
 					        {
 						        OnContentLoaded( aContent );
 					        },
-					        (int aError, string aMessage ) =>
+					        (string aMessage) =>
 					        {
 						        OnError( aMessage );
 					        });                    
@@ -551,7 +551,7 @@ namespace CydeRio.Core
     			    {
     			        OnContentLoaded( aContent );
     			    },
-    			    (int aError, string aMessage ) =>
+    			    (string aMessage) =>
 			        {
 				        OnError( aMessage );
 			        });
@@ -565,7 +565,7 @@ namespace CydeRio.Core
 					    {
 						    OnContentLoaded( aContent );
 					    },
-					    (int aError, string aMessage ) =>
+					    (string aMessage) =>
 					    {
 						     OnError( aMessage );
 					    });
@@ -580,7 +580,7 @@ namespace CydeRio.Core
                         {
                             OnContentLoaded( aContent );
                         },
-                        (int aError, string aMessage ) =>
+                        (string aMessage) =>
                         {
                             OnError( aMessage );
                         });                    

@@ -122,7 +122,7 @@ namespace CydeRio.Core
 				    {
 					    OnContentLoaded( aContent );
 				    },
-				    (int aError, string aMessage ) =>
+				    (string aMessage) =>
 				    {
 					    OnError( aMessage );
 				    });

@@ -104,7 +104,7 @@ namespace CydeRio.Core
                         mPanel.SetContent( aContent );
                     }
                 },
-                (int aError, string aMessage) =>
+                (string aMessage) =>
                 {
                     OnError( aMessage );
                 });

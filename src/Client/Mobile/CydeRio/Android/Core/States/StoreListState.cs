@@ -95,7 +95,7 @@ namespace CydeRio.Core
 						HideLoadingPanel();
 						mPanel.SetStoreItems( aStoreItems );
 					},
-					(int aError, string aMessage ) =>
+					(string aMessage) =>
 					{
 						OnError( aMessage );
 					});
@@ -108,7 +108,7 @@ namespace CydeRio.Core
 						HideLoadingPanel();
 						mPanel.SetStoreItems( aStoreItems );
 					},
-					(int aError, string aMessage ) =>
+					(string aMessage) =>
 					{
 						OnError( aMessage );
 					});
@@ -122,7 +122,7 @@ namespace CydeRio.Core
 						HideLoadingPanel();
 						mPanel.SetStoreItems( aStoreItems );
 					},
-					(int aError, string aMessage ) =>
+					(string aMessage) =>
 					{
 						OnError( aMessage );
 					});

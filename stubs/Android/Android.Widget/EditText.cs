@@ -1,8 +1,0 @@
-// Stand-in for Android.Widget.EditText (Mono.Android).
-namespace Android.Widget
-{
-    public class EditText : Java.Lang.Object
-    {
-        public string Text { get; set; }
-    }
-}
