@@ -1,10 +1,587 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
 using Android.App;
+using Android.Content;
+using Android.Graphics;
+using Android.OS;
+using Android.Preferences;
+using Android.Views;
+using Android.Views.Animations;
+using Android.Widget;
+using Newtonsoft.Json;
+using BrateLin.Activities;
+using BrateLin.Adapters;
+using CydeRio.Core;
+using CydeRio.UI.CoreV5;
 
 namespace BrateLin
 {
-    /// <summary>The app's hub activity (MainActivity's project subclass).</summary>
-    public class ProjectMainActivity : Activity
+    /// <summary>
+    /// The app's hub: MainActivity with the project's panels behind each CydeRio_App delegate,
+    /// the bottom navigation, the radio player, the daily alarm and the image and font settings.
+    /// </summary>
+    [Activity(Label = "myZALVALIN")]
+    public class ProjectMainActivity : MainActivity
     {
         public static ProjectMainActivity PINSTANCE;
+
+        protected BottomNavigationCell _bottomNavigationCell;
+        protected AlarmReceiver _alarmReceiver;
+
+        protected RadioPlayerPanel mRadioPlayerPanel;
+        protected View mRadioPlayerView;
+        protected AlarmPanelActivity mAlarmPanelActivity;
+
+        public BottomNavigationCell bottomNavigationCell
+        {
+            get { return _bottomNavigationCell; }
+        }
+
+        public AlarmReceiver alarmReceiver
+        {
+            get { return _alarmReceiver; }
+        }
+
+        /// <summary>The URL Picasso is given for an image field: null for none, absolute URLs as they are, else in the image bucket.</summary>
+        public static string GetImageUrl(string aPath)
+        {
+            if (string.IsNullOrEmpty(aPath))
+            {
+                return null;
+            }
+
+            if (aPath.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || aPath.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+            {
+                return aPath;
+            }
+
+            return Confg.S3_IMAGEBUCKET_LOCATION + aPath.TrimStart('/');
+        }
+
+        protected override void OnCreate(Bundle aBundle)
+        {
+            // before base.OnCreate: SetApp and the panels it creates already use these
+            PINSTANCE = this;
+
+            FONT_REGULAR = Typeface.Create("sans-serif", TypefaceStyle.Normal);
+            FONT_SEMIBOLD = Typeface.Create("sans-serif-medium", TypefaceStyle.Normal);
+            FONT_BOLD = Typeface.Create(Typeface.Default, TypefaceStyle.Bold);
+
+            _alarmReceiver = new AlarmReceiver();
+            _alarmReceiver.SetContext(this);
+
+            base.OnCreate(aBundle);
+        }
+
+        protected override void PrepareControls()
+        {
+            base.PrepareControls();
+
+            _bottomNavigationCell = new BottomNavigationCell(FindViewById(Resource.Id.bottomNavigationView), this);
+        }
+
+        protected override CydeRio.Core.CydeRio_App CreateApp()
+        {
+            return new Custom_App();
+        }
+
+        public override void OnAppCreated()
+        {
+            base.OnAppCreated();
+
+            // there is no level-up panel in the app: no level-up flow on a new rank
+            mCydeRioApp.ShowLevelUpPanelDelegate = null;
+        }
+
+        public override List<SortType> GetSortListDelegate(List<string> aBuckets, List<string> aTags)
+        {
+            return Custom_App.CINSTANCE.GetSortListDelegate(aBuckets, aTags);
+        }
+
+        // MARK: Pages
+
+        public override IFeaturedPanel CreateAndShowFeaturedPanel()
+        {
+            string key = "FeaturedPanelActivity";
+            View FeaturedPanel = GetViewFromIntent(key, typeof(FeaturedPanelActivity));
+            ChangePage(FeaturedPanel, key);
+            FeaturedPanelActivity FeaturedPanelActivity = (FeaturedPanelActivity)(this.LocalActivityManager.GetActivity(key));
+
+            SelectBottomNavigation(null);
+
+            return FeaturedPanelActivity;
+        }
+
+        public override IContentPanel CreateAndShowContentPanel(List<string> aBuckets, List<string> aTags, Content aContent)
+        {
+            string key = "ExtendedContentThreadableActivity";
+            View ContentPanel = GetViewFromIntent(key, typeof(ExtendedContentThreadableActivity));
+            ChangePage(ContentPanel, key);
+            ExtendedContentThreadableActivity ContentPanelActivity = (ExtendedContentThreadableActivity)(this.LocalActivityManager.GetActivity(key));
+            ContentPanelActivity.SetContentView(Resource.Layout.ThreadableListPanel);
+
+            List<string> lBuckets = (aContent != null) ? aContent.BucketsToStringList() : aBuckets;
+            if (lBuckets != null && lBuckets.Count > 0 && lBuckets[0] == Custom_App.BUCKET_SHAREWALL)
+            {
+                // a member's post: the user-generated header
+                ContentPanelActivity.SetOptions(true, true, -1, Resource.Layout.ThreadableUserGenHeader, Resource.Id.fragmentContentPanelUserGen, 0, true);
+            }
+            else
+            {
+                ContentPanelActivity.SetOptions(true, true, -1, Resource.Layout.ThreadableContentHeader, Resource.Id.fragmentContentPanel, 0, true);
+            }
+
+            SelectBottomNavigation(aBuckets ?? lBuckets);
+
+            return ContentPanelActivity;
+        }
+
+        public override IContentListPanel CreateAndShowContentListPanel(List<string> aBuckets, List<string> aTags, string aCacheKey)
+        {
+            // the search state gives no buckets: search in all of them
+            bool lIsSearch = (aBuckets == null);
+            List<string> lBuckets = aBuckets ?? new List<string>();
+            List<string> lTags = aTags ?? new List<string>();
+
+            string key = "CustomContentListPanel";
+            View ContentListPanel = GetViewFromIntent(key, typeof(CustomContentListPanel));
+            ChangePage(ContentListPanel, key);
+            CustomContentListPanel ContentListPanelActivity = (CustomContentListPanel)(this.LocalActivityManager.GetActivity(key));
+            ContentListPanelActivity.SetContentView(Resource.Layout.ContentListPanel);
+
+            bool lShareWall = (lBuckets.Count > 0 && lBuckets[0] == Custom_App.BUCKET_SHAREWALL);
+
+            BaseCell lCell;
+            if (lIsSearch)
+            {
+                lCell = new SearchCell();
+            }
+            else if (lShareWall)
+            {
+                lCell = new CommunityCell();
+            }
+            else
+            {
+                lCell = new ContentCell();
+            }
+
+            ContentListPanelActivity.SetListData(lCell, lBuckets, lTags, aCacheKey);
+            ContentListPanelActivity.SetOptions(false, lShareWall, lIsSearch);
+
+            if (!lIsSearch)
+            {
+                SelectBottomNavigation(lBuckets);
+            }
+
+            return ContentListPanelActivity;
+        }
+
+        public override IContentIteratorPanel CreateAndShowContentIteratorPanel(ContentIterator aIterator)
+        {
+            string key = "CustomContentIteratorPanel";
+            View ContentIteratorPanel = GetViewFromIntent(key, typeof(CustomContentIteratorPanel));
+            ChangePage(ContentIteratorPanel, key);
+            CustomContentIteratorPanel ContentIteratorPanelActivity = (CustomContentIteratorPanel)(this.LocalActivityManager.GetActivity(key));
+            ContentIteratorPanelActivity.SetContentView(Resource.Layout.ContentIteratorPanel);
+            ContentIteratorPanelActivity.SetOptions(new ChallengeCell());
+
+            SelectBottomNavigation(new List<string> { Custom_App.BUCKET_TRACKS });
+
+            return ContentIteratorPanelActivity;
+        }
+
+        public override ICreateContentPanel CreateAndShowContentCreatePanel(List<string> aBuckets, List<string> aTags)
+        {
+            // sets its own layout (ContentCreatePanelMainLayout) in OnCreate
+            string key = "ContentCreatePanelActivity";
+            View ContentCreatePanel = GetViewFromIntent(key, typeof(ContentCreatePanelActivity));
+            ChangePage(ContentCreatePanel, key);
+            ContentCreatePanelActivity ContentCreatePanelActivity = (ContentCreatePanelActivity)(this.LocalActivityManager.GetActivity(key));
+
+            if (aBuckets != null && aBuckets.Count > 0)
+            {
+                ContentCreatePanelActivity.SetBucket(aBuckets[0]);
+            }
+            if (aTags != null && aTags.Count > 0)
+            {
+                ContentCreatePanelActivity.SetTags(String.Join(",", aTags));
+            }
+
+            return ContentCreatePanelActivity;
+        }
+
+        public override ICustomPanel CreateAndShowCustomPanel(string aOptionA, string aOptionB, NameValueCollection lastParams)
+        {
+            switch (aOptionA)
+            {
+                case Custom_App.CUSTOMURL_MEDITATE:
+                    return CreateAndShowCustomWebviewPage("MeditatePanel", typeof(MeditatePanel));
+
+                case Custom_App.CUSTOMURL_MEDITATION_JOURNALS:
+                    return CreateAndShowCustomWebviewPage("MeditateJournalPanel", typeof(MeditateJournalPanel));
+
+                case Custom_App.CUSTOMURL_SHAKEITOUT:
+                {
+                    // sets its own layout (activity_question) in OnCreate
+                    string key = "QuestionGeneratorActivity";
+                    View QuestionPanel = GetViewFromIntent(key, typeof(QuestionGeneratorActivity));
+                    ChangePage(QuestionPanel, key);
+                    return (QuestionGeneratorActivity)(this.LocalActivityManager.GetActivity(key));
+                }
+
+                case Custom_App.CUSTOMURL_BADGES:
+                {
+                    string key = "BadgeListPanel";
+                    View BadgeListPanel = GetViewFromIntent(key, typeof(BadgeListPanel));
+                    ChangePage(BadgeListPanel, key);
+                    return (BadgeListPanel)(this.LocalActivityManager.GetActivity(key));
+                }
+
+                case Custom_App.CUSTOMURL_LEADERBOARDS:
+                {
+                    List<Tag> lTags = GetMemberListTags();
+                    if (lTags.Count == 0)
+                    {
+                        break;
+                    }
+
+                    string key = "ViewUserListPanel";
+                    View ViewUserListPanel = GetViewFromIntent(key, typeof(ViewUserListPanel));
+                    ChangePage(ViewUserListPanel, key);
+                    ViewUserListPanel ViewUserListPanelActivity = (ViewUserListPanel)(this.LocalActivityManager.GetActivity(key));
+                    // the options first: its SetContentView builds the tag spinner from them
+                    ViewUserListPanelActivity.SetOptions(new string[] { "Project.js" }, new string[] { "Project.css" }, "", lTags);
+                    ViewUserListPanelActivity.SetContentView(Resource.Layout.ViewUserListPanel);
+                    return ViewUserListPanelActivity;
+                }
+
+                case "Login":
+                    mCydeRioApp.RequireLogin();
+                    break;
+            }
+
+            // LiveEvent, DailyVerse and any other option: a plain web page
+            return CreateAndShowCustomWebviewPage("CustomWebviewPanel", typeof(CustomWebviewPanel));
+        }
+
+        protected virtual CustomWebviewPanel CreateAndShowCustomWebviewPage(string aKey, Type aType)
+        {
+            View CustomPanel = GetViewFromIntent(aKey, aType);
+            ChangePage(CustomPanel, aKey);
+            CustomWebviewPanel CustomPanelActivity = (CustomWebviewPanel)(this.LocalActivityManager.GetActivity(aKey));
+            CustomPanelActivity.SetContentView(Resource.Layout.CustomWebviewPanel);
+
+            return CustomPanelActivity;
+        }
+
+        /// <summary>The tags the member list browses by: the topic tags (type 2), else all.</summary>
+        protected virtual List<Tag> GetMemberListTags()
+        {
+            List<Tag> lTags = new List<Tag>();
+            if (Confg.TAGS == null)
+            {
+                return lTags;
+            }
+
+            foreach (Tag lTag in Confg.TAGS)
+            {
+                if (lTag.Type == 2)
+                {
+                    lTags.Add(lTag);
+                }
+            }
+
+            if (lTags.Count == 0)
+            {
+                lTags.AddRange(Confg.TAGS);
+            }
+
+            return lTags;
+        }
+
+        protected override IViewMyNotificationsPanel CreateAndShowNotificationsPanel()
+        {
+            string key = "NotificationsListPanel";
+            View NotificationsListPanel = GetViewFromIntent(key, typeof(CydeRio.UI.CoreV5.NotificationsListPanel));
+            ChangePage(NotificationsListPanel, key);
+            CydeRio.UI.CoreV5.NotificationsListPanel NotificationsListPanelActivity = (CydeRio.UI.CoreV5.NotificationsListPanel)(this.LocalActivityManager.GetActivity(key));
+            NotificationsListPanelActivity.SetOptions(new NotificationCell());
+            NotificationsListPanelActivity.SetContentView(Resource.Layout.NotificationsListPanel);
+
+            return NotificationsListPanelActivity;
+        }
+
+        protected override IStoreListPanel CreateAndShowStoreListPanel()
+        {
+            // StoreListPanel draws nothing yet and has no layout
+            string key = "StoreListPanel";
+            View StoreListPanel = GetViewFromIntent(key, typeof(CydeRio.UI.CoreV5.StoreListPanel));
+            ChangePage(StoreListPanel, key);
+
+            return (CydeRio.UI.CoreV5.StoreListPanel)(this.LocalActivityManager.GetActivity(key));
+        }
+
+        // MARK: Popups
+
+        protected override IStorePurchasePanel CreateAndShowStorePurchasePanel()
+        {
+            // StoreItemPanel draws nothing yet and has no layout
+            string key = "StoreItemPanel";
+            View StoreItemPanel = GetViewFromIntent(key, typeof(CydeRio.UI.CoreV5.StoreItemPanel));
+            CydeRio.UI.CoreV5.StoreItemPanel StoreItemPanelActivity = (CydeRio.UI.CoreV5.StoreItemPanel)(this.LocalActivityManager.GetActivity(key));
+
+            this.RunOnUiThread(() =>
+            {
+                ShowMessage(StoreItemPanel);
+            });
+
+            return StoreItemPanelActivity;
+        }
+
+        protected override void HidePurchasePanel(IStorePurchasePanel aPurchasePanel)
+        {
+            this.RunOnUiThread(() =>
+            {
+                Activity lActivity = (Activity)aPurchasePanel;
+                HidePanel(lActivity.FindViewById<View>(Resource.Id.upperView) ?? lActivity.Window.DecorView);
+            });
+        }
+
+        protected override IHelpPanel CreateAndShowHelpPanel()
+        {
+            string key = "HelpPanel";
+            View HelpPanel = GetViewFromIntent(key, typeof(CydeRio.UI.CoreV5.HelpPanel));
+
+            CydeRio.UI.CoreV5.HelpPanel HelpPanelActivity = (CydeRio.UI.CoreV5.HelpPanel)(this.LocalActivityManager.GetActivity(key));
+            HelpPanelActivity.SetContentView(Resource.Layout.HelpPanel);
+            HelpPanelActivity.SetHelpScreens(new List<int> { Resource.Drawable.help_screen_1, Resource.Drawable.help_screen_2, Resource.Drawable.help_screen_3 });
+
+            this.RunOnUiThread(() =>
+            {
+                ShowMessage(HelpPanel);
+            });
+
+            return HelpPanelActivity;
+        }
+
+        /// <summary>Shows the radio player; it stays alive while hidden so the station keeps playing.</summary>
+        public void ShowRadioPlayer()
+        {
+            this.RunOnUiThread(() =>
+            {
+                if (mRadioPlayerPanel == null)
+                {
+                    // sets its own layout (RadioPlayerPanel) in OnCreate
+                    string key = "RadioPlayerPanel";
+                    mRadioPlayerView = GetViewFromIntent(key, typeof(RadioPlayerPanel));
+                    mRadioPlayerPanel = (RadioPlayerPanel)(this.LocalActivityManager.GetActivity(key));
+                    mRadioPlayerPanel.onAlbumChange += OnRadioAlbumChanged;
+                }
+
+                if (mRadioPlayerPanel.Showing)
+                {
+                    return;
+                }
+
+                View lUpperView = mRadioPlayerView.FindViewById<View>(Resource.Id.upperView);
+                if (lUpperView != null)
+                {
+                    lUpperView.Tag = null;
+                    lUpperView.Visibility = ViewStates.Visible;
+                }
+
+                RunningActivities[mRadioPlayerView] = mRadioPlayerPanel;
+
+                mRadioPlayerPanel.Showing = true;
+                mRadioPlayerPanel.WillShow();
+                ShowMessage(mRadioPlayerView);
+            });
+        }
+
+        public void HideRadioPlayer()
+        {
+            this.RunOnUiThread(() =>
+            {
+                if (mRadioPlayerPanel == null || !mRadioPlayerPanel.Showing)
+                {
+                    return;
+                }
+
+                mRadioPlayerPanel.Showing = false;
+                HidePanel(mRadioPlayerView.FindViewById<View>(Resource.Id.upperView) ?? mRadioPlayerView);
+            });
+        }
+
+        protected virtual void OnRadioAlbumChanged(string aUrl)
+        {
+            if (_bottomNavigationCell != null)
+            {
+                this.RunOnUiThread(() =>
+                {
+                    _bottomNavigationCell.OnAlbumArtworkUpdated(aUrl);
+                });
+            }
+        }
+
+        /// <summary>Shows or hides the daily reminder popup (AlarmPanelActivity).</summary>
+        public void OnShouldShowAlarmPanel(bool aShow)
+        {
+            this.RunOnUiThread(() =>
+            {
+                if (aShow)
+                {
+                    // sets its own layout (AlarmPanelMainLayout) in OnCreate
+                    string key = "AlarmPanelActivity";
+                    View AlarmPanel = GetViewFromIntent(key, typeof(AlarmPanelActivity));
+                    mAlarmPanelActivity = (AlarmPanelActivity)(this.LocalActivityManager.GetActivity(key));
+                    ShowMessage(AlarmPanel);
+                }
+                else if (mAlarmPanelActivity != null)
+                {
+                    HidePanel(mAlarmPanelActivity.FindViewById<View>(Resource.Id.upperView));
+                    mAlarmPanelActivity = null;
+                }
+            });
+        }
+
+        /// <summary>Keeps the user's app data (the alarm settings) where BootCompletedBroadcastMessageReceiver reads them after a reboot.</summary>
+        public void SaveUserToPrefs()
+        {
+            if (mCydeRioApp == null || mCydeRioApp.currentUser == null || mCydeRioApp.currentUser.AppData == null)
+            {
+                return;
+            }
+
+            ISharedPreferencesEditor editor = PreferenceManager.GetDefaultSharedPreferences(this).Edit();
+            editor.PutString("user_data", mCydeRioApp.currentUser.AppData.ToString(Formatting.None));
+            editor.Apply();
+        }
+
+        /// <summary>
+        /// Popups hidden through an inner view (panel, popupRelativeLayoutContainer, bodyOverlay) are hidden
+        /// through their upperView, so the cleanup after the animation removes them from the hover view.
+        /// </summary>
+        public override void HidePanel(View view, Animation a)
+        {
+            if (view == null)
+            {
+                return;
+            }
+
+            if (view.Id != Resource.Id.upperView)
+            {
+                View lHoverChild = FindHoverChild(view);
+                if (lHoverChild != null && lHoverChild != view)
+                {
+                    View lUpperView = lHoverChild.FindViewById<View>(Resource.Id.upperView);
+                    if (lUpperView != null)
+                    {
+                        view = lUpperView;
+                    }
+                    else
+                    {
+                        view = lHoverChild;
+                    }
+                }
+            }
+
+            base.HidePanel(view, a);
+        }
+
+        /// <summary>The child of the hover view that holds the view, or null.</summary>
+        protected View FindHoverChild(View aView)
+        {
+            View lView = aView;
+            while (lView != null)
+            {
+                if (lView.Parent == _relativeLayoutHover)
+                {
+                    return lView;
+                }
+                lView = lView.Parent as View;
+            }
+
+            return null;
+        }
+
+        protected void SelectBottomNavigation(List<string> aBuckets)
+        {
+            if (_bottomNavigationCell != null)
+            {
+                _bottomNavigationCell.SetPage(aBuckets);
+            }
+        }
+    }
+
+    /// <summary>The badges page (custom url Badges): every badge with its progress; a tap shows the badge.</summary>
+    [Activity(Label = "myZALVALIN")]
+    public class BadgeListPanel : Activity, ICustomPanel
+    {
+        protected ListView mListViewBadges;
+        protected BadgeCell mBaseCell;
+        protected BadgeListAdapter mAdapter;
+
+        protected override void OnCreate(Bundle aBundle)
+        {
+            base.OnCreate(aBundle);
+
+            mBaseCell = new BadgeCell();
+            mListViewBadges = new ListView(this);
+            SetContentView(mListViewBadges);
+        }
+
+        public void LoadCustom(string aOpt1, string aOpt2, NameValueCollection aParams)
+        {
+            if (CydeRio_App.INSTANCE.hud != null)
+            {
+                CydeRio_App.INSTANCE.hud.SetSection("Badges");
+            }
+            CydeRio_Tracker.TrackScreen("Badges");
+
+            LoadBadges();
+        }
+
+        public void OnReturnToApp()
+        {
+            LoadBadges();
+        }
+
+        public override void OnBackPressed()
+        {
+            Parent.OnBackPressed();
+        }
+
+        protected virtual void LoadBadges()
+        {
+            CydeRio_App.INSTANCE.ShowLoadingPanel(Lang.LOADING);
+            CydeRio_Services.INSTANCE.ListBadges(0, OnBadgesLoaded, OnBadgesFailed);
+        }
+
+        protected virtual void OnBadgesLoaded(List<Badge> aBadges)
+        {
+            CydeRio_App.INSTANCE.HideLoadingPanel();
+
+            CydeRio_Tools.RunOnUIThread(() =>
+            {
+                if (mAdapter != null)
+                {
+                    mAdapter.ResourceSelected -= OnBadgeSelected;
+                }
+                mAdapter = new BadgeListAdapter(LayoutInflater, aBadges, mBaseCell);
+                mAdapter.ResourceSelected += OnBadgeSelected;
+                mListViewBadges.Adapter = mAdapter;
+            });
+        }
+
+        protected virtual void OnBadgesFailed(string aError)
+        {
+            CydeRio_App.INSTANCE.ChangeAndHideLoadingPanel(aError, 1000);
+        }
+
+        protected virtual void OnBadgeSelected(Badge aBadge)
+        {
+            ProjectMainActivity.PINSTANCE.CreateAndShowBadgeViewPanel(aBadge.Id);
+        }
     }
 }
