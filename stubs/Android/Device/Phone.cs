@@ -38,6 +38,17 @@ namespace StandIn.Device
             Idle();
         }
 
+        /// <summary>A fresh install: the app's activities destroyed, its dialogs closed, its preferences cleared.</summary>
+        public void Reset()
+        {
+            Do(() =>
+            {
+                foreach (var d in Dialog.Showing) d.Dismiss();
+                ActivityThread.Reset();
+                SharedPreferences.ClearAll();
+            });
+        }
+
         internal void LaunchMain()
         {
             var type = MainLauncher ?? throw new InvalidOperationException("no [Activity(MainLauncher = true)] in " + App);

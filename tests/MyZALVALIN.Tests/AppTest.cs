@@ -1,0 +1,44 @@
+// A job test's start: the backend stand-in on a free loopback port, the app freshly installed on the
+// phone stand-in and launched from its MainLauncher (SplashActivity), as a person would open it.
+using CydeRio.Core;
+using StandIn.Device;
+using Xunit;
+
+namespace MyZALVALIN.Tests;
+
+[Collection("CydeRio_App")]
+public abstract class AppTest : IDisposable
+{
+	protected readonly ServerFixture Backend = new ServerFixture();
+	protected static Phone Phone => Phone.Current;
+
+	protected AppTest()
+	{
+		Phone.Reset();
+		CydeRio_App.savedUser = null;
+		Backend.Use();
+		Phone.Start(typeof(BrateLin.ProjectMainActivity).Assembly);
+		See("Today on myZALVALIN");
+	}
+
+	/// <summary>Waits until the screen shows the text; fails with the screen otherwise.</summary>
+	protected static void See(string aText, int aTimeoutMs = 10000) =>
+		Assert.True(Phone.WaitForText(aText, aTimeoutMs), "not on screen: " + aText + "\n" + Phone.Screen());
+
+	/// <summary>Signs in from the side menu's Login with the seeded user's email and password.</summary>
+	protected static void SignIn(string aEmail, string aPassword)
+	{
+		Phone.Tap("Login");
+		Phone.Type("Email or username", aEmail);
+		Phone.Type("Password", aPassword);
+		Phone.Tap("Log in");
+	}
+
+	public void Dispose()
+	{
+		Phone.Reset();
+		CydeRio_App.savedUser = null;
+		Backend.Dispose();
+		Assert.Null(Phone.LastError);
+	}
+}
