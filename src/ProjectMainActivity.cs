@@ -99,6 +99,14 @@ namespace BrateLin
             return Custom_App.CINSTANCE.GetSortListDelegate(aBuckets, aTags);
         }
 
+        public override void ProcessMessageDelegate(List<UserMessage> aMessages)
+        {
+            foreach (UserMessage lMessage in aMessages)
+            {
+                mCydeRioApp.ShowUserMessage(lMessage);
+            }
+        }
+
         // MARK: Pages
 
         public override IFeaturedPanel CreateAndShowFeaturedPanel()
@@ -193,6 +201,18 @@ namespace BrateLin
 
         public override ICreateContentPanel CreateAndShowContentCreatePanel(List<string> aBuckets, List<string> aTags)
         {
+            if (aBuckets == null || aBuckets.Count == 0 || aBuckets[0] != Custom_App.BUCKET_SHAREWALL)
+            {
+                // any other bucket: the generic panel (title, description with #tags, an image)
+                string lKey = "ContentCreatePanel";
+                View lPanelView = GetViewFromIntent(lKey, typeof(CydeRio.UI.CoreV5.ContentCreatePanel));
+                ChangePage(lPanelView, lKey);
+                CydeRio.UI.CoreV5.ContentCreatePanel lPanel = (CydeRio.UI.CoreV5.ContentCreatePanel)(this.LocalActivityManager.GetActivity(lKey));
+                lPanel.SetOptions(new List<string> { "1", "11", "10" }, 11, 2, null, aBuckets, aTags);
+                lPanel.SetContentView(Resource.Layout.ContentCreatePanel);
+                return lPanel;
+            }
+
             // sets its own layout (ContentCreatePanelMainLayout) in OnCreate
             string key = "ContentCreatePanelActivity";
             View ContentCreatePanel = GetViewFromIntent(key, typeof(ContentCreatePanelActivity));
@@ -314,22 +334,23 @@ namespace BrateLin
 
         protected override IStoreListPanel CreateAndShowStoreListPanel()
         {
-            // StoreListPanel draws nothing yet and has no layout
             string key = "StoreListPanel";
             View StoreListPanel = GetViewFromIntent(key, typeof(CydeRio.UI.CoreV5.StoreListPanel));
             ChangePage(StoreListPanel, key);
+            CydeRio.UI.CoreV5.StoreListPanel StoreListPanelActivity = (CydeRio.UI.CoreV5.StoreListPanel)(this.LocalActivityManager.GetActivity(key));
+            StoreListPanelActivity.SetContentView(Resource.Layout.StoreListPanel);
 
-            return (CydeRio.UI.CoreV5.StoreListPanel)(this.LocalActivityManager.GetActivity(key));
+            return StoreListPanelActivity;
         }
 
         // MARK: Popups
 
         protected override IStorePurchasePanel CreateAndShowStorePurchasePanel()
         {
-            // StoreItemPanel draws nothing yet and has no layout
             string key = "StoreItemPanel";
             View StoreItemPanel = GetViewFromIntent(key, typeof(CydeRio.UI.CoreV5.StoreItemPanel));
             CydeRio.UI.CoreV5.StoreItemPanel StoreItemPanelActivity = (CydeRio.UI.CoreV5.StoreItemPanel)(this.LocalActivityManager.GetActivity(key));
+            StoreItemPanelActivity.SetContentView(Resource.Layout.StoreItemPanel);
 
             this.RunOnUiThread(() =>
             {

@@ -47,7 +47,7 @@ namespace CydeRio.Core
                 {
                     aOnError((string)response["message"]);
                 }
-            });
+            }, true); // a random answer: never from the cache
         }
 
         public virtual void ChangeCommitmentStatus(int aId, int aStatus, OnCommitment aOnComplete, OnError aOnError)

@@ -181,8 +181,24 @@ namespace CydeRio.Core
                         mCache[lKey] = new KeyValuePair<DateTime, JToken>(DateTime.UtcNow.AddSeconds(CACHE_SECONDS), lResult.DeepClone());
                     }
                 }
-                CydeRio_Tools.RunOnUIThread(() => aOnComplete?.Invoke(lResult));
+                CydeRio_Tools.RunOnUIThread(() =>
+                {
+                    OnAnswer(lResult);
+                    aOnComplete?.Invoke(lResult);
+                });
             });
+        }
+
+        // What a fresh answer brings besides its data: the user's new stats (an action's or a purchase's
+        // xp_reward, coin_reward and user) and the messages to show (a badge's progress, a track step).
+        protected virtual void OnAnswer(JToken aResult)
+        {
+            if ((string)aResult["success"] != "true") return;
+            if (aResult["coin_reward"] != null && aResult["user"] != null && CydeRio_App.INSTANCE != null && mUser == CydeRio_App.INSTANCE.currentUser) mUser.UpdateStats(aResult);
+            if (aResult["messages"] is JArray && CydeRio_App.INSTANCE != null && CydeRio_App.INSTANCE.ProcessMessageDelegate != null)
+            {
+                CydeRio_App.INSTANCE.ProcessMessageDelegate(aResult["messages"].Select(m => new UserMessage(m)).ToList());
+            }
         }
 
         // A plain GET of any url: no parameters, no cache; a body that is not JSON comes back as its message.

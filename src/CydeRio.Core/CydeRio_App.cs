@@ -127,7 +127,7 @@ namespace CydeRio.Core
             mServices = new CydeRio_Services(currentUser);
         }
 
-        // The config answer: {"config": {"<Confg field>": value, ...}, "tags": [tag, ...]}.
+        // The config answer: {"config": {"<Confg field>": value, ...}, "lang": {"<Lang field>": text, ...}, "tags": [tag, ...]}.
         public virtual void OnConfigsLoaded(string aJson)
         {
             JToken lJson = JToken.Parse(aJson);
@@ -141,6 +141,14 @@ namespace CydeRio.Core
                     {
                         lField.SetValue(null, p.Value.ToObject(lField.FieldType));
                     }
+                }
+            }
+            if (lJson["lang"] is JObject)
+            {
+                foreach (JProperty p in ((JObject)lJson["lang"]).Properties())
+                {
+                    FieldInfo lField = typeof(Lang).GetField(p.Name, BindingFlags.Public | BindingFlags.Static);
+                    if (lField != null) lField.SetValue(null, p.Value.ToObject(lField.FieldType));
                 }
             }
             if (lJson["tags"] != null)
@@ -196,10 +204,10 @@ namespace CydeRio.Core
             else Confg.APP_CUSTOMURL = aUrl;
         }
 
-        // A null token re-registers the last one (e.g. after a login).
+        // A null token: the one the push service gave (Pushwoosh registers first, then calls this; again after a login).
         public virtual void RegisterDevice(string aDeviceToken)
         {
-            if (aDeviceToken != null) mDeviceToken = aDeviceToken;
+            mDeviceToken = aDeviceToken ?? Pushwoosh.PushNotificationsManager.Instance.PushToken ?? mDeviceToken;
             if (mDeviceToken == null || mServices == null) return;
             mServices.RegisterDevice(mDeviceToken, Build.Serial, DEVICE_TYPE_ANDROID, (string aStatus) => { }, (string aError) => { });
         }

@@ -78,6 +78,8 @@ namespace BrateLin
             public const int ThreadImageView = 2131231237;
             public const int ThreadLL_AuthoringContainer = 2131231244;
             public const int ThreadLL_Button = 2131231242;
+            public const int addThreadButton = 2131231771;
+            public const int addThreadPhotoButton = 2131231772;
             public const int ThreadLL_Honored = 2131231240;
             public const int ThreadLL_Rounded = 2131231236;
             public const int ThreadTextView_Comment = 2131231239;
@@ -157,6 +159,7 @@ namespace BrateLin
             public const int linearLayoutMeditate = 2131231327;
             public const int linearLayoutMenu = 2131231293;
             public const int linearLayoutMenuBadges = 2131231323;
+            public const int linearLayoutMenuStore = 2131231801;
             public const int linearLayoutMenuFeatured = 2131231319;
             public const int linearLayoutMenuGizmo = 2131231325;
             public const int linearLayoutMenuHelp = 2131231333;
@@ -287,6 +290,9 @@ namespace BrateLin
             public const int ThreadableContentHeader = 2131427376;
             public const int ThreadableConversationHeader = 2131427377;
             public const int ThreadableListPanel = 2131427378;
+            public const int StoreListPanel = 2131427801;
+            public const int StoreItemPanel = 2131427802;
+            public const int cell_storeitem = 2131427803;
             public const int ThreadableUserGenHeader = 2131427379;
             public const int UpdateUserMainLayout = 2131427380;
             public const int UserMessagePanel = 2131427381;

@@ -137,12 +137,15 @@ internal sealed partial class Store
 				var (u, c, aid) = (r.User, Cn(r), r.I("action_id"));
 				int cid = N(c, "content_id"), sign = done ? 1 : -1;
 				if (!Ints(c["actions"]).Contains(aid)) throw new Fail("This content has no such action.");
+				var before = mBadges.ToDictionary(b => b, b => Progress(b, u));
 				bool changed = done ? mDone.Add((r.Uid, cid, aid)) : mDone.Remove((r.Uid, cid, aid));
 				int xp = changed ? sign * N(ById(mActions, "action_id", aid), "action_xpreward") : 0, coins = changed ? sign * N(ById(mActions, "action_id", aid), "action_coinreward") : 0;
 				u["user_points"] = Math.Max(0, N(u, "user_points") + xp);
 				u["user_coins"] = Math.Max(0, N(u, "user_coins") + coins);
 				var o = ActionJson(aid, cid, r.Uid);
-				return new() { ["total_completed"] = N(o, "total_completed"), ["user_completed"] = N(o, "user_completed"), ["xp_reward"] = xp, ["coin_reward"] = coins, ["user"] = UserJson(u, true) };
+				return new() { ["total_completed"] = N(o, "total_completed"), ["user_completed"] = N(o, "user_completed"), ["xp_reward"] = xp, ["coin_reward"] = coins, ["user"] = UserJson(u, true),
+					["activities"] = Arr(changed ? [aid] : Array.Empty<int>(), a => new JsonObject { ["action_id"] = a, ["content_id"] = cid }),
+					["messages"] = Arr(mBadges.Where(b => Progress(b, u) > before[b]), b => BadgeMessage(b, u, before[b])) };
 			});
 
 		// ---- iterators: a user's place in a track (its children) ----
@@ -162,9 +165,11 @@ internal sealed partial class Store
 		{
 			var i = Mine(mIterators, "iterator_id", "track", r);
 			int total = N(i, "iterator_total"), p = Math.Clamp(r.P.ContainsKey("iterator_position") ? r.I("iterator_position") : N(i, "iterator_position") + 1, 0, total);
-			bool complete = p >= total && r.S("auto_complete") != "false";
+			bool complete = p >= total && r.S("auto_complete") != "false", stepped = p > N(i, "iterator_position");
 			(i["iterator_position"], i["iterator_laststep"], i["iterator_complete"], i["iterator_active"]) = (p, Now, complete, !complete);
-			return It(i, r);
+			var o = It(i, r);
+			o["messages"] = stepped ? new JsonArray(new JsonObject { ["message"] = complete ? "Completed!" : "Day Completed!", ["message_type"] = 2, ["iterator"] = IteratorJson(i, r) }) : new JsonArray();
+			return o;
 		});
 		Api("iterator_remove", r => { mIterators.Remove(Mine(mIterators, "iterator_id", "track", r)); return new(); });
 
@@ -229,7 +234,7 @@ internal sealed partial class Store
 			if (N(u, "user_coins") < price) throw new Fail($"You need {price} coins; you have {N(u, "user_coins")}.");
 			u["user_coins"] = N(u, "user_coins") - price;
 			mBought.Add((r.Uid, N(s, "store_id")));
-			return new() { ["item"] = ItemJson(s, r), ["user"] = UserJson(u, true) };
+			return new() { ["item"] = ItemJson(s, r), ["user"] = UserJson(u, true), ["xp_reward"] = 0, ["coin_reward"] = -price, ["activities"] = new JsonArray() };
 		});
 		Api("redeem.php", r => mBought.Contains((r.Uid, r.I("store_id"))) ? One("message", $"Your code: ZAL-{r.I("store_id")}-{r.Uid}") : throw new Fail("Purchase this item first."));
 		Api("ad_get", r => mAds.Count == 0 ? new() : One("ad", Copy(mAds[mTurn++ % mAds.Count])));

@@ -112,7 +112,7 @@ internal sealed partial class Store
 	{
 		var o = Copy(ById(mActions, "action_id", aAction) ?? new() { ["action_id"] = aAction, ["action_name"] = "Action" });
 		foreach (var k in new[] { "action_button", "action_lang" }) o[k] = T(o, "action_name");
-		o["content_id"] = aContent;
+		(o["action_id"], o["content_id"]) = (aAction, aContent);
 		o["total_completed"] = mDone.Count(d => d.c == aContent && d.a == aAction);
 		o["user_completed"] = mDone.Contains((aUser, aContent, aAction)) ? 1 : 0;
 		return o;
@@ -130,6 +130,7 @@ internal sealed partial class Store
 		string b = T(c, "bucket");
 		o["content_active"] = true;
 		o["content_featured"] ??= false;
+		o["content_description"] ??= "";
 		o["content_social_description"] ??= new string(T(c, "content_description").Take(140).ToArray());
 		o["content_num_views"] = N(c, "content_num_views");
 		o["content_num_responses"] = Comments(id).Count();
@@ -143,7 +144,9 @@ internal sealed partial class Store
 		if (it != null) { o["iterator_position"] = N(it, "iterator_position"); o["iterator_total"] = N(it, "iterator_total"); }
 		if (aDepth > 0)
 		{
-			o["children"] = Arr(Children(id), ch => ContentJson(ch, r, 0));
+			var kids = Children(id).Select(ch => ContentJson(ch, r, 0)).ToList();
+			for (int i = 0; i < kids.Count; i++) kids[i]["child_id"] = i; // its place in the track
+			o["children"] = Arr(kids, k => k);
 			o["parents"] = Arr(mContent.Where(p => N(p, "content_id") == N(c, "parent")), p => ContentJson(p, r, 0));
 		}
 		if (aFull)
@@ -186,6 +189,13 @@ internal sealed partial class Store
 		o["badge_earnedparent"] = Unlocked(b, aUser);
 		o["badge_numcompleted"] = mUsers.Count(u => Earned(b, u));
 		return o;
+	}
+	/// <summary>A user message (type 1, badge) on the badge's progress since aBefore.</summary>
+	JsonObject BadgeMessage(JsonObject b, JsonObject u, int aBefore)
+	{
+		var o = BadgeJson(b, u);
+		o["badge_pre_progress"] = aBefore;
+		return new() { ["message"] = (Earned(b, u) ? "You earned " : "Progress on ") + T(b, "badge_name"), ["message_type"] = 1, ["badge"] = o };
 	}
 	bool Unlocked(JsonObject b, JsonObject u) => N(b, "parent") == 0 || Earned(ById(mBadges, "badge_id", N(b, "parent")), u);
 	bool Earned(JsonObject b, JsonObject u) => Progress(b, u) >= N(b, "badge_goal");

@@ -1,3 +1,4 @@
+using CydeRio.Core;
 using Xunit;
 
 namespace MyZALVALIN.Tests;
@@ -14,4 +15,103 @@ public class AccountJobTests : AppTest
 		Assert.Contains("Your Growth Goals", screen);
 		Assert.Contains("Morning Light", screen);
 	}
+
+	[Fact]
+	public void J2_LogIn_FromTheHud_AndWhenALoginOnlySortAsks()
+	{
+		SignIn("grace@example.org", "amazing1");
+		See("Grace Miller");
+		var screen = Phone.Screen();
+		Assert.Contains("\"Logout\"", screen);
+		Assert.Contains("\"Edit Account\"", screen);
+		Assert.DoesNotContain("\"Login\"", screen);
+
+		Phone.Tap("Logout");
+		See("\"Login\"");
+		Phone.Tap("Resources");
+		See("Family Prayer Guide");
+		Phone.TapItem("@75", "Commented On");
+		See("Forgot password?");
+		Phone.Type("Email or username", "grace@example.org");
+		Phone.Type("Password", "amazing1");
+		Phone.Tap("Log in");
+		See("No results"); // the sort ran after the login: Grace commented on no resource
+		Assert.Contains("Grace Miller", Phone.Screen());
+	}
+
+	[Fact]
+	public void J3_LogOut_ShowsLoginAndReloadsHome()
+	{
+		SignIn("grace@example.org", "amazing1");
+		See("\"Logout\"");
+		Phone.Tap("Resources");
+		See("Family Prayer Guide");
+		Phone.Tap("Logout");
+		See("\"Login\"");
+		See("Today on myZALVALIN");
+		Assert.DoesNotContain("Grace Miller", Phone.Screen());
+		Assert.DoesNotContain("Family Prayer Guide", Phone.Screen());
+	}
+
+	[Fact]
+	public void J4_Register_CreatesTheAccountAndSignsIn()
+	{
+		Register("Ann", "ann@example.org", "secret1", "secret1");
+		See("Ann Lee");
+		Assert.Contains("\"Logout\"", Phone.Screen());
+		Assert.Null(LoginError("ann@example.org", "secret1"));
+	}
+
+	[Fact]
+	public void J5_ForgotPassword_ForAKnownEmail()
+	{
+		Phone.Tap("Menu");
+		Phone.Tap("Login");
+		Phone.Tap("Forgot password?");
+		Phone.Type("Email", "grace@example.org");
+		Phone.Tap("Reset password");
+		See("Password Reset!");
+	}
+
+	[Fact]
+	public void AccountForms_ShowTheirRefusals_AndChangeNothing()
+	{
+		SignIn("grace@example.org", "wrong");
+		See("The email or password is incorrect.");
+		Phone.Tap("Forgot password?");
+		Phone.Type("Email", "nobody@example.org");
+		Phone.Tap("Reset password");
+		See("No account uses that email.");
+		Phone.Back();
+		Phone.Back();
+
+		Register("Ann", "ann@example.org", "secret1", "secret2");
+		See("Passwords Do Not Match");
+		Phone.TapDialog("Okay");
+		Phone.Type("Confirm password", "secret1");
+		Phone.Type("Email", "grace@example.org");
+		Phone.Tap("Create account");
+		See("An account with that email already exists.");
+		Assert.DoesNotContain("\"Logout\"", Phone.Screen());
+
+		Assert.NotNull(LoginError("ann@example.org", "secret1"));
+		Assert.NotNull(LoginError("grace@example.org", "secret1"));
+	}
+
+	static void Register(string aName, string aEmail, string aPassword, string aConfirm)
+	{
+		Phone.Tap("Menu");
+		Phone.Tap("Login");
+		Phone.Tap("Create account");
+		Phone.Type("First name", aName);
+		Phone.Type("Last name", "Lee");
+		Phone.Type("Email", aEmail);
+		Phone.Type("Password", aPassword);
+		Phone.Type("Confirm password", aConfirm);
+		Phone.Tap("Create account");
+	}
+
+	// A second look at the backend: signing in with these, through the app's services (null when it works).
+	static string LoginError(string aEmail, string aPassword) =>
+		ServerFixture.Call<User>((ok, err) => new CydeRio_Services(new User()).Login(aEmail, aPassword, u => ok(u), e => err(e))).error;
 }

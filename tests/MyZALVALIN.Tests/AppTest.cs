@@ -18,6 +18,7 @@ public abstract class AppTest : IDisposable
 		CydeRio_App.savedUser = null;
 		Backend.Use();
 		Phone.Start(typeof(BrateLin.ProjectMainActivity).Assembly);
+		Phone.Settle();
 		See("Today on myZALVALIN");
 	}
 
@@ -25,9 +26,10 @@ public abstract class AppTest : IDisposable
 	protected static void See(string aText, int aTimeoutMs = 10000) =>
 		Assert.True(Phone.WaitForText(aText, aTimeoutMs), "not on screen: " + aText + "\n" + Phone.Screen());
 
-	/// <summary>Signs in from the side menu's Login with the seeded user's email and password.</summary>
+	/// <summary>Signs in from the side menu's Login (shown while signed out) with the email and password.</summary>
 	protected static void SignIn(string aEmail, string aPassword)
 	{
+		Phone.Tap("Menu");
 		Phone.Tap("Login");
 		Phone.Type("Email or username", aEmail);
 		Phone.Type("Password", aPassword);
@@ -36,9 +38,10 @@ public abstract class AppTest : IDisposable
 
 	public void Dispose()
 	{
+		var crash = Phone.LastError;
 		Phone.Reset();
 		CydeRio_App.savedUser = null;
 		Backend.Dispose();
-		Assert.Null(Phone.LastError);
+		Assert.Null(crash);
 	}
 }

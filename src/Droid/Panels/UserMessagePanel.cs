@@ -31,6 +31,7 @@ namespace CydeRio.UI.CoreV5
         protected ImageView mImageView;
         protected LinearLayout mProgressContainer;
         protected LinearLayout mProgressBar;
+        protected Timer mCloseTimer; // kept, so the collector can't take it before it fires
 
         public event OnUserInput_Emtpy onCloseMessage;
 
@@ -139,7 +140,7 @@ namespace CydeRio.UI.CoreV5
             {                
                 InvokeCloseEvent();
             });
-            new Timer(lSuccessTimerCallBack, null, 3000, Timeout.Infinite);
+            mCloseTimer = new Timer(lSuccessTimerCallBack, null, 3000, Timeout.Infinite);
         }
     }
 }

@@ -130,9 +130,9 @@ namespace BrateLin
 
 		private void FacebookShareClick(object sender, EventArgs e){
 			if (mContent.Buckets [0].Name.Equals ("DailyDevotional")) {
-				Share (mContent.StringOption2, mContent.Name, mFacebookShareAction);
+				Share (mContent.StringOption2, mContent.Name, mContent.GetActionById (5));
 			} else {
-				Share (mContent, mFacebookShareAction);
+				Share (mContent, mContent.GetActionById (5));
 			}
 
 		}

@@ -134,7 +134,7 @@ namespace CydeRio.UI.CoreV5
             var file = await CrossMedia.Current.PickPhotoAsync();
             if (file != null)
             {
-                LoadBitmapFromDisk(file.Path);
+                OnBitmapChosen(file.Path);
             }
         }
 
@@ -152,7 +152,7 @@ namespace CydeRio.UI.CoreV5
             });
             if (file != null)
             {
-                LoadBitmapFromDisk(file.Path);
+                OnBitmapChosen(file.Path);
             }
         }
 

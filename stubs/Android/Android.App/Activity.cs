@@ -99,7 +99,15 @@ namespace Android.App
         internal void PerformStop() { OnStop(); State = ActivityState.Stopped; Dispatch(c => c.OnActivityStopped(this)); }
         internal void PerformDestroy() { OnDestroy(); State = ActivityState.Destroyed; Dispatch(c => c.OnActivityDestroyed(this)); }
         internal void PerformNewIntent(Intent aIntent) { OnNewIntent(aIntent); }
-        internal void PerformActivityResult(int aRequestCode, Result aResultCode, Intent aData) { OnActivityResult(aRequestCode, aResultCode, aData); }
+        internal void PerformActivityResult(int aRequestCode, Result aResultCode, Intent aData)
+        {
+            // a fragment's request is answered to the fragment (Activity.dispatchActivityResult)
+            Fragment f = mResultFragment;
+            mResultFragment = null;
+            if (f != null) f.OnActivityResult(aRequestCode, aResultCode, aData);
+            else OnActivityResult(aRequestCode, aResultCode, aData);
+        }
+        internal Fragment mResultFragment;
 
         /// <summary>Runs the lifecycle steps that bring the activity to the given state.</summary>
         internal void MoveTo(ActivityState aTarget)

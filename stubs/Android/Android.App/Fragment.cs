@@ -30,7 +30,7 @@ namespace Android.App
         public virtual void OnActivityResult(int aRequestCode, Result aResultCode, Android.Content.Intent aData) { }
 
         public void StartActivity(Android.Content.Intent aIntent) { Activity.StartActivity(aIntent); }
-        public void StartActivityForResult(Android.Content.Intent aIntent, int aRequestCode) { Activity.StartActivityForResult(aIntent, aRequestCode); }
+        public void StartActivityForResult(Android.Content.Intent aIntent, int aRequestCode) { Activity.StartActivityForResult(aIntent, aRequestCode); Activity.mResultFragment = this; }
 
         internal View PerformAdd(Activity aActivity, ViewGroup aContainer)
         {

@@ -17,7 +17,9 @@ namespace Android.OS
         bool mBusy;
 
         /// <summary>The last exception thrown by a message on this looper (the app would have crashed).</summary>
-        public Exception LastError { get; private set; }
+        public Exception LastError { get; internal set; }
+        /// <summary>When the last message finished running (TickCount64).</summary>
+        public long LastRunAt { get; private set; }
 
         public static Looper MainLooper
         {
@@ -79,7 +81,7 @@ namespace Android.OS
                 }
                 try { next(); }
                 catch (Exception e) { LastError = e; Console.Error.WriteLine("FATAL on main thread: " + e); }
-                lock (mQueue) { mBusy = false; Monitor.PulseAll(mQueue); }
+                lock (mQueue) { mBusy = false; LastRunAt = Now(); Monitor.PulseAll(mQueue); }
             }
         }
 

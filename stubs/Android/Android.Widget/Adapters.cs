@@ -296,6 +296,12 @@ namespace Android.Widget
         public override bool PerformItemClick(int position) { return base.PerformItemClick(position - mHeaders.Count); }
     }
 
+    public class GridView : AbsListView
+    {
+        public GridView(Context context) : base(context) { }
+        public GridView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    }
+
     public class ExpandableListView : ListView
     {
         IExpandableListAdapter mAdapter;

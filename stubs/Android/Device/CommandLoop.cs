@@ -33,6 +33,7 @@ namespace StandIn.Device
         /// <summary>Reads commands until end of input or quit; writes the screen after each input.</summary>
         public static void Run(this Phone aPhone, TextReader aIn, TextWriter aOut)
         {
+            aPhone.Settle();
             aOut.WriteLine(aPhone.Screen());
             aOut.Write("> "); aOut.Flush();
             string line;
@@ -45,7 +46,7 @@ namespace StandIn.Device
                 try
                 {
                     bool draw = Execute(aPhone, cmd, args, aOut);
-                    if (draw) aOut.WriteLine(aPhone.Screen());
+                    if (draw) { aPhone.Settle(); aOut.WriteLine(aPhone.Screen()); }
                 }
                 catch (Exception e)
                 {

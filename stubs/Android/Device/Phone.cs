@@ -17,7 +17,16 @@ namespace StandIn.Device
     {
         public static Phone Current { get; } = new Phone();
 
-        Phone() { }
+        Phone()
+        {
+            // the phone's network indicator: the runtime's count of HTTP requests in flight
+            mNetwork.InstrumentPublished = (i, l) => { if (i.Meter.Name == "System.Net.Http" && i.Name == "http.client.active_requests") l.EnableMeasurementEvents(i); };
+            mNetwork.SetMeasurementEventCallback<long>((i, v, t, s) => { System.Threading.Interlocked.Add(ref mRequests, v); mNetworkAt = System.Environment.TickCount64; });
+            mNetwork.Start();
+        }
+
+        readonly System.Diagnostics.Metrics.MeterListener mNetwork = new System.Diagnostics.Metrics.MeterListener();
+        long mRequests, mNetworkAt;
 
         /// <summary>The app's assembly (where the MainLauncher activity, receivers and push extension are found).</summary>
         public Assembly App { get; private set; }
@@ -46,6 +55,8 @@ namespace StandIn.Device
                 foreach (var d in Dialog.Showing) d.Dismiss();
                 ActivityThread.Reset();
                 SharedPreferences.ClearAll();
+                Looper.MainLooper.LastError = null;
+                new Android.Views.InputMethods.InputMethodManager().HideSoftInputFromWindow(null, 0);
             });
         }
 
@@ -93,6 +104,20 @@ namespace StandIn.Device
 
         /// <summary>Waits until the UI thread has nothing due to run; false on timeout.</summary>
         public bool Idle() { return Looper.MainLooper.WaitIdle(IdleTimeoutMs); }
+
+        /// <summary>Waits until no HTTP request is in flight and the UI thread has run nothing for the quiet time
+        /// (answers come back through it), at most IdleTimeoutMs; false on timeout.</summary>
+        public bool Settle(int aQuietMs = 500)
+        {
+            var end = System.Environment.TickCount64 + IdleTimeoutMs;
+            while (!Idle() || System.Threading.Interlocked.Read(ref mRequests) > 0
+                || System.Environment.TickCount64 - Math.Max(Looper.MainLooper.LastRunAt, mNetworkAt) < aQuietMs)
+            {
+                if (System.Environment.TickCount64 > end) return false;
+                System.Threading.Thread.Sleep(20);
+            }
+            return true;
+        }
 
         /// <summary>Waits (polling the screen) until the condition holds on the UI thread; false on timeout.</summary>
         public bool WaitFor(Func<bool> aCondition, int aTimeoutMs = 10000)
@@ -174,7 +199,7 @@ namespace StandIn.Device
 
         // ---------------------------------------------------------------- input
 
-        /// <summary>Taps the view (by id name, tag or text): its click, or the nearest clickable parent's.</summary>
+        /// <summary>Taps the view (by id name, tag or text): its click, or the nearest clickable parent's (none when that one is disabled).</summary>
         public void Tap(string aTarget)
         {
             Do(() =>
@@ -182,7 +207,7 @@ namespace StandIn.Device
                 var v = Need(aTarget);
                 if (v.Focusable) v.RequestFocus();
                 for (var p = v; p != null; p = p.Parent as View)
-                    if (p.HasClickHandler || p.Clickable || p is CompoundButton) { p.PerformClick(); return; }
+                    if (p.HasClickHandler || p.Clickable || p is CompoundButton) { if (p.Enabled) p.PerformClick(); return; }
                 v.PerformClick();
             });
         }
@@ -231,7 +256,8 @@ namespace StandIn.Device
             return v as AdapterView ?? throw new InvalidOperationException("no list " + (aList ?? "on the screen"));
         }
 
-        /// <summary>The back key: closes the top dialog, else goes to the top activity.</summary>
+        /// <summary>The back key: closes the top dialog, else the focused view sees it before the keyboard (OnKeyPreIme),
+        /// a shown keyboard takes it (hides), else it goes to the top activity.</summary>
         public void Back()
         {
             Do(() =>
@@ -239,7 +265,10 @@ namespace StandIn.Device
                 var d = Dialog.Showing.LastOrDefault();
                 if (d != null) { d.OnBackPressed(); return; }
                 var top = Top;
-                if (top != null) top.OnKeyDown(Keycode.Back, new KeyEvent(KeyEventActions.Down, Keycode.Back));
+                var key = new KeyEvent(KeyEventActions.Down, Keycode.Back);
+                if (top?.CurrentFocus is View f && f.OnKeyPreIme(Keycode.Back, key)) return;
+                if (Android.Views.InputMethods.InputMethodManager.IsKeyboardShown) { new Android.Views.InputMethods.InputMethodManager().HideSoftInputFromWindow(null, 0); return; }
+                if (top != null) top.OnKeyDown(Keycode.Back, key);
             });
         }
 

@@ -54,9 +54,11 @@ namespace StandIn.Device
             {
                 if (!string.IsNullOrEmpty(t.Text)) parts.Append(" \"").Append(t.Text.Replace("\n", "\\n")).Append('"');
                 else if (!string.IsNullOrEmpty(t.Hint)) parts.Append(" hint=\"").Append(t.Hint).Append('"');
-                if (!v.Enabled) parts.Append(" (disabled)");
             }
+            if (!v.Enabled) parts.Append(" (disabled)");
+            if (v.ScaleX != 1) parts.Append(" scaleX=").Append(v.ScaleX.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
             if (v is ImageView iv && iv.ImageUrl != null) parts.Append(" src=").Append(iv.ImageUrl);
+            else if (v is ImageView ir && ir.ImageResource != 0) parts.Append(" src=@").Append(Android.Content.Res.Resources.System.GetResourceEntryName(ir.ImageResource));
             return parts.ToString();
         }
 

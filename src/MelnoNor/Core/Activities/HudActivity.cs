@@ -157,6 +157,14 @@ namespace BrateLin.Activities
             CydeRio_App.INSTANCE.NavigateToUrl("/" + (int)MenuElements.ENMenuElement.VIEW_CONTENT + "/" + Confg.ABOUT_PARTNER_ID);
         }
         // ===============================================================================================
+        private void linearLayoutMenuStore_Click(object sender, EventArgs e)
+        {
+            if (onViewStore != null)
+            {
+                onViewStore();
+            }
+        }
+        // ===============================================================================================
         private void linearLayoutMenuSearch_Click(object sender, EventArgs e)
         {
             if (onViewSearch != null)
@@ -187,6 +195,7 @@ namespace BrateLin.Activities
             FindViewById<LinearLayout>(Resource.Id.linearLayoutMenuHelp).Click += linearLayoutMenuHelp_Click;
 
             FindViewById<LinearLayout>(Resource.Id.linearLayoutMenuSearch).Click += linearLayoutMenuSearch_Click;
+            FindViewById<LinearLayout>(Resource.Id.linearLayoutMenuStore).Click += linearLayoutMenuStore_Click;
             FindViewById<LinearLayout>(Resource.Id.linearLayoutEditAccount).Click += linearLayoutEditAccount_Click;
 
             FindViewById<LinearLayout>(Resource.Id.linearLayoutMeditate).Click += linearLayoutMeditate_Click;

@@ -49,8 +49,24 @@ namespace BrateLin.Adapters
 
 		public override View GetView(int position, View convertView, ViewGroup parent)
 		{
-            return convertView;
-            
+            var storeItem = mStoreItems[position];
+
+            View view = convertView;
+            if (view == null)
+            {
+                view = mParentActivity.LayoutInflater.Inflate(Resource.Layout.cell_storeitem, parent, false);
+                view.Click += storeItemSelected;
+            }
+            view.Tag = position;
+
+            Picasso.With(MainActivity.INSTANCE.BaseContext).Load(ProjectMainActivity.GetImageUrl(storeItem.Icon)).Fit().CenterInside().Into(view.FindViewById<ImageView>(Resource.Id.imageViewIcon));
+            view.FindViewById<TextView>(Resource.Id.textViewTitle).Text = storeItem.Name;
+            view.FindViewById<TextView>(Resource.Id.textViewSubTitle).Text = storeItem.NumCoins + " coins, level " + storeItem.MinLevel
+                + (string.IsNullOrEmpty(storeItem.ExpiresIn) ? "" : ", ends in " + storeItem.ExpiresIn);
+            view.FindViewById<ImageView>(Resource.Id.imageViewCheck).Visibility = storeItem.UserPurchased ? ViewStates.Visible : ViewStates.Gone;
+
+            SetTheme(view);
+            return view;
 		}
 
 		public void OnLoaded(ImageView imageView, Drawable loadedDrawable, String url, bool loadedFromCache)

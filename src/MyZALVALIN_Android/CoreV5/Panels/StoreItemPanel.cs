@@ -34,9 +34,24 @@ namespace CydeRio.UI.CoreV5
         public event OnUserInput_SelectStoreItem onRequestItem;
         public event OnUserInput_Emtpy onCancel;
 
+        public override void SetContentView(int layoutResID)
+        {
+            CydeRio_Tools.RunOnUIThread(() =>
+            {
+                base.SetContentView(layoutResID);
+                Utils.CastedViewWithTag<TextView>(this, PURCHASEBUTTON).Click += (sender, e) => onBuyItem?.Invoke(mStoreItem);
+                Utils.CastedViewWithTag<TextView>(this, CANCELBUTTON).Click += (sender, e) => onCancel?.Invoke();
+            });
+        }
+
 		//MARK://Protected and Virtual Methods
 		protected virtual void SetupUI()
         {
+            Picasso.With(MainActivity.INSTANCE.BaseContext).Load(ProjectMainActivity.GetImageUrl(mStoreItem.Icon)).Fit().CenterInside().Into(Utils.CastedViewWithTag<ImageView>(this, ITEMIMAGEVIEW));
+            Utils.CastedViewWithTag<TextView>(this, ITEMNAME).Text = mStoreItem.Name;
+            Utils.CastedViewWithTag<Android.Webkit.WebView>(this, DESCRIPTIONWEBVIEW).LoadDataWithBaseURL("file:///android_asset/", mStoreItem.Description ?? "", "text/html", "UTF-8", null);
+            Utils.CastedViewWithTag<TextView>(this, ITEMOPTION).Text = mStoreItem.UserPurchased ? (mStoreItem.SubTextPurchased ?? "Purchased") : mStoreItem.NumCoins + " coins";
+            Utils.CastedViewWithTag<TextView>(this, PURCHASEBUTTON).Text = mStoreItem.UserPurchased ? "Claim" : "Buy";
         }
         
         public void SetUserItem(User aUser)
@@ -58,6 +73,7 @@ namespace CydeRio.UI.CoreV5
         {
 			CydeRio_Tools.RunOnUIThread(() =>
 			{
+				Utils.CastedViewWithTag<TextView>(this, ITEMOPTION).Text = "Saved " + aFile;
 			});
         }
     }

@@ -143,6 +143,7 @@ namespace CydeRio.Core
             mPageState.LastSortType = aSortType;
             mSortType = aSortType;            
             mLastSortType = mSortType;
+            mPage = 0;
             LoadContent();
         }
 

@@ -1,0 +1,275 @@
+using Android.Content;
+using Android.Widget;
+using CydeRio.Core;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace MyZALVALIN.Tests;
+
+// J11-J20: the community jobs, run on the phone as a person would.
+public class CommunityJobTests : AppTest
+{
+	static string Action(string aAction, string aQuery = "") => "cyderio_response://button_action?&action=" + aAction + aQuery;
+
+	static string Text(string aView) { var v = (TextView)Phone.Find(aView); return Phone.Get(() => v.Text); }
+
+	static int Items(string aList) { var list = (ListView)Phone.Find(aList); return Phone.Get(() => list.Adapter?.Count ?? 0); }
+
+	static void Gone(string aText) =>
+		Assert.True(SpinWait.SpinUntil(() => !Phone.Screen().Contains(aText), 10000), "still on screen: " + aText + "\n" + Phone.Screen());
+
+	// Grace signs in and opens the card (from the tab, else from the home page).
+	static void Open(string aTab, string aTitle)
+	{
+		SignIn("grace@example.org", "amazing1");
+		See("Grace Miller");
+		if (aTab != null) Phone.Tap(aTab);
+		if (aTab == "Share Wall") { See("subscribe to prayer requests"); Phone.TapDialog("Ok"); }
+		See(aTitle);
+		Phone.Tap(aTitle);
+		See("Comments (");
+	}
+
+	static void Comment(string aText)
+	{
+		Phone.Type("Write a comment", aText);
+		Phone.Tap("#addThreadButton");
+	}
+
+	// A second look at the backend, through the app's services signed in as the user (the app keeps its own).
+	static T Look<T>(Action<CydeRio_Services, Action<T>, Action<string>> aCall, string aEmail = "grace@example.org", string aPassword = "amazing1")
+	{
+		var app = CydeRio_Services.INSTANCE;
+		try
+		{
+			var services = ServerFixture.SignIn(aEmail, aPassword);
+			var (value, error) = ServerFixture.Call<T>((ok, err) => aCall(services, ok, err));
+			Assert.Null(error);
+			return value;
+		}
+		finally { CydeRio_Services.INSTANCE = app; }
+	}
+
+	static List<CHThread> Threads(int aContent) => Look<List<CHThread>>((s, ok, err) => s.ListThreads(2, aContent, 0, 0, l => ok(l), err.Invoke));
+
+	static Content Card(int aContent) => Look<Content>((s, ok, err) => s.GetContent(aContent, c => ok(c), err.Invoke));
+
+	[Fact]
+	public void J11_Comments_AddWithPhoto_Reply_Edit_Sort_Delete()
+	{
+		Open(null, "Why do we pray?");
+		See("Comments (3)");
+		Phone.Tap("Add a comment");
+		var photo = Path.Combine(Path.GetTempPath(), "j11-" + Guid.NewGuid() + ".png");
+		File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
+		Phone.QueueMedia(photo);
+		Phone.Tap("#addThreadPhotoButton");
+		Phone.TapDialog("Choose Photo");
+		Gone("#addThreadPhotoButton");   // the picked photo shows in its place
+		Comment("Prayer steadies me");
+		See("Comments (4)");
+		Assert.Contains("files/photo_", Threads(1)[0].Image);
+
+		Phone.Tap("Reply");
+		Comment("Me too");
+		See("Comments (5)");
+		Phone.Tap("Edit");
+		Comment("Prayer steadies me daily");
+		See("Prayer steadies me daily");
+		Assert.Equal("Prayer steadies me daily", Threads(1)[0].Description);
+
+		Phone.TapItem("#view_sortandcomments_textview_filterby_options", "Most Liked Comments");
+		Assert.True(SpinWait.SpinUntil(() => Text("#ThreadTextView_UserName") == "Sam", 10000));   // 2 likes
+		Phone.TapItem("#view_sortandcomments_textview_filterby_options", "My Comments");
+		Gone("It keeps me honest.");
+		Phone.Tap("Delete");
+		Phone.TapDialog("Yes");
+		See("Comments (3)");
+		Assert.Equal(2, Threads(1).Count);
+	}
+
+	[Fact]
+	public void J11_EmptyCommentRefused_DraftKept_MoreLoaded()
+	{
+		var app = CydeRio_Services.INSTANCE;
+		var sam = ServerFixture.SignIn("sam@example.org", "shepherd2");
+		for (int i = 1; i <= 50; i++)
+			ServerFixture.Call<CHThread>((ok, err) => sam.AddThread(1, 2, 0, 0, "Amen " + i, "", t => ok(t), err.Invoke));
+		CydeRio_Services.INSTANCE = app;
+
+		Open(null, "Why do we pray?");
+		See("Amen 50");
+		See("It keeps me honest.");
+
+		Phone.Tap("Add a comment");
+		Phone.Tap("#addThreadButton");
+		See("Please Enter Comment");
+		Phone.Type("Write a comment", "Half a thought");
+		Phone.Back();
+		See("Discard entry?");
+		Phone.TapDialog("Save for Later");
+		Gone("Half a thought");
+		Phone.Tap("Add a comment");
+		See("Half a thought");
+	}
+
+	[Fact]
+	public void J12_LikeAndUnlikeAComment()
+	{
+		Open(null, "Why do we pray?");
+		Assert.Equal("0", Text("#ThreadTextView_NumLikes"));   // Ruth's, the newest
+		Phone.Tap("#ThreadTextView_NumLikes");
+		Assert.Equal("1", Text("#ThreadTextView_NumLikes"));
+		Assert.True(SpinWait.SpinUntil(() => Threads(1)[0].NumLikes == 1, 10000));
+		Phone.Tap("#ThreadTextView_NumLikes");
+		Assert.Equal("0", Text("#ThreadTextView_NumLikes"));
+		Assert.True(SpinWait.SpinUntil(() => Threads(1)[0].NumLikes == 0, 10000));
+	}
+
+	[Fact]
+	public void J13_IPrayed_PraiseReport_AndSharesIvePrayedFor()
+	{
+		Open("Share Wall", "New job search");
+		Phone.OpenUrl(Action("iPrayed"));
+		See("Icon_Action_Complete@2x.png', 1)");
+		Phone.OpenUrl(Action("PraiseReport"));
+		Comment("She got the job");
+		See("praiseReport('She got the job')");
+		var share = Card(14);
+		Assert.Equal((1, true), (share.GetActionById(8).TotalCompleted, share.GetActionById(13).UserCompleted));
+
+		Phone.Back();
+		Phone.TapItem("@75", "Shares I've Prayed For");
+		See("New job search");
+		Assert.True(SpinWait.SpinUntil(() => Items("@80") == 2, 10000));   // and "Pray for my mother", prayed before
+	}
+
+	[Fact]
+	public void J14_Commitments_Add_Complete_Edit_Remove()
+	{
+		Open(null, "Why do we pray?");
+		Phone.OpenUrl(Action("create_commitment"));
+		Comment("Pray each morning");
+		See("addCommitment(");
+		Assert.Contains("Pray each morning", Card(1).RawData["commitments"].ToString());
+
+		Phone.OpenUrl(Action("edit_commitment", "&id=1"));
+		Phone.TapDialog("Complete");
+		See("completeCommitment(1)");
+		Phone.OpenUrl(Action("edit_commitment", "&id=1"));
+		Phone.TapDialog("Edit");
+		Comment("Pray each evening");
+		See("Pray each evening");
+		Assert.Contains("Pray each evening", Card(1).RawData["commitments"].ToString());
+		Phone.OpenUrl(Action("edit_commitment", "&id=1"));
+		Phone.TapDialog("Remove");
+		See("deleteCommitment(1)");
+		Assert.DoesNotContain("Pray each evening", Card(1).RawData["commitments"].ToString());
+	}
+
+	[Fact]
+	public void J15_Favorite_AndCompleteAnActionFromThePage()
+	{
+		Open("Resources", "Family Prayer Guide");
+		Phone.Tap("#ContentPanelImage_Favorite");
+		See("src=@details_favorite");
+		Assert.True(SpinWait.SpinUntil(() => Card(10).GetActionById(2).UserCompleted, 10000));
+		Phone.Back();
+		Phone.TapItem("@75", "My Favorites");
+		See("Family Prayer Guide");
+
+		Phone.Tap("Family Prayer Guide");
+		See("src=@details_favorite");
+		Phone.OpenUrl("cyderio_response://complete_action?action=2&content=10&complete=false");
+		Assert.True(SpinWait.SpinUntil(() => !Card(10).GetActionById(2).UserCompleted, 10000));
+	}
+
+	[Fact]
+	public void J16_Share_SendsTheLink_AndCreditsTheShare()
+	{
+		Open(null, "Why do we pray?");
+		Phone.Tap("#ContentPanelImage_Facebook");
+		Assert.True(SpinWait.SpinUntil(() => Phone.ExternalIntents.Count > 0, 10000));
+		var send = Phone.ExternalIntents[^1];
+		Assert.Equal(Intent.ActionSend, send.Action);
+		Assert.EndsWith(Confg.APP_SHARE_LOCATION + "2/1", send.GetStringExtra(Intent.ExtraText));
+		Phone.AnswerActivity(null);
+		Assert.True(SpinWait.SpinUntil(() => Card(1).GetActionById(5).UserCompleted, 10000));
+	}
+
+	[Fact]
+	public void J17_ReportOthersPost_DeleteOwnPost()
+	{
+		var mine = Look<JToken>((s, ok, err) => s.api.Request(CydeRio_Api.API_CONTENT_CREATE, new Dictionary<string, string>
+			{ ["content_name"] = "Thankful today", ["content_description"] = "A praise", ["buckets"] = "ShareWall", ["actions"] = "8,10,11" }, r => ok(r)));
+		Open("Share Wall", "New job search");
+		Assert.Null(Phone.Find("#imageViewDeleteContent"));
+		Phone.Tap("#imageViewReportContent");
+		Phone.TapDialog("Yes");
+		See("Reported To Moderator");
+
+		Phone.Back();
+		Phone.Tap("Thankful today");
+		See("Comments (");
+		Assert.Null(Phone.Find("#imageViewReportContent"));
+		Phone.Tap("#imageViewDeleteContent");
+		See("Are you sure you want to delete this share?");
+		Phone.TapDialog("Yes");
+		See("Today on myZALVALIN");
+		var (_, error) = ServerFixture.Call<Content>((ok, err) => CydeRio_Services.INSTANCE.GetContent((int)mine["content"]["content_id"], c => ok(c), err.Invoke));
+		Assert.Equal("Content not found.", error);
+	}
+
+	[Fact]
+	public void J18_MemberProfile_EmailOnlyWithAMessage_Report()
+	{
+		Open(null, "Why do we pray?");
+		Phone.Tap("#ThreadImageView");   // Ruth's
+		See("Ruth Ames");
+		Phone.Tap("Email user");
+		Assert.Contains("@30 LinearLayout (disabled)", Phone.Screen());
+		Phone.Type("Message", "Praying for you");
+		Phone.Tap("Email user");
+		See("Message Sent");
+		Gone("Ruth Ames");
+		var notes = Look<List<Notification>>((s, ok, err) => s.GetNotifications(l => ok(l), err.Invoke), "ruth@example.org", "kindness3");
+		Assert.Contains(notes, n => n.Title == "Grace sent you a message");
+
+		Phone.Tap("#ThreadImageView");
+		See("Ruth Ames");
+		Phone.Tap("Report user");
+		See("Message Sent");
+	}
+
+	[Fact]
+	public void J19_MembersByInterestTag_PageAndOpen()
+	{
+		Open(null, "Why do we pray?");
+		Phone.OpenUrl("internal://12/Leaderboards?tag_id=2");
+		See("Family");
+		See("\"user_firstname\":\"Sam\"");
+		Phone.OpenUrl("cyderio_response://load_more");
+		Phone.OpenUrl("cyderio_response://view_user?user=0");
+		See("Sam Cole");
+	}
+
+	[Fact]
+	public void J20_SubscribeToPrayerCategories()
+	{
+		SignIn("grace@example.org", "amazing1");
+		See("Grace Miller");
+		Phone.Tap("Share Wall");
+		Phone.TapDialog("Ok");
+		Phone.Tap("@61");
+		See("Provision");
+		Assert.Contains("Guidance", Phone.Screen());
+		// the list page's tag sorts also say "Provision": tap the popup's row
+		var list = (ListView)Phone.Find("#panel").FindViewWithTag("10");
+		Phone.Do(() => list.GetItemViews().Single(v => v.FindViewById<TextView>(BrateLin.Resource.Id.list_row_selectmany_textview).Text == "Provision")
+			.FindViewById(BrateLin.Resource.Id.list_row_selectmany_container).PerformClick());
+		Phone.Tap("Save");
+		Assert.True(SpinWait.SpinUntil(() => Phone.Get(() => CydeRio_App.INSTANCE.currentUser.HasPrefferedTagId(6)), 10000));
+		var me = Look<User>((s, ok, err) => s.GetUserData(1, u => ok(u), err.Invoke));
+		Assert.True(me.HasPrefferedTagId(5) && me.HasPrefferedTagId(6) && !me.HasPrefferedTagId(7));
+	}
+}

@@ -1,0 +1,241 @@
+using Android.Support.V4.Widget;
+using Android.Views.InputMethods;
+using Android.Webkit;
+using Android.Widget;
+using CydeRio.Core;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace MyZALVALIN.Tests;
+
+// J6-J10: content lists, search, a content card, tracks and posting, run on the phone as a person would.
+public class ContentJobTests : AppTest
+{
+	static void Gone(string aText) =>
+		Assert.True(SpinWait.SpinUntil(() => !Phone.Screen().Contains(aText), 10000), "still on screen: " + aText + "\n" + Phone.Screen());
+
+	static string Page(string aWebView) { var web = (WebView)Phone.Find(aWebView); return Phone.Get(() => web.Html); }
+
+	// Services of another session (a new one takes CydeRio_Services.INSTANCE: the app keeps its own).
+	static CydeRio_Services Session(string aEmail, string aPassword)
+	{
+		var app = CydeRio_Services.INSTANCE;
+		try { return ServerFixture.SignIn(aEmail, aPassword); } finally { CydeRio_Services.INSTANCE = app; }
+	}
+
+	// Sam shares "Share 1".."Share n" on the Share Wall, each saying "A praise report".
+	static void SamShares(int aCount)
+	{
+		var sam = Session("sam@example.org", "shepherd2");
+		for (int i = 1; i <= aCount; i++)
+			ServerFixture.Call<JToken>((ok, err) => sam.api.Request(CydeRio_Api.API_CONTENT_CREATE, new Dictionary<string, string>
+				{ ["content_name"] = "Share " + i, ["content_description"] = "A praise report", ["buckets"] = "ShareWall", ["actions"] = "8,10,11" }, r => ok(r)));
+	}
+
+	// Asks the backend afresh through the session.
+	static T Ask<T>(CydeRio_Services aSession, Action<CydeRio_Services, Action<T>, Action<string>> aCall)
+	{
+		aSession.api.ClearUrlCache();
+		var (value, error) = ServerFixture.Call<T>((ok, err) => aCall(aSession, ok, err));
+		Assert.Null(error);
+		return value;
+	}
+
+	// Reaching the end of a list loads its next page; waits (without drawing, which reaches the end again) for n items.
+	static void Holds(ListView aList, int aCount) =>
+		Assert.True(Phone.WaitFor(() => (aList.Adapter?.Count ?? 0) == aCount), "the list does not hold " + aCount + "\n" + Phone.Screen());
+
+	[Fact]
+	public void J6_ContentList_TabsSortsPagesAndRefreshes()
+	{
+		SamShares(51);
+		Phone.Tap("Resources");
+		See("Family Prayer Guide");
+		Phone.Tap("Tracks");
+		See("\"Foundations of Faith\"");
+		Phone.Tap("Share Wall");
+		Phone.TapDialog("Ok");
+		See("Share 51");
+		var list = (ListView)Phone.Find("@80");
+		Holds(list, 53);
+		See("Pray for my mother");
+		var pull = (SwipeRefreshLayout)Phone.Find("@85");
+		Phone.Do(() => pull.PerformRefresh());
+		Assert.True(Phone.WaitFor(() => !pull.Refreshing));
+		Holds(list, 50);
+
+		Phone.Tap("Menu");
+		Phone.Tap("Meditate");
+		See("700 Club Interactive");
+		See("Sermon: The Prodigal");
+		Phone.TapItem("@75", "Sermons");
+		See("Sermon: The Prodigal");
+	}
+
+	[Fact]
+	public void J6_ContentList_TagSortFilters_EmptyShowsNoResults_LoginOnlySortAsksToSignIn()
+	{
+		Phone.Tap("Resources");
+		See("Family Prayer Guide");
+		Assert.DoesNotContain("No results", Phone.Screen());
+		Phone.TapItem("@75", "Faith");
+		See("No results");
+		Gone("Family Prayer Guide");
+		Phone.TapItem("@75", "Family");
+		See("Family Prayer Guide");
+		Gone("No results");
+
+		Phone.TapItem("@75", "Commented On");
+		See("Log in");
+	}
+
+	[Fact]
+	public void J7_Search_FindsByNameOrDescriptionPagesAndClears()
+	{
+		SamShares(51);
+		Phone.Tap("Menu");
+		Phone.Tap("Search");
+		See("\"Search\"");
+		var box = (EditText)Phone.Find("@70");
+		Phone.Type("@70", "prodigal");
+		Phone.Do(() => box.OnEditorAction(ImeAction.Search));
+		See("Sermon: The Prodigal");
+		Phone.Type("@70", "praise");
+		Phone.Do(() => box.OnEditorAction(ImeAction.Search));
+		See("Share 51");
+		Gone("Sermon: The Prodigal");
+		Holds((ListView)Phone.Find("@80"), 51);
+		Phone.Tap("@30");
+		Gone("Share 51");
+		Assert.Equal("", Phone.Get(() => box.Text));
+	}
+
+	[Fact]
+	public void J8_ContentCard_FromListHelpAbout_AutoCompletes()
+	{
+		Phone.Tap("Resources");
+		See("Family Prayer Guide");
+		Phone.Tap("Family Prayer Guide");
+		See("Comments (0)");
+		Assert.Contains("Seven evenings of prayer.", Page("#contentPanelWebView"));
+		Phone.Tap("Menu");
+		Phone.Tap("Help");
+		Assert.True(Phone.WaitFor(() => Phone.Find("#contentPanelWebView") != null && Page("#contentPanelWebView").Contains("Find content, pray, earn coins.")));
+		Phone.Tap("Menu");
+		Phone.Tap("About");
+		See("\"Partners\"");
+		Assert.Contains("Our partners", Page("#contentPanelWebView"));
+
+		var grace = Session("grace@example.org", "amazing1");
+		SignIn("grace@example.org", "amazing1");
+		See("Logout");
+		Phone.Tap("Home");
+		See("Morning Light");
+		Phone.Tap("Morning Light");
+		See("Daily Devotional");
+		Assert.True(SpinWait.SpinUntil(() => Ask<Content>(grace, (s, ok, err) => { s.GetContent(60, c => ok(c), err.Invoke); }).GetActionById(1).UserCompleted, 10000));
+	}
+
+	[Fact]
+	public void J8_ContentCard_UnknownIdShowsTheError()
+	{
+		Phone.Tap("Menu");
+		Phone.Tap("Help");
+		See("Comments (0)");
+		Phone.OpenUrl("internal://2/999");
+		See("Content not found.");
+	}
+
+	[Fact]
+	public void J9_Track_StartWalkFinishAndQuit()
+	{
+		var grace = Session("grace@example.org", "amazing1");
+		SignIn("grace@example.org", "amazing1");
+		See("Logout");
+		Phone.Tap("Tracks");
+		See("initiativesrowbase_nameTV TextView \"Foundations of Faith\"");
+		Phone.Tap("Foundations of Faith");
+		See("Comments (0)");
+		Phone.OpenUrl("cyderio_response://button_action?&action=StartIterator");
+		See("Step 1: Grace");
+		See("Settings");
+		int id = ContentIteratorPanel.ITERATOR.Id;
+		Phone.Tap("Step 3: Church"); // beyond the current step: nothing
+		See("Settings");
+		foreach (var step in new[] { "Step 1: Grace", "Step 2: Prayer", "Step 3: Church" })
+		{
+			Phone.Tap(step);
+			See("Comments (0)");
+			int at = Array.IndexOf(new[] { "Step 1: Grace", "Step 2: Prayer", "Step 3: Church" }, step);
+			Assert.True(SpinWait.SpinUntil(() => Ask<ContentIterator>(grace, (s, ok, err) => s.GetIterator(id, i => ok(i), err.Invoke)).Position > at, 10000), "step " + at);
+			Phone.Back();
+			See("Settings");
+		}
+		Assert.True(Ask<Content>(grace, (s, ok, err) => s.GetContent(20, c => ok(c), err.Invoke)).GetActionById(7).UserCompleted);
+
+		Phone.Tap("Settings");
+		Phone.TapDialog("Quit Track");
+		See("Today on myZALVALIN");
+		grace.api.ClearUrlCache();
+		Assert.NotNull(ServerFixture.Call<ContentIterator>((ok, err) => grace.GetIterator(id, i => ok(i), err.Invoke)).error);
+	}
+
+	[Fact]
+	public void J10_PostToShareWall_PrayerAndCategories()
+	{
+		var grace = Session("grace@example.org", "amazing1");
+		SignIn("grace@example.org", "amazing1");
+		See("Logout");
+		Phone.Tap("Share Wall");
+		Phone.TapDialog("Ok");
+		Phone.Tap("Create");
+		See("I'd like prayer");
+		Phone.Type("Title", "Exams next week");
+		See("#linearLayoutButtonPostHurdle LinearLayout (disabled)");
+		Phone.Type("Description", "Please pray for calm.");
+		Phone.Tap("I'd like prayer");
+		Phone.Tap("Categories");
+		Phone.Tap("Guidance");
+		Phone.Tap("Save");
+		Phone.Tap("SHARE");
+		See("Prayer Wall");
+		See("Comments (0)");
+		var post = Ask<List<Content>>(grace, (s, ok, err) => s.GetContentListByAuthor(0, new List<string> { "ShareWall" }, new List<string>(), 0, l => ok(l), err.Invoke))[0];
+		Assert.Equal("Exams next week", post.Name);
+		Assert.True(post.GetActionById(8) != null && post.GetActionById(11).UserCompleted);
+		Assert.Contains(post.Tags, t => t.Name == "Guidance");
+	}
+
+	[Fact]
+	public void J10_GenericPost_RefusesScript_AttachesImage()
+	{
+		var grace = Session("grace@example.org", "amazing1");
+		SignIn("grace@example.org", "amazing1");
+		See("Logout");
+		Phone.Tap("Menu");
+		Phone.Tap("Help");
+		See("Comments (0)");
+		Phone.OpenUrl("internal://7/Questions");
+		See("Attach image");
+		Phone.Type("Title", "Is doubt a sin?");
+		Phone.Type("Description", "<script>alert(1)</script>");
+		Phone.Tap("Post");
+		See("Illegal Input");
+		Phone.TapDialog("OK");
+
+		var photo = Path.Combine(Path.GetTempPath(), "j10-" + Guid.NewGuid() + ".png");
+		File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
+		Phone.QueueMedia(photo);
+		Phone.Type("Description", "Asking for a friend #doubt");
+		Phone.Tap("Attach image");
+		Phone.TapDialog("Choose Image");
+		var image = (ImageView)Phone.Find("@40");
+		Assert.True(Phone.WaitFor(() => image.ImageBitmap != null));
+		Phone.Tap("Post");
+		See("Big Questions");
+		See("files/photo_");
+		var post = Ask<List<Content>>(grace, (s, ok, err) => s.GetContentListByAuthor(0, new List<string> { "Questions" }, new List<string>(), 0, l => ok(l), err.Invoke))[0];
+		Assert.Contains("files/photo_", post.Image);
+		Assert.Contains(post.Tags, t => t.Name == "doubt");
+	}
+}

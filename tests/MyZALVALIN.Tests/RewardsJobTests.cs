@@ -1,0 +1,161 @@
+using Xunit;
+
+namespace MyZALVALIN.Tests;
+
+// J21-J24, J35: notifications, badges, the rewards store, my account, reward messages.
+public class RewardsJobTests : AppTest
+{
+	static void Menu(string aItem) { Phone.Tap("Menu"); Phone.Tap(aItem); }
+
+	static void SignedIn(string aEmail, string aPassword) { SignIn(aEmail, aPassword); See("Logout"); }
+
+	[Fact]
+	public void J21_BellCountListOpenMarksReadClearDeletesAll()
+	{
+		SignedIn("grace@example.org", "amazing1");
+		See("#textViewAlertNumber TextView \"2\"");
+		Phone.Tap("#textViewAlert");
+		See("Sam replied to you");
+		Phone.Tap("Sam replied to you");
+		See("#textViewAlertNumber TextView \"1\"");
+		Phone.Tap("#textViewAlert");
+		See("Sam replied to you");
+		Assert.Contains("#imageView4 ImageView\n                    #textView10 TextView \"You earned First Steps\"", Phone.Screen().Replace("\r", ""));
+		Assert.DoesNotContain("#imageView4 ImageView\n                    #textView10 TextView \"Sam replied", Phone.Screen().Replace("\r", ""));
+		Phone.Tap("Clear all");
+		See("#textViewAlertNumber TextView \"0\"");
+		Assert.DoesNotContain("Welcome!", Phone.Screen());
+	}
+
+	[Fact]
+	public void J22_GoalCellShowsProgressEarnGoesToUrl_HudListsBadges()
+	{
+		SignedIn("grace@example.org", "amazing1");
+		Phone.Tap("Prayer Warrior");
+		See("@70 LinearLayout scaleX=0.33");
+		Phone.Tap("Earn");
+		See("Prayer Wall");
+		Menu("Badges");
+		See("First Steps");
+		Assert.Contains("#linearLayoutProgress LinearLayout scaleX=0.33", Phone.Screen());
+		Phone.Tap("First Steps");
+		See("You completed your first item.");
+		Assert.DoesNotContain("\"Earn\"", Phone.Screen());
+	}
+
+	[Fact]
+	public void J22_LockedWhenParentNotEarned()
+	{
+		SignedIn("sam@example.org", "shepherd2");
+		Menu("Badges");
+		See("Prayer Warrior");
+		Phone.Tap("Prayer Warrior");
+		See("@30 LinearLayout (disabled)");
+		See("Locked");
+	}
+
+	[Fact]
+	public void J23_BuyResourceTakesCoinsAndOpensIt_ClaimAgainFree()
+	{
+		SignedIn("grace@example.org", "amazing1");
+		Menu("Rewards");
+		See("Bookstore Coupon");
+		See("120 coins, level 3");
+		Phone.Tap("Show Newest");
+		See("Family Prayer Guide");
+		Phone.Tap("Family Prayer Guide");
+		See("80 coins");
+		Phone.Tap("Buy");
+		See("Add a comment");
+		Menu("Rewards");
+		See("Bookstore Coupon");
+		Assert.Matches("\"4[05] coins, level 3\"", Phone.Screen()); // 80 taken; 5 back if the opened resource auto-completed (J8)
+		Phone.Tap("Show My Purchases");
+		See("Family Prayer Guide");
+		Phone.Tap("Family Prayer Guide");
+		See("\"Claim\"");
+		Phone.Tap("Claim");
+		See("Add a comment");
+		Menu("Rewards");
+		See("Bookstore Coupon");
+		Assert.Matches("\"4[05] coins, level 3\"", Phone.Screen());
+	}
+
+	[Fact]
+	public void J23_AboveRankNothing_ExternalCode_TooFewCoins_Download()
+	{
+		SignedIn("grace@example.org", "amazing1");
+		Menu("Rewards");
+		See("Conference Ticket");
+		Phone.Tap("Conference Ticket");
+		Assert.DoesNotContain("\"Buy\"", Phone.Screen());
+		Phone.Tap("Bookstore Coupon");
+		See("\"Buy\"");
+		Phone.Tap("Buy");
+		See("20 coins, level 3");
+		Assert.True(SpinWait.SpinUntil(() => !Phone.Screen().Contains("\"Cancel\""), 5000)); // the purchase popup has closed
+		Phone.Tap("Bookstore Coupon");
+		See("\"Claim\"");
+		Phone.Tap("Claim");
+		See("Your code: ZAL-2-1");
+		Phone.Tap("Show Newest");
+		See("Verse Wallpaper");
+		Phone.Tap("Verse Wallpaper");
+		See("\"Buy\"");
+		Phone.Tap("Buy");
+		See("You need 50 coins; you have 20.");
+		Phone.Tap("Cancel");
+		Menu("Logout");
+		SignedIn("ruth@example.org", "kindness3");
+		Menu("Rewards");
+		See("900 coins");
+		See("Bookstore Coupon");
+		Phone.Tap("Show Newest");
+		See("Verse Wallpaper");
+		Phone.Tap("Verse Wallpaper");
+		string files = Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create); // the app's files folder, always there on Android
+		Phone.Tap("Buy");
+		See("Saved wallpaper.png");
+		Assert.True(File.Exists(Path.Combine(files, "wallpaper.png")));
+	}
+
+	[Fact]
+	public void J24_AccountFilledSavedShownInHud_PhotoUploaded_PasswordMismatchSendsNothing()
+	{
+		SignedIn("grace@example.org", "amazing1");
+		Menu("Edit Account");
+		See("grace@example.org");
+		Phone.Type("First name", "Gracie");
+		Phone.Tap("Update information");
+		See("#textViewUserName TextView \"Gracie Miller\"");
+		string png = Path.Combine(Path.GetTempPath(), "j24-photo.png");
+		File.WriteAllBytes(png, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
+		Phone.QueueMedia(png);
+		Phone.Tap("Choose photo");
+		See("/files/user1_");
+		Menu("Edit Account");
+		See("Gracie");
+		Phone.Type("New password", "abc12345");
+		Phone.Type("Confirm password", "abc99999");
+		Phone.Tap("Update information");
+		See("Passwords Do Not Match");
+		Phone.TapDialog("Okay");
+		Menu("Logout");
+		SignedIn("grace@example.org", "amazing1");
+	}
+
+	[Fact]
+	public void J35_TrackStepMessageClosesItselfAfterThreeSeconds()
+	{
+		SignedIn("grace@example.org", "amazing1");
+		Phone.Tap("Tracks");
+		See("Foundations of Faith");
+		Phone.Tap("Foundations of Faith");
+		See("Comments (0)");
+		Phone.OpenUrl("cyderio_response://button_action?&action=StartIterator");
+		See("Step 1: Grace");
+		Phone.Tap("Step 1: Grace");
+		See("Day Completed!", 20000);
+		Assert.True(SpinWait.SpinUntil(() => !Phone.Screen().Contains("Day Completed!"), 6000), Phone.Screen());
+	}
+}
