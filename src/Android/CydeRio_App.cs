@@ -125,7 +125,7 @@ namespace CydeRio.Core
                 }
             }
 
-            var url = "https://tracking.example/custom/api/omni_postback_apps.php?appname=" + appname + "&useragent=" + useragent + "&screenname=" + mLastScreen + "&cbnid=" + zalvalinId + "&eventname=none&logged=" + isLoggedIn + "&vid=" + vendorId + "&os=android&os-version=" + os_version + "&resolution=none&app_version=" + info.VersionName + "&language=english";
+            var url = Confg.APP_TRACKING_LOCATION + "custom/api/omni_postback_apps.php?appname=" + appname + "&useragent=" + useragent + "&screenname=" + mLastScreen + "&cbnid=" + zalvalinId + "&eventname=none&logged=" + isLoggedIn + "&vid=" + vendorId + "&os=android&os-version=" + os_version + "&resolution=none&app_version=" + info.VersionName + "&language=english";
             Console.WriteLine("ScreenTrack " + url);
 
             CydeRio_Services.INSTANCE.api.RawGetRequest(url, delegate (JToken response)

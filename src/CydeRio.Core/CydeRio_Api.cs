@@ -118,8 +118,14 @@ namespace CydeRio.Core
         public const string API_USER_UPLOADPHOTO = "api_user_uploadphoto.php";
         public const string API_USER_UPLOADPHOTOS3 = "api_user_uploadphotos3.php";
 
-        // Successful answers are kept this long per url and parameters.
+        // Successful answers of reads (get, list, search, count) are kept this long per url and parameters;
+        // any other call changes the backend, so its answer is not kept and what was kept is dropped.
         public static int CACHE_SECONDS = 60;
+
+        static bool IsRead(string aUrl)
+        {
+            return System.Text.RegularExpressions.Regex.IsMatch(aUrl.Substring(aUrl.LastIndexOf('/') + 1), "_(get|list|search|count|suggestions)");
+        }
 
         protected User mUser;
         protected Dictionary<string, KeyValuePair<DateTime, JToken>> mCache = new Dictionary<string, KeyValuePair<DateTime, JToken>>();
@@ -145,7 +151,8 @@ namespace CydeRio.Core
             AddImplicitParam(lParams, "app", Confg.APP_ID);
 
             string lKey = aUrl + "?" + string.Join("&", lParams.OrderBy(p => p.Key, StringComparer.Ordinal).Select(p => p.Key + "=" + p.Value));
-            if (!aSkipCache)
+            bool lRead = IsRead(aUrl);
+            if (!aSkipCache && lRead)
             {
                 JToken lCached = null;
                 lock (mCache)
@@ -174,7 +181,11 @@ namespace CydeRio.Core
             lClient.ExecuteAsync(lRequest, response =>
             {
                 JToken lResult = Parse(response);
-                if (!aSkipCache && (string)lResult["success"] == "true")
+                if (!lRead)
+                {
+                    ClearUrlCache();
+                }
+                else if (!aSkipCache && (string)lResult["success"] == "true")
                 {
                     lock (mCache)
                     {

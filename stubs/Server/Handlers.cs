@@ -9,6 +9,8 @@ internal sealed partial class Store
 {
 	const StringComparison IC = StringComparison.OrdinalIgnoreCase;
 
+	readonly List<string> mScreensTracked = [];
+
 	public Dictionary<string, Func<Req, JsonObject>> Routes()
 	{
 		var h = new Dictionary<string, Func<Req, JsonObject>>();
@@ -236,6 +238,7 @@ internal sealed partial class Store
 			mBought.Add((r.Uid, N(s, "store_id")));
 			return new() { ["item"] = ItemJson(s, r), ["user"] = UserJson(u, true), ["xp_reward"] = 0, ["coin_reward"] = -price, ["activities"] = new JsonArray() };
 		});
+		Api("omni_postback_apps.php", r => { mScreensTracked.Add(r.S("screenname")); return One("tracked", mScreensTracked.Count); });
 		Api("redeem.php", r => mBought.Contains((r.Uid, r.I("store_id"))) ? One("message", $"Your code: ZAL-{r.I("store_id")}-{r.Uid}") : throw new Fail("Purchase this item first."));
 		Api("ad_get", r => mAds.Count == 0 ? new() : One("ad", Copy(mAds[mTurn++ % mAds.Count])));
 

@@ -28,6 +28,7 @@ public class AccountJobTests : AppTest
 
 		Phone.Tap("Logout");
 		See("\"Login\"");
+		Phone.Settle(); // home has reloaded
 		Phone.Tap("Resources");
 		See("Family Prayer Guide");
 		Phone.TapItem("@75", "Commented On");

@@ -175,6 +175,7 @@ public class CommunityJobTests : AppTest
 		See("src=@details_favorite");
 		Assert.True(SpinWait.SpinUntil(() => Card(10).GetActionById(2).UserCompleted, 10000));
 		Phone.Back();
+		See("Newest");
 		Phone.TapItem("@75", "My Favorites");
 		See("Family Prayer Guide");
 
@@ -209,6 +210,7 @@ public class CommunityJobTests : AppTest
 		See("Reported To Moderator");
 
 		Phone.Back();
+		See("Thankful today");
 		Phone.Tap("Thankful today");
 		See("Comments (");
 		Assert.Null(Phone.Find("#imageViewReportContent"));

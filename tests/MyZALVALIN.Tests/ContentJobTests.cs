@@ -60,7 +60,7 @@ public class ContentJobTests : AppTest
 		Holds(list, 53);
 		See("Pray for my mother");
 		var pull = (SwipeRefreshLayout)Phone.Find("@85");
-		Phone.Do(() => pull.PerformRefresh());
+		Phone.Pull("@85");
 		Assert.True(Phone.WaitFor(() => !pull.Refreshing));
 		Holds(list, 50);
 
@@ -96,18 +96,17 @@ public class ContentJobTests : AppTest
 		Phone.Tap("Menu");
 		Phone.Tap("Search");
 		See("\"Search\"");
-		var box = (EditText)Phone.Find("@70");
 		Phone.Type("@70", "prodigal");
-		Phone.Do(() => box.OnEditorAction(ImeAction.Search));
+		Phone.Enter("@70");
 		See("Sermon: The Prodigal");
 		Phone.Type("@70", "praise");
-		Phone.Do(() => box.OnEditorAction(ImeAction.Search));
+		Phone.Enter("@70");
 		See("Share 51");
 		Gone("Sermon: The Prodigal");
 		Holds((ListView)Phone.Find("@80"), 51);
 		Phone.Tap("@30");
 		Gone("Share 51");
-		Assert.Equal("", Phone.Get(() => box.Text));
+		Assert.Equal("", Phone.Get(() => ((EditText)Phone.Find("@70")).Text));
 	}
 
 	[Fact]

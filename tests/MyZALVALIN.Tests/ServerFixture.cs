@@ -22,6 +22,7 @@ public sealed class ServerFixture : IDisposable
 	{
 		Confg.APP_API_LOCATION = Url;
 		Confg.APP_API_ROOT = Url;
+		Confg.APP_TRACKING_LOCATION = Url;
 	}
 
 	public void Dispose() => Server.StopAsync().GetAwaiter().GetResult();

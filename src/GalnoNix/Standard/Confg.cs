@@ -15,6 +15,7 @@ namespace CydeRio.Core {
         public static string APP_API_LOCATION = "https://www.app.example/api/";
         public static string APP_API_ROOT = "https://www.app.example/api/";
         public static string APP_WEB_LOCATION = "https://www.app.example/";
+        public static string APP_TRACKING_LOCATION = "https://tracking.example/";
         public static string APP_SHARE_LOCATION = "https://www.app.example/#/";
         public static string APP_EMBEDLOCATION = "https://www.app.example/embed/";
         public static string APP_STYLESHEET = "";

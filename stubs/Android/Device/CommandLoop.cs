@@ -14,6 +14,8 @@ namespace StandIn.Device
   screen                      draw the screen
   tap <target>                tap a view
   type <target> <text>        type text into a field (replaces its text)
+  enter <target>              press the keyboard's action key (Search, Done) in a text field
+  pull <target>               pull a list down to refresh it
   item <list|-> <pos|text>    tap a list item by position or by text it shows (- = first list)
   back                        the back key
   dialog <button|item>        tap a button or item of the top dialog
@@ -73,6 +75,8 @@ namespace StandIn.Device
                         if (int.TryParse(Arg(a, 2), out int pos)) p.TapItem(list, pos); else p.TapItem(list, a[2]);
                         return true;
                     }
+                case "enter": p.Enter(Arg(a, 1)); return true;
+                case "pull": p.Pull(Arg(a, 1)); return true;
                 case "back": p.Back(); return true;
                 case "dialog": p.TapDialog(string.Join(" ", a.GetRange(1, a.Count - 1))); return true;
                 case "open": p.OpenUrl(Arg(a, 1), Opt(a, 2)); return true;

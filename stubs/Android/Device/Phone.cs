@@ -223,6 +223,27 @@ namespace StandIn.Device
             });
         }
 
+        /// <summary>Presses the keyboard's action key (Done, Search...) in the text field named by the target.</summary>
+        public void Enter(string aTarget)
+        {
+            Do(() =>
+            {
+                var v = Need(aTarget) as TextView ?? throw new InvalidOperationException("\"" + aTarget + "\" is not a text field");
+                v.OnEditorAction(v.ImeOptions);
+            });
+        }
+
+        /// <summary>Pulls down to refresh the list named by the target (its pull-to-refresh layout).</summary>
+        public void Pull(string aTarget)
+        {
+            Do(() =>
+            {
+                View v = Need(aTarget);
+                while (v != null && !(v is Android.Support.V4.Widget.SwipeRefreshLayout)) v = v.Parent as View;
+                ((Android.Support.V4.Widget.SwipeRefreshLayout)v ?? throw new InvalidOperationException("\"" + aTarget + "\" can't be pulled to refresh")).PerformRefresh();
+            });
+        }
+
         /// <summary>Taps the item at the position of the list (or grid, spinner) named by the target (null: the first shown list).</summary>
         public void TapItem(string aList, int aPosition)
         {
