@@ -39,15 +39,10 @@ public class CommunityJobTests : AppTest
 	// A second look at the backend, through the app's services signed in as the user (the app keeps its own).
 	static T Look<T>(Action<CydeRio_Services, Action<T>, Action<string>> aCall, string aEmail = "grace@example.org", string aPassword = "amazing1")
 	{
-		var app = CydeRio_Services.INSTANCE;
-		try
-		{
-			var services = ServerFixture.SignIn(aEmail, aPassword);
-			var (value, error) = ServerFixture.Call<T>((ok, err) => aCall(services, ok, err));
-			Assert.Null(error);
-			return value;
-		}
-		finally { CydeRio_Services.INSTANCE = app; }
+		var services = ServerFixture.Session(aEmail, aPassword);
+		var (value, error) = ServerFixture.Call<T>((ok, err) => aCall(services, ok, err));
+		Assert.Null(error);
+		return value;
 	}
 
 	static List<CHThread> Threads(int aContent) => Look<List<CHThread>>((s, ok, err) => s.ListThreads(2, aContent, 0, 0, l => ok(l), err.Invoke));
@@ -91,11 +86,9 @@ public class CommunityJobTests : AppTest
 	[Fact]
 	public void J11_EmptyCommentRefused_DraftKept_MoreLoaded()
 	{
-		var app = CydeRio_Services.INSTANCE;
-		var sam = ServerFixture.SignIn("sam@example.org", "shepherd2");
+		var sam = ServerFixture.Session("sam@example.org", "shepherd2");
 		for (int i = 1; i <= 50; i++)
 			ServerFixture.Call<CHThread>((ok, err) => sam.AddThread(1, 2, 0, 0, "Amen " + i, "", t => ok(t), err.Invoke));
-		CydeRio_Services.INSTANCE = app;
 
 		Open(null, "Why do we pray?");
 		See("Amen 50");

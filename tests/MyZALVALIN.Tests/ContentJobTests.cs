@@ -16,17 +16,10 @@ public class ContentJobTests : AppTest
 
 	static string Page(string aWebView) { var web = (WebView)Phone.Find(aWebView); return Phone.Get(() => web.Html); }
 
-	// Services of another session (a new one takes CydeRio_Services.INSTANCE: the app keeps its own).
-	static CydeRio_Services Session(string aEmail, string aPassword)
-	{
-		var app = CydeRio_Services.INSTANCE;
-		try { return ServerFixture.SignIn(aEmail, aPassword); } finally { CydeRio_Services.INSTANCE = app; }
-	}
-
 	// Sam shares "Share 1".."Share n" on the Share Wall, each saying "A praise report".
 	static void SamShares(int aCount)
 	{
-		var sam = Session("sam@example.org", "shepherd2");
+		var sam = ServerFixture.Session("sam@example.org", "shepherd2");
 		for (int i = 1; i <= aCount; i++)
 			ServerFixture.Call<JToken>((ok, err) => sam.api.Request(CydeRio_Api.API_CONTENT_CREATE, new Dictionary<string, string>
 				{ ["content_name"] = "Share " + i, ["content_description"] = "A praise report", ["buckets"] = "ShareWall", ["actions"] = "8,10,11" }, r => ok(r)));
@@ -125,7 +118,7 @@ public class ContentJobTests : AppTest
 		See("\"Partners\"");
 		Assert.Contains("Our partners", Page("#contentPanelWebView"));
 
-		var grace = Session("grace@example.org", "amazing1");
+		var grace = ServerFixture.Session("grace@example.org", "amazing1");
 		SignIn("grace@example.org", "amazing1");
 		See("Logout");
 		Phone.Tap("Home");
@@ -148,7 +141,7 @@ public class ContentJobTests : AppTest
 	[Fact]
 	public void J9_Track_StartWalkFinishAndQuit()
 	{
-		var grace = Session("grace@example.org", "amazing1");
+		var grace = ServerFixture.Session("grace@example.org", "amazing1");
 		SignIn("grace@example.org", "amazing1");
 		See("Logout");
 		Phone.Tap("Tracks");
@@ -182,7 +175,7 @@ public class ContentJobTests : AppTest
 	[Fact]
 	public void J10_PostToShareWall_PrayerAndCategories()
 	{
-		var grace = Session("grace@example.org", "amazing1");
+		var grace = ServerFixture.Session("grace@example.org", "amazing1");
 		SignIn("grace@example.org", "amazing1");
 		See("Logout");
 		Phone.Tap("Share Wall");
@@ -208,7 +201,7 @@ public class ContentJobTests : AppTest
 	[Fact]
 	public void J10_GenericPost_RefusesScript_AttachesImage()
 	{
-		var grace = Session("grace@example.org", "amazing1");
+		var grace = ServerFixture.Session("grace@example.org", "amazing1");
 		SignIn("grace@example.org", "amazing1");
 		See("Logout");
 		Phone.Tap("Menu");

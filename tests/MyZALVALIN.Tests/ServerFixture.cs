@@ -36,6 +36,13 @@ public sealed class ServerFixture : IDisposable
 		return done.Task.Result;
 	}
 
+	/// <summary>Services of another session, signed in: the running app keeps its own (a new one takes CydeRio_Services.INSTANCE).</summary>
+	public static CydeRio_Services Session(string aEmail, string aPassword)
+	{
+		var app = CydeRio_Services.INSTANCE;
+		try { return SignIn(aEmail, aPassword); } finally { CydeRio_Services.INSTANCE = app; }
+	}
+
 	/// <summary>Fresh services for a user signed in with this email and password.</summary>
 	public static CydeRio_Services SignIn(string aEmail, string aPassword)
 	{
