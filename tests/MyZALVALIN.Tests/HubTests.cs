@@ -1,0 +1,38 @@
+using Android.Widget;
+using BrateLin;
+using Xunit;
+
+namespace MyZALVALIN.Tests;
+
+// Rules of the hub's UI code that every popup and panel rests on.
+public class HubTests : AppTest
+{
+	[Fact]
+	public void APopupIsShownInTheHoverViewAndRemovedOnceHidden()
+	{
+		var hub = ProjectMainActivity.PINSTANCE;
+		int before = Phone.Get(() => hub.hoverView.ChildCount);
+		Phone.Tap("Menu");
+		Phone.Tap("Login");
+		See("Forgot password?");
+		Assert.Equal(before + 1, Phone.Get(() => hub.hoverView.ChildCount));
+		Phone.Tap("Cancel");
+		Assert.True(Phone.WaitFor(() => hub.hoverView.ChildCount == before), Phone.Screen());
+		Assert.DoesNotContain("Forgot password?", Phone.Screen());
+	}
+
+	[Fact]
+	public void CastedViewWithTag_FindsTheExactClass_NullWithoutTheTag_RefusesAnotherClass()
+	{
+		Phone.Tap("Menu");
+		Phone.Tap("Login");
+		See("Forgot password?");
+		var login = (Android.App.Activity)Phone.Get(() => ProjectMainActivity.PINSTANCE.LocalActivityManager.GetActivity("LoginPanel"));
+		Phone.Do(() =>
+		{
+			Assert.IsType<EditText>(Utils.CastedViewWithTag<EditText>(login, 10));
+			Assert.Null(Utils.CastedViewWithTag<EditText>(login, 12345));
+			Assert.Throws<InvalidCastException>(() => Utils.CastedViewWithTag<TextView>(login, 10));
+		});
+	}
+}
