@@ -85,7 +85,7 @@ public class MoreJobTests : AppTest
 		Phone.OpenUrl(country);
 		Assert.Equal(country, Phone.Get(() => (string)CydeRio_App.INSTANCE.currentUser.AppData["radio_station"]));
 		Phone.Back();
-		Assert.False(Phone.Screen().Contains("station="));
+		Assert.DoesNotContain("station=", Phone.Screen());
 		Phone.Tap("#radioplayerview_player_rl");
 		See("station=country");
 	}
