@@ -708,7 +708,6 @@ namespace CydeRio.Core {
         public virtual void PurchaseItem(int aItemId, OnSuccess aOnComplete, OnError aOnError) {
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add("store_id", aItemId.ToString());
-            mApi.ClearUrlCache();
             mApi.Request(CydeRio_Api.API_STORE_PURCHASEITEM, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
                     aOnComplete((string)response["success"]);
@@ -1848,7 +1847,6 @@ namespace CydeRio.Core {
         public virtual void NotificationsDeleteUser(OnSuccess aOnComplete, OnError aOnError)
         {
             Dictionary<string, string> parameters = new Dictionary<string, string>();
-            mApi.ClearUrlCache();
             mApi.Request(CydeRio_Api.API_NOTIFICATIONS_DELETEUSER, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
                     aOnComplete("Notifications Deleted");
@@ -1862,7 +1860,6 @@ namespace CydeRio.Core {
         public virtual void NotificationMarkAsRead(int aNotificationId, OnSuccess aOnComplete, OnError aOnError) {
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add("notification_id", aNotificationId.ToString());
-            mApi.ClearUrlCache();
             mApi.Request(CydeRio_Api.API_NOTIFICATIONS_MARKASREAD, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
                     aOnComplete("Notification Marked!");
