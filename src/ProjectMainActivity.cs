@@ -111,10 +111,7 @@ namespace BrateLin
 
         public override IFeaturedPanel CreateAndShowFeaturedPanel()
         {
-            string key = "FeaturedPanelActivity";
-            View FeaturedPanel = GetViewFromIntent(key, typeof(FeaturedPanelActivity));
-            ChangePage(FeaturedPanel, key);
-            FeaturedPanelActivity FeaturedPanelActivity = (FeaturedPanelActivity)(this.LocalActivityManager.GetActivity(key));
+            FeaturedPanelActivity FeaturedPanelActivity = ShowPage<FeaturedPanelActivity>();
 
             SelectBottomNavigation(null);
 
@@ -123,10 +120,7 @@ namespace BrateLin
 
         public override IContentPanel CreateAndShowContentPanel(List<string> aBuckets, List<string> aTags, Content aContent)
         {
-            string key = "ExtendedContentThreadableActivity";
-            View ContentPanel = GetViewFromIntent(key, typeof(ExtendedContentThreadableActivity));
-            ChangePage(ContentPanel, key);
-            ExtendedContentThreadableActivity ContentPanelActivity = (ExtendedContentThreadableActivity)(this.LocalActivityManager.GetActivity(key));
+            ExtendedContentThreadableActivity ContentPanelActivity = ShowPage<ExtendedContentThreadableActivity>();
             ContentPanelActivity.SetContentView(Resource.Layout.ThreadableListPanel);
 
             List<string> lBuckets = (aContent != null) ? aContent.BucketsToStringList() : aBuckets;
@@ -152,10 +146,7 @@ namespace BrateLin
             List<string> lBuckets = aBuckets ?? new List<string>();
             List<string> lTags = aTags ?? new List<string>();
 
-            string key = "CustomContentListPanel";
-            View ContentListPanel = GetViewFromIntent(key, typeof(CustomContentListPanel));
-            ChangePage(ContentListPanel, key);
-            CustomContentListPanel ContentListPanelActivity = (CustomContentListPanel)(this.LocalActivityManager.GetActivity(key));
+            CustomContentListPanel ContentListPanelActivity = ShowPage<CustomContentListPanel>();
             ContentListPanelActivity.SetContentView(Resource.Layout.ContentListPanel);
 
             bool lShareWall = (lBuckets.Count > 0 && lBuckets[0] == Custom_App.BUCKET_SHAREWALL);
@@ -187,10 +178,7 @@ namespace BrateLin
 
         public override IContentIteratorPanel CreateAndShowContentIteratorPanel(ContentIterator aIterator)
         {
-            string key = "CustomContentIteratorPanel";
-            View ContentIteratorPanel = GetViewFromIntent(key, typeof(CustomContentIteratorPanel));
-            ChangePage(ContentIteratorPanel, key);
-            CustomContentIteratorPanel ContentIteratorPanelActivity = (CustomContentIteratorPanel)(this.LocalActivityManager.GetActivity(key));
+            CustomContentIteratorPanel ContentIteratorPanelActivity = ShowPage<CustomContentIteratorPanel>();
             ContentIteratorPanelActivity.SetContentView(Resource.Layout.ContentIteratorPanel);
             ContentIteratorPanelActivity.SetOptions(new ChallengeCell());
 
@@ -204,20 +192,14 @@ namespace BrateLin
             if (aBuckets == null || aBuckets.Count == 0 || aBuckets[0] != Custom_App.BUCKET_SHAREWALL)
             {
                 // any other bucket: the generic panel (title, description with #tags, an image)
-                string lKey = "ContentCreatePanel";
-                View lPanelView = GetViewFromIntent(lKey, typeof(CydeRio.UI.CoreV5.ContentCreatePanel));
-                ChangePage(lPanelView, lKey);
-                CydeRio.UI.CoreV5.ContentCreatePanel lPanel = (CydeRio.UI.CoreV5.ContentCreatePanel)(this.LocalActivityManager.GetActivity(lKey));
+                CydeRio.UI.CoreV5.ContentCreatePanel lPanel = ShowPage<CydeRio.UI.CoreV5.ContentCreatePanel>();
                 lPanel.SetOptions(new List<string> { "1", "11", "10" }, 11, 2, null, aBuckets, aTags);
                 lPanel.SetContentView(Resource.Layout.ContentCreatePanel);
                 return lPanel;
             }
 
             // sets its own layout (ContentCreatePanelMainLayout) in OnCreate
-            string key = "ContentCreatePanelActivity";
-            View ContentCreatePanel = GetViewFromIntent(key, typeof(ContentCreatePanelActivity));
-            ChangePage(ContentCreatePanel, key);
-            ContentCreatePanelActivity ContentCreatePanelActivity = (ContentCreatePanelActivity)(this.LocalActivityManager.GetActivity(key));
+            ContentCreatePanelActivity ContentCreatePanelActivity = ShowPage<ContentCreatePanelActivity>();
 
             if (aBuckets != null && aBuckets.Count > 0)
             {
@@ -236,27 +218,17 @@ namespace BrateLin
             switch (aOptionA)
             {
                 case Custom_App.CUSTOMURL_MEDITATE:
-                    return CreateAndShowCustomWebviewPage("MeditatePanel", typeof(MeditatePanel));
+                    return CreateAndShowCustomWebviewPage<MeditatePanel>();
 
                 case Custom_App.CUSTOMURL_MEDITATION_JOURNALS:
-                    return CreateAndShowCustomWebviewPage("MeditateJournalPanel", typeof(MeditateJournalPanel));
+                    return CreateAndShowCustomWebviewPage<MeditateJournalPanel>();
 
                 case Custom_App.CUSTOMURL_SHAKEITOUT:
-                {
                     // sets its own layout (activity_question) in OnCreate
-                    string key = "QuestionGeneratorActivity";
-                    View QuestionPanel = GetViewFromIntent(key, typeof(QuestionGeneratorActivity));
-                    ChangePage(QuestionPanel, key);
-                    return (QuestionGeneratorActivity)(this.LocalActivityManager.GetActivity(key));
-                }
+                    return ShowPage<QuestionGeneratorActivity>();
 
                 case Custom_App.CUSTOMURL_BADGES:
-                {
-                    string key = "BadgeListPanel";
-                    View BadgeListPanel = GetViewFromIntent(key, typeof(BadgeListPanel));
-                    ChangePage(BadgeListPanel, key);
-                    return (BadgeListPanel)(this.LocalActivityManager.GetActivity(key));
-                }
+                    return ShowPage<BadgeListPanel>();
 
                 case Custom_App.CUSTOMURL_LEADERBOARDS:
                 {
@@ -266,10 +238,7 @@ namespace BrateLin
                         break;
                     }
 
-                    string key = "ViewUserListPanel";
-                    View ViewUserListPanel = GetViewFromIntent(key, typeof(ViewUserListPanel));
-                    ChangePage(ViewUserListPanel, key);
-                    ViewUserListPanel ViewUserListPanelActivity = (ViewUserListPanel)(this.LocalActivityManager.GetActivity(key));
+                    ViewUserListPanel ViewUserListPanelActivity = ShowPage<ViewUserListPanel>();
                     // the options first: its SetContentView builds the tag spinner from them
                     ViewUserListPanelActivity.SetOptions(new string[] { "Project.js" }, new string[] { "Project.css" }, "", lTags);
                     ViewUserListPanelActivity.SetContentView(Resource.Layout.ViewUserListPanel);
@@ -282,17 +251,23 @@ namespace BrateLin
             }
 
             // LiveEvent, DailyVerse and any other option: a plain web page
-            return CreateAndShowCustomWebviewPage("CustomWebviewPanel", typeof(CustomWebviewPanel));
+            return CreateAndShowCustomWebviewPage<CustomWebviewPanel>();
         }
 
-        protected virtual CustomWebviewPanel CreateAndShowCustomWebviewPage(string aKey, Type aType)
+        protected virtual T CreateAndShowCustomWebviewPage<T>() where T : CustomWebviewPanel
         {
-            View CustomPanel = GetViewFromIntent(aKey, aType);
-            ChangePage(CustomPanel, aKey);
-            CustomWebviewPanel CustomPanelActivity = (CustomWebviewPanel)(this.LocalActivityManager.GetActivity(aKey));
+            T CustomPanelActivity = ShowPage<T>();
             CustomPanelActivity.SetContentView(Resource.Layout.CustomWebviewPanel);
 
             return CustomPanelActivity;
+        }
+
+        /// <summary>A page: the panel's activity started under its class name and shown in the page area.</summary>
+        protected T ShowPage<T>() where T : Activity
+        {
+            string key = typeof(T).Name;
+            ChangePage(GetViewFromIntent(key, typeof(T)), key);
+            return (T)(this.LocalActivityManager.GetActivity(key));
         }
 
         /// <summary>The tags the member list browses by: the topic tags (type 2), else all.</summary>
@@ -322,10 +297,7 @@ namespace BrateLin
 
         protected override IViewMyNotificationsPanel CreateAndShowNotificationsPanel()
         {
-            string key = "NotificationsListPanel";
-            View NotificationsListPanel = GetViewFromIntent(key, typeof(CydeRio.UI.CoreV5.NotificationsListPanel));
-            ChangePage(NotificationsListPanel, key);
-            CydeRio.UI.CoreV5.NotificationsListPanel NotificationsListPanelActivity = (CydeRio.UI.CoreV5.NotificationsListPanel)(this.LocalActivityManager.GetActivity(key));
+            CydeRio.UI.CoreV5.NotificationsListPanel NotificationsListPanelActivity = ShowPage<CydeRio.UI.CoreV5.NotificationsListPanel>();
             NotificationsListPanelActivity.SetOptions(new NotificationCell());
             NotificationsListPanelActivity.SetContentView(Resource.Layout.NotificationsListPanel);
 
@@ -334,10 +306,7 @@ namespace BrateLin
 
         protected override IStoreListPanel CreateAndShowStoreListPanel()
         {
-            string key = "StoreListPanel";
-            View StoreListPanel = GetViewFromIntent(key, typeof(CydeRio.UI.CoreV5.StoreListPanel));
-            ChangePage(StoreListPanel, key);
-            CydeRio.UI.CoreV5.StoreListPanel StoreListPanelActivity = (CydeRio.UI.CoreV5.StoreListPanel)(this.LocalActivityManager.GetActivity(key));
+            CydeRio.UI.CoreV5.StoreListPanel StoreListPanelActivity = ShowPage<CydeRio.UI.CoreV5.StoreListPanel>();
             StoreListPanelActivity.SetContentView(Resource.Layout.StoreListPanel);
 
             return StoreListPanelActivity;
