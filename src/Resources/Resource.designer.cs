@@ -94,8 +94,8 @@ namespace BrateLin
             public const int bodyOverlay = 2131231274;
             public const int bottomNavigationView = 2131231226;
             public const int buttonPostHurdle = 2131231272;
-            public const int buttonSetHomeImage = 2131231368;
-            public const int buttonSetHomeImage1 = 2131231366;
+            public const int buttonSetHomeImage = 2131231367;
+            public const int buttonSetHomeImage1 = 2131231365;
             public const int cellexplore_TextView_Points = 2131231257;
             public const int cellexplore_TextView_Rank = 2131231255;
             public const int cellexplore_TextView_Title = 2131231256;
@@ -115,8 +115,7 @@ namespace BrateLin
             public const int featuredcontentfragment_image = 2131231289;
             public const int featuredcontentfragment_name = 2131231290;
             public const int fragmentContentPanel = 2131231361;
-            public const int fragmentContentPanelUserGen = 2131231363;
-            public const int fragmentConversationPanel = 2131231362;
+            public const int fragmentContentPanelUserGen = 2131231362;
             public const int growthGoalsContainer = 2131231279;
             public const int growthGoalsTextView1 = 2131231278;
             public const int helpfragment_image = 2131231292;
@@ -131,7 +130,7 @@ namespace BrateLin
             public const int imageViewDeleteContent = 2131231266;
             public const int imageViewIcon = 2131231260;
             public const int imageViewReportContent = 2131231265;
-            public const int imageViewUser = 2131231364;
+            public const int imageViewUser = 2131231363;
             public const int imageViewUserImage = 2131231316;
             public const int initiativesrowbase_container = 2131231348;
             public const int initiativesrowbase_container_progress = 2131231350;
@@ -146,11 +145,11 @@ namespace BrateLin
             public const int linearLayoutAbout = 2131231334;
             public const int linearLayoutBg = 2131231231;
             public const int linearLayoutButtonCategories = 2131231270;
-            public const int linearLayoutButtonChangeInformation = 2131231369;
-            public const int linearLayoutButtonChooseNewImage = 2131231367;
+            public const int linearLayoutButtonChangeInformation = 2131231368;
+            public const int linearLayoutButtonChooseNewImage = 2131231366;
             public const int linearLayoutButtonPostHurdle = 2131231271;
             public const int linearLayoutButtonSave = 2131231225;
-            public const int linearLayoutButtonTakePicture = 2131231365;
+            public const int linearLayoutButtonTakePicture = 2131231364;
             public const int linearLayoutContentListOptions = 2131231308;
             public const int linearLayoutEditAccount = 2131231331;
             public const int linearLayoutEnabledContainer = 2131231220;
@@ -198,8 +197,8 @@ namespace BrateLin
             public const int rowbase_search_headerTV = 2131231357;
             public const int rowbase_search_nameTV = 2131231358;
             public const int scrollViewMain = 2131231293;
-            public const int simplecell_cellContainer = 2131231370;
-            public const int simplecell_oppTv = 2131231371;
+            public const int simplecell_cellContainer = 2131231369;
+            public const int simplecell_oppTv = 2131231370;
             public const int spinnerContentListSort = 2131231311;
             public const int textView1 = 2131231315;
             public const int textView10 = 2131231263;
@@ -230,9 +229,9 @@ namespace BrateLin
             public const int upperView = 2131231217;
             public const int veryBasicLL = 2131231254;
             public const int viewPager1 = 2131231275;
-            public const int view_sortandcomments_container = 2131231374;
-            public const int view_sortandcomments_textview_filterby_options = 2131231373;
-            public const int view_sortandcomments_textview_prompt = 2131231372;
+            public const int view_sortandcomments_container = 2131231373;
+            public const int view_sortandcomments_textview_filterby_options = 2131231372;
+            public const int view_sortandcomments_textview_prompt = 2131231371;
             public const int webView = 2131231273;
             public const int webViewQuestion = 2131231214;
         }
@@ -291,17 +290,16 @@ namespace BrateLin
             public const int StoreItemPanel = 2131427377;
             public const int StoreListPanel = 2131427378;
             public const int ThreadableContentHeader = 2131427379;
-            public const int ThreadableConversationHeader = 2131427380;
-            public const int ThreadableListPanel = 2131427381;
-            public const int ThreadableUserGenHeader = 2131427382;
-            public const int UpdateUserMainLayout = 2131427383;
-            public const int UserMessagePanel = 2131427384;
-            public const int view_simplepanel = 2131427385;
-            public const int view_sortandcomments = 2131427386;
-            public const int ViewUserListPanel = 2131427387;
-            public const int ViewUserListPanelGeneric = 2131427388;
-            public const int ViewUserListsListPanelGeneric = 2131427389;
-            public const int ViewUserPanel = 2131427390;
+            public const int ThreadableListPanel = 2131427380;
+            public const int ThreadableUserGenHeader = 2131427381;
+            public const int UpdateUserMainLayout = 2131427382;
+            public const int UserMessagePanel = 2131427383;
+            public const int view_simplepanel = 2131427384;
+            public const int view_sortandcomments = 2131427385;
+            public const int ViewUserListPanel = 2131427386;
+            public const int ViewUserListPanelGeneric = 2131427387;
+            public const int ViewUserListsListPanelGeneric = 2131427388;
+            public const int ViewUserPanel = 2131427389;
         }
 
         public partial class String
