@@ -19,7 +19,7 @@ public abstract class AppTest : IDisposable
 		Backend.Use();
 		Phone.Start(typeof(BrateLin.ProjectMainActivity).Assembly);
 		Phone.Settle();
-		See("Today on myZALVALIN");
+		See("Journal, Pray and Read Scripture"); // home is built from the backend's answer: its rows take taps
 	}
 
 	/// <summary>Waits until the screen shows the text; fails with the screen otherwise.</summary>

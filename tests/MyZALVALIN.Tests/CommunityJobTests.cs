@@ -152,7 +152,7 @@ public class CommunityJobTests : AppTest
 		Phone.OpenUrl(Action("edit_commitment", "&id=1"));
 		Phone.TapDialog("Edit");
 		Comment("Pray each evening");
-		See("Pray each evening");
+		See("updateCommitment(");
 		Assert.Contains("Pray each evening", Card(1).RawData["commitments"].ToString());
 		Phone.OpenUrl(Action("edit_commitment", "&id=1"));
 		Phone.TapDialog("Remove");

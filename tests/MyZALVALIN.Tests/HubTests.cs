@@ -11,13 +11,14 @@ public class HubTests : AppTest
 	public void APopupIsShownInTheHoverViewAndRemovedOnceHidden()
 	{
 		var hub = ProjectMainActivity.PINSTANCE;
-		int before = Phone.Get(() => hub.hoverView.ChildCount);
+		Assert.True(Phone.WaitFor(() => hub.hoverView.ChildCount == 0), Phone.Screen()); // the start's loading panel has gone
 		Phone.Tap("Menu");
 		Phone.Tap("Login");
 		See("Forgot password?");
-		Assert.Equal(before + 1, Phone.Get(() => hub.hoverView.ChildCount));
+		Assert.Equal(1, Phone.Get(() => hub.hoverView.ChildCount));
 		Phone.Tap("Cancel");
-		Assert.True(Phone.WaitFor(() => hub.hoverView.ChildCount == before), Phone.Screen());
+		GC.Collect(); GC.WaitForPendingFinalizers(); // the collector runs before the 100 ms cleanup: it still happens
+		Assert.True(Phone.WaitFor(() => hub.hoverView.ChildCount == 0), Phone.Screen());
 		Assert.DoesNotContain("Forgot password?", Phone.Screen());
 	}
 

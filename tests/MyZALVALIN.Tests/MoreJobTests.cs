@@ -41,7 +41,8 @@ public class MoreJobTests : AppTest
 		Phone.OpenUrl(Action("prayed", "&content_id=14"));
 		Phone.OpenUrl(Action("meditation_end"));
 		See("You've reached the end of your prayer & meditation");
-		Phone.Settle(500);
+		var me = CydeRio_App.INSTANCE.currentUser; // the app's own user takes both answers
+		Assert.True(Phone.WaitFor(() => me.RawData["last_meditate_date"] != null && me.Coins == 122), "answers not in");
 		Assert.NotNull(Me().RawData["last_meditate_date"]);
 		Assert.Equal(122, Me().Coins); // 120 and the prayer's 2
 		Phone.TapDialog("Yes");
@@ -108,7 +109,9 @@ public class MoreJobTests : AppTest
 
 		Phone.Do(() => Phone.AlarmManager.Cancel(Phone.AlarmManager.Alarms[0].Operation));
 		Phone.Boot();
-		Assert.Equal("Time to pray", Assert.Single(Phone.AlarmManager.Alarms).Operation.Intent.GetStringExtra("notification_message"));
+		var again = Assert.Single(Phone.AlarmManager.Alarms);
+		Assert.Equal("Time to pray", again.Operation.Intent.GetStringExtra("notification_message"));
+		Assert.Equal(Android.App.AlarmManager.IntervalDay, again.Operation.Intent.GetLongExtra("interval", -1)); // still daily
 	}
 
 	[Fact]

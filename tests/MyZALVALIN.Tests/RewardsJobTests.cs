@@ -31,6 +31,7 @@ public class RewardsJobTests : AppTest
 	public void J22_GoalCellShowsProgressEarnGoesToUrl_HudListsBadges()
 	{
 		SignedIn("grace@example.org", "amazing1");
+		See("Prayer Warrior"); // home is built again for the signed-in member
 		Phone.Tap("Prayer Warrior");
 		See("@70 LinearLayout scaleX=0.33");
 		Phone.Tap("Earn");

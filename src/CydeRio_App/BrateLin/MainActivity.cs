@@ -73,6 +73,7 @@ namespace BrateLin
         protected Animation _notificationBounceOut;
         protected Animation _loadingIn;
         protected Animation _loadingOut;
+        protected Timer timerToAnimate, timerToDelete; // held: a timer nothing holds may be collected before it fires
         protected Animation _rewardsAnim;
         protected Animation _rewardsOutAnim;
         protected Animation _animationScaleIn;
@@ -1081,7 +1082,7 @@ namespace BrateLin
                 {
                 _pageToDelete.Visibility = ViewStates.Gone;
 
-                Timer timerToAnimate = new Timer(obj =>
+                timerToDelete = new Timer(obj =>
                 {   
                     RunOnUiThread(() =>
                     {
@@ -1139,7 +1140,7 @@ namespace BrateLin
                 }
             }
 
-            Timer timerToAnimate = new Timer(obj =>
+            timerToAnimate = new Timer(obj =>
             {
                 this.RunOnUiThread(() =>
                 {

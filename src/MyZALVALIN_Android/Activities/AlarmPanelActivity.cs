@@ -132,6 +132,7 @@ namespace BrateLin.Activities
                 
                 mAlarmReceiver.SetRepeatingAlarm(mCalendar.TimeInMillis, AlarmManager.IntervalDay, "myZALVALIN", editTextMessage.Text, url, 0, 1, "alarm");
                 lUser.AppData["main_alarm"] = "on";
+                lUser.AppData["main_alarm_repeat"] = "on";
                 
 
             } else {
