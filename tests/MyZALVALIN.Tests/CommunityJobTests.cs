@@ -110,6 +110,7 @@ public class CommunityJobTests : AppTest
 	public void J12_LikeAndUnlikeAComment()
 	{
 		Open(null, "Why do we pray?");
+		See("It keeps me honest.");   // the comments are in
 		Assert.Equal("0", Text("#ThreadTextView_NumLikes"));   // Ruth's, the newest
 		Phone.Tap("#ThreadTextView_NumLikes");
 		Assert.Equal("1", Text("#ThreadTextView_NumLikes"));
@@ -219,6 +220,7 @@ public class CommunityJobTests : AppTest
 	public void J18_MemberProfile_EmailOnlyWithAMessage_Report()
 	{
 		Open(null, "Why do we pray?");
+		See("It keeps me honest.");   // the comments are in
 		Phone.Tap("#ThreadImageView");   // Ruth's
 		See("Ruth Ames");
 		Phone.Tap("Email user");
