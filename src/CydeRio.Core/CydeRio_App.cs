@@ -16,7 +16,7 @@ namespace CydeRio.Core
         public static CydeRio_App INSTANCE;
         public static bool OPENTONOTIFICATIONS;
 
-        // The signed-in user as SaveUser last kept it (User.ToJson); Init starts from it.
+        // The user, signed in or not, with the app's data, as SaveUser last kept it (User.ToJson); Init starts from it.
         public static string savedUser;
 
         public const int DEVICE_TYPE_ANDROID = 3;
@@ -340,7 +340,7 @@ namespace CydeRio.Core
 
         public virtual void Menu_OnViewAccount()
         {
-            RequireLogin(() => mFlowController.AddFlow(new UpdateAccountFlow(ShowUpdateUserPanelDelegate, this, mServices), true));
+            RequireLogin(() => { mFlowController.AddFlow(new UpdateAccountFlow(ShowUpdateUserPanelDelegate, this, mServices), true); onChangePage?.Invoke(); });
         }
 
         public virtual void Menu_OnViewStore()
@@ -532,7 +532,7 @@ namespace CydeRio.Core
 
         public virtual void SaveUser(User aUser)
         {
-            savedUser = aUser.IsLoggedIn() ? aUser.ToJson().ToString() : null;
+            savedUser = aUser.ToJson().ToString();
         }
 
         public virtual void LoadNotificationCount()

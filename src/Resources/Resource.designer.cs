@@ -119,7 +119,7 @@ namespace BrateLin
             public const int growthGoalsContainer = 2131231279;
             public const int growthGoalsTextView1 = 2131231278;
             public const int helpfragment_image = 2131231292;
-            public const int imageView11 = 2131231232;
+            public const int imageView11 = 2131231235;
             public const int imageView12 = 2131231236;
             public const int imageView4 = 2131231262;
             public const int imageViewBonusIcon = 2131231261;
@@ -216,9 +216,9 @@ namespace BrateLin
             public const int textViewMenuItemSearch = 2131231324;
             public const int textViewQuitChallenge = 2131231219;
             public const int textViewSection = 2131231301;
-            public const int textViewSubTitle = 2131231235;
+            public const int textViewSubTitle = 2131231233;
             public const int textViewTime = 2131231223;
-            public const int textViewTitle = 2131231233;
+            public const int textViewTitle = 2131231232;
             public const int textViewTittleSupport = 2131231333;
             public const int textViewUserName = 2131231317;
             public const int textViewVersion = 2131231338;

@@ -129,6 +129,7 @@ public class CommunityJobTests : AppTest
 		Phone.OpenUrl(Action("PraiseReport"));
 		Comment("She got the job");
 		See("praiseReport('She got the job')");
+		Gone("#addThreadButton");
 		var share = Card(14);
 		Assert.Equal((1, true), (share.GetActionById(8).TotalCompleted, share.GetActionById(13).UserCompleted));
 

@@ -144,9 +144,8 @@ public class ContentJobTests : AppTest
 		var grace = ServerFixture.Session("grace@example.org", "amazing1");
 		SignIn("grace@example.org", "amazing1");
 		See("Logout");
-		Phone.Tap("Tracks");
-		See("initiativesrowbase_nameTV TextView \"Foundations of Faith\"");
-		Phone.Tap("Foundations of Faith");
+		void OpenTrack() { Phone.Tap("Tracks"); See("initiativesrowbase_nameTV TextView \"Foundations of Faith\""); Phone.Tap("Foundations of Faith"); }
+		OpenTrack();
 		See("Comments (0)");
 		Phone.OpenUrl("cyderio_response://button_action?&action=StartIterator");
 		See("Step 1: Grace");
@@ -165,11 +164,17 @@ public class ContentJobTests : AppTest
 		}
 		Assert.True(Ask<Content>(grace, (s, ok, err) => s.GetContent(20, c => ok(c), err.Invoke)).GetActionById(7).UserCompleted);
 
+		Phone.Tap("Home");
+		See("Continue FoF Three steps.");   // home's row for the track
+		OpenTrack();   // the started track, from its row
+		See("Step 3: Church");
 		Phone.Tap("Settings");
 		Phone.TapDialog("Quit Track");
 		See("Today on myZALVALIN");
 		grace.api.ClearUrlCache();
 		Assert.NotNull(ServerFixture.Call<ContentIterator>((ok, err) => grace.GetIterator(id, i => ok(i), err.Invoke)).error);
+		OpenTrack();
+		See("Comments (0)");   // the track's card again, not the quit track
 	}
 
 	[Fact]

@@ -106,6 +106,8 @@ public class MoreJobTests : AppTest
 		See("Time to pray");
 		Phone.OpenNotification();
 		See("Today on myZALVALIN");
+		Phone.Tap("Daily reminder");
+		See("7:30 AM");   // the new app instance keeps the signed-out person's reminder
 
 		Phone.Do(() => Phone.AlarmManager.Cancel(Phone.AlarmManager.Alarms[0].Operation));
 		Phone.Boot();

@@ -134,7 +134,7 @@ public class RewardsJobTests : AppTest
 		Phone.QueueMedia(png);
 		Phone.Tap("Choose photo");
 		See("/files/user1_");
-		Menu("Edit Account");
+		Assert.Contains("Update information", Phone.Screen());   // still on the account page
 		See("Gracie");
 		Phone.Type("New password", "abc12345");
 		Phone.Type("Confirm password", "abc99999");

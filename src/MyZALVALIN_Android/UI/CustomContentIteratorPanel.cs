@@ -31,6 +31,7 @@ namespace CydeRio.Core
         {
             mContentIterator.LinkedContent.GetActionById(7).UnComplete(mContentIterator.LinkedContent.Id);
             mContentIterator.LinkedContent.GetActionById(4).UnComplete(mContentIterator.LinkedContent.Id);
+            CydeRio_Services.INSTANCE.ResetPageStates();
             CydeRio_App.INSTANCE.HideLoadingPanel();
             CydeRio_App.INSTANCE.NavigateToUrl("/" + ((int)CydeRio_Tools.VIEW_MENU).ToString());
         }

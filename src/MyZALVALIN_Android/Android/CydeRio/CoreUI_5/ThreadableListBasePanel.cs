@@ -203,7 +203,7 @@ namespace CydeRio.UI.CoreV5
 			}
 
 			mCustomOnAddThread = onSaveText;
-			ShowAddCommentBox(lComment, aReason, mCustomOnAddThread);
+			ShowAddCommentBox(lComment, aReason, (CydeRio.Core.CHThread aThread) => HideAddCommentBox());
 
             mAddThreadPanel.onAddCHThread += OnCustomThreadAdded;
             mAddThreadPanel.onCancelledAddThread += OnCancelledAddNewThread;
