@@ -167,7 +167,8 @@ namespace Android.Widget
             return true;
         }
 
-        // ---- selection (spinners); ItemSelected comes after the change, on the main looper, as at layout
+        // ---- selection (spinners); ItemSelected comes after the change, on the main looper, at the next layout:
+        // after what was posted with the change (a listener added in a Post still hears the first selection)
         int mSelected = InvalidPosition, mNotified = InvalidPosition;
         bool mCheckPosted;
 
@@ -194,7 +195,7 @@ namespace Android.Widget
         {
             if (!NotifiesSelection || mCheckPosted) return;
             mCheckPosted = true;
-            Post(() =>
+            Post(() => Post(() =>
             {
                 mCheckPosted = false;
                 if (mSelected == mNotified) return;
@@ -202,7 +203,7 @@ namespace Android.Widget
                 if (mSelected >= 0 && mSelected < Count)
                     ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, GetItemView(mSelected), mSelected, RawAdapter.GetItemId(mSelected)));
                 else NothingSelected?.Invoke(this, new NothingSelectedEventArgs(this));
-            });
+            }));
         }
 
         public class ItemClickEventArgs : EventArgs

@@ -100,9 +100,11 @@ namespace StandIn.Device
             var result = new List<string>();
             var cur = new StringBuilder();
             bool quoted = false, any = false;
-            foreach (char c in aLine)
+            for (int i = 0; i < aLine.Length; i++)
             {
-                if (c == '"') { quoted = !quoted; any = true; }
+                char c = aLine[i];
+                // a quote opens only at the start of an argument and closes only at its end; others are kept
+                if (c == '"' && (quoted ? i + 1 == aLine.Length || char.IsWhiteSpace(aLine[i + 1]) : !any)) { quoted = !quoted; any = true; }
                 else if (char.IsWhiteSpace(c) && !quoted) { if (any) result.Add(cur.ToString()); cur.Clear(); any = false; }
                 else { cur.Append(c); any = true; }
             }

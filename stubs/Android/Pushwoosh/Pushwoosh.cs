@@ -88,10 +88,11 @@ namespace Pushwoosh.Notification
         /// <summary>Return true when the app handled the message; otherwise a notification is shown.</summary>
         protected virtual bool OnMessageReceived(PushMessage aMessage) { return false; }
 
-        /// <summary>The person opened the notification: brings the app to the front (the launcher activity if none runs).</summary>
+        /// <summary>The person opened the notification: brings the app to the front (the launcher activity if none runs),
+        /// queued as a start is: the activity resumes after the caller returns.</summary>
         protected virtual void StartActivityForPushMessage(PushMessage aMessage)
         {
-            if (Android.App.ActivityThread.Top != null) Android.App.ActivityThread.BringToFront();
+            if (Android.App.ActivityThread.Top != null) new Handler(Looper.MainLooper).Post(Android.App.ActivityThread.BringToFront);
             else StandIn.Device.Phone.Current.LaunchMain();
         }
 
