@@ -260,10 +260,7 @@ public class CommunityJobTests : AppTest
 		Phone.Tap("@61");
 		See("Provision");
 		Assert.Contains("Guidance", Phone.Screen());
-		// the list page's tag sorts also say "Provision": tap the popup's row
-		var list = (ListView)Phone.Find("#panel").FindViewWithTag("10");
-		Phone.Do(() => list.GetItemViews().Single(v => v.FindViewById<TextView>(BrateLin.Resource.Id.list_row_selectmany_textview).Text == "Provision")
-			.FindViewById(BrateLin.Resource.Id.list_row_selectmany_container).PerformClick());
+		Phone.Tap("Provision"); // the popup's row, over the list page's tag sort of the same name
 		Phone.Tap("Save");
 		Assert.True(SpinWait.SpinUntil(() => Phone.Get(() => CydeRio_App.INSTANCE.currentUser.HasPrefferedTagId(6)), 10000));
 		var me = Look<User>((s, ok, err) => s.GetUserData(1, u => ok(u), err.Invoke));

@@ -26,6 +26,7 @@ public class MoreJobTests : AppTest
 	public void J25_MeditateTimer_KeepsMinutesInRange_PlaysPraysAndTracksTheEnd()
 	{
 		SignIn("grace@example.org", "amazing1");
+		See("Grace Miller"); // the login popup is closed: its own @50 no longer lies over the tab
 		Phone.Tap("@50");
 		See("Prayer & Meditation");
 		Phone.OpenUrl(Action("meditate_get_duration", "&type=2"));

@@ -150,7 +150,8 @@ namespace StandIn.Device
 
         /// <summary>
         /// The shown view named by the target: "#name" an id, "@tag" a tag, otherwise the first view whose id
-        /// name, then tag, then text, then hint is the target (dialogs' views first, then the top window).
+        /// name, then tag, then text, then hint is the target, the top-most first as a finger reaches it (the newest
+        /// dialog's views first, then the top window's, where stacked children lie the later over the earlier).
         /// </summary>
         public View Find(string aTarget) { return Looper.MainLooper.Invoke(() => FindOnUi(aTarget)); }
 
@@ -161,16 +162,19 @@ namespace StandIn.Device
             if (top != null) yield return top.Window.DecorView;
         }
 
-        internal static IEnumerable<View> Shown(View aRoot)
+        /// <summary>The shown views under the root, parents first; aTopFirst: a FrameLayout's or RelativeLayout's children,
+        /// which lie over one another (the later on top), come last first.</summary>
+        internal static IEnumerable<View> Shown(View aRoot, bool aTopFirst = false)
         {
             if (aRoot == null || aRoot.Visibility != ViewStates.Visible) yield break;
             yield return aRoot;
             if (aRoot is AdapterView av)
             {
-                foreach (var item in av.GetItemViews()) foreach (var v in Shown(item)) yield return v;
+                foreach (var item in av.GetItemViews()) foreach (var v in Shown(item, aTopFirst)) yield return v;
             }
             else if (aRoot is ViewGroup g)
-                for (int i = 0; i < g.ChildCount; i++) foreach (var v in Shown(g.GetChildAt(i))) yield return v;
+                for (int i = 0, n = g.ChildCount; i < n; i++)
+                    foreach (var v in Shown(g.GetChildAt(aTopFirst && (g is FrameLayout || g is RelativeLayout) ? n - 1 - i : i), aTopFirst)) yield return v;
         }
 
         internal static string IdName(View v)
@@ -182,7 +186,7 @@ namespace StandIn.Device
 
         View FindOnUi(string aTarget)
         {
-            var all = Roots().SelectMany(Shown).ToList();
+            var all = Roots().SelectMany(r => Shown(r, true)).ToList();
             if (aTarget.StartsWith("#")) return all.FirstOrDefault(v => IdName(v) == aTarget.Substring(1));
             if (aTarget.StartsWith("@")) return all.FirstOrDefault(v => v.Tag?.ToString() == aTarget.Substring(1));
             return all.FirstOrDefault(v => IdName(v) == aTarget)
@@ -273,7 +277,7 @@ namespace StandIn.Device
 
         AdapterView FindList(string aList)
         {
-            var v = aList == null ? Roots().SelectMany(Shown).OfType<AdapterView>().FirstOrDefault() : Need(aList);
+            var v = aList == null ? Roots().SelectMany(r => Shown(r, true)).OfType<AdapterView>().FirstOrDefault() : Need(aList);
             return v as AdapterView ?? throw new InvalidOperationException("no list " + (aList ?? "on the screen"));
         }
 
@@ -309,7 +313,7 @@ namespace StandIn.Device
             Do(() =>
             {
                 var web = aWebView != null ? Need(aWebView) as Android.Webkit.WebView
-                    : Roots().Reverse().SelectMany(Shown).OfType<Android.Webkit.WebView>().LastOrDefault();
+                    : Roots().Reverse().SelectMany(r => Shown(r)).OfType<Android.Webkit.WebView>().LastOrDefault();
                 if (web == null) throw new InvalidOperationException("no web view on the screen");
                 web.OpenUrl(aUrl);
             });
