@@ -95,6 +95,26 @@ namespace Android.Support.V4.View
         /// <summary>The device swipes to the next (+1) or previous (-1) page.</summary>
         public void Swipe(int direction) { SetCurrentItem(mCurrent + Math.Sign(direction), true); }
 
+        public const int ScrollStateIdle = 0, ScrollStateDragging = 1, ScrollStateSettling = 2;
+        float mDownX;
+
+        /// <summary>A finger's drag across the pager: dragging, then settling one page on (a drag to the left shows the
+        /// next page: PageSelected, then PageScrolled when it is laid out), then idle.</summary>
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            if (e.Action == MotionEventActions.Down) mDownX = e.GetX();
+            else if (e.Action == MotionEventActions.Move) ScrollState(ScrollStateDragging);
+            else if (e.Action == MotionEventActions.Up)
+            {
+                ScrollState(ScrollStateSettling);
+                Swipe(Math.Sign(mDownX - e.GetX()));
+                Post(() => ScrollState(ScrollStateIdle));
+            }
+            return true;
+        }
+
+        void ScrollState(int state) { PageScrollStateChanged?.Invoke(this, new PageScrollStateChangedEventArgs(state)); }
+
         void SchedulePopulate()
         {
             if (mPopulatePosted) return;

@@ -16,6 +16,7 @@ namespace StandIn.Device
   type <target> <text>        type text into a field (replaces its text)
   enter <target>              press the keyboard's action key (Search, Done) in a text field
   pull <target>               pull a list down to refresh it
+  swipe <target> [left|right] swipe a view pager a page: left (default) to the next page, right to the previous
   item <list|-> <pos|text>    tap a list item by position or by text it shows (- = first list)
   back                        the back key
   dialog <button|item>        tap a button or item of the top dialog
@@ -77,6 +78,7 @@ namespace StandIn.Device
                     }
                 case "enter": p.Enter(Arg(a, 1)); return true;
                 case "pull": p.Pull(Arg(a, 1)); return true;
+                case "swipe": p.Swipe(Arg(a, 1), Opt(a, 2) == "right"); return true;
                 case "back": p.Back(); return true;
                 case "dialog": p.TapDialog(string.Join(" ", a.GetRange(1, a.Count - 1))); return true;
                 case "open": p.OpenUrl(Arg(a, 1), Opt(a, 2)); return true;

@@ -237,14 +237,27 @@ namespace StandIn.Device
             });
         }
 
+        /// <summary>The shown view named by the target, or the nearest parent of it, that is a T.</summary>
+        T Holding<T>(string aTarget, string aCan) where T : View
+        {
+            for (View v = Need(aTarget); v != null; v = v.Parent as View) if (v is T t) return t;
+            throw new InvalidOperationException("\"" + aTarget + "\" can't be " + aCan);
+        }
+
         /// <summary>Pulls down to refresh the list named by the target (its pull-to-refresh layout).</summary>
-        public void Pull(string aTarget)
+        public void Pull(string aTarget) { Do(() => Holding<Android.Support.V4.Widget.SwipeRefreshLayout>(aTarget, "pulled to refresh").PerformRefresh()); }
+
+        /// <summary>Swipes the view pager named by the target (or holding it): a finger's down, move and up across it,
+        /// to the left (the next page) or to the right (the previous page).</summary>
+        public void Swipe(string aTarget, bool aToRight = false)
         {
             Do(() =>
             {
-                View v = Need(aTarget);
-                while (v != null && !(v is Android.Support.V4.Widget.SwipeRefreshLayout)) v = v.Parent as View;
-                ((Android.Support.V4.Widget.SwipeRefreshLayout)v ?? throw new InvalidOperationException("\"" + aTarget + "\" can't be pulled to refresh")).PerformRefresh();
+                var pager = Holding<Android.Support.V4.View.ViewPager>(aTarget, "swiped");
+                float from = aToRight ? 100 : 300, to = 400 - from;
+                pager.DispatchTouchEvent(new MotionEvent(MotionEventActions.Down, from, 100));
+                pager.DispatchTouchEvent(new MotionEvent(MotionEventActions.Move, 200, 100));
+                pager.DispatchTouchEvent(new MotionEvent(MotionEventActions.Up, to, 100));
             });
         }
 
