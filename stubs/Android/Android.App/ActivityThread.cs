@@ -24,6 +24,8 @@ namespace Android.App
         internal static Activity[] Stack { get { lock (sStack) return sStack.ToArray(); } }
         internal static Activity Top { get { lock (sStack) return sStack.LastOrDefault(); } }
         internal static Intent[] ExternalIntents { get { lock (sExternal) return sExternal.ToArray(); } }
+        /// <summary>The outside activity the app started, while it is in front (until back or its answer returns to the app).</summary>
+        internal static Intent ExternalInFront { get; private set; }
 
         internal static bool IsNoHistory(Activity a)
         {
@@ -43,6 +45,7 @@ namespace Android.App
             {
                 // meant for another app: kept for the device to show; a result may be given back by the device
                 lock (sExternal) sExternal.Add(aIntent);
+                ExternalInFront = aIntent;
                 sPendingExternal = aResultTo != null && aRequestCode >= 0 ? (aResultTo, aRequestCode) : ((Activity, int)?)null;
                 return;
             }
@@ -124,6 +127,7 @@ namespace Android.App
         {
             var pending = sPendingExternal;
             sPendingExternal = null;
+            ExternalInFront = null;
             if (pending == null || pending.Value.to.IsDestroyed) return false;
             pending.Value.to.PerformActivityResult(pending.Value.code, aResult, aData);
             return true;
@@ -160,6 +164,7 @@ namespace Android.App
             foreach (var a in Stack.Reverse()) { try { Destroy(a); } catch { } }
             lock (sExternal) sExternal.Clear();
             sPendingExternal = null;
+            ExternalInFront = null;
             InBackground = false;
         }
     }

@@ -294,12 +294,14 @@ namespace StandIn.Device
             return v as AdapterView ?? throw new InvalidOperationException("no list " + (aList ?? "on the screen"));
         }
 
-        /// <summary>The back key: closes the top dialog, else the focused view sees it before the keyboard (OnKeyPreIme),
+        /// <summary>The back key: closes the outside activity in front (returning to the app, Canceled to a waiting
+        /// activity), else the top dialog, else the focused view sees it before the keyboard (OnKeyPreIme),
         /// a shown keyboard takes it (hides), else it goes to the top activity.</summary>
         public void Back()
         {
             Do(() =>
             {
+                if (ActivityThread.ExternalInFront != null) { ActivityThread.AnswerExternal(Result.Canceled, null); return; }
                 var d = Dialog.Showing.LastOrDefault();
                 if (d != null) { d.OnBackPressed(); return; }
                 var top = Top;

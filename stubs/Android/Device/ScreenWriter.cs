@@ -1,6 +1,7 @@
 // Stand-in for the phone's display (StandIn.Device): draws the top window as text, one shown view
 // a line, indented: #id-name or @tag, type, "text" or hint; list items; a web view's title, text,
-// links and last scripts; then the open dialogs, the status-bar notifications and the last toast.
+// links and last scripts (while an outside activity the app started is in front, one line for it instead);
+// then the open dialogs, the status-bar notifications and the last toast.
 using System;
 using System.Linq;
 using System.Net;
@@ -20,6 +21,8 @@ namespace StandIn.Device
             var top = aPhone.Top;
             if (top == null) sb.AppendLine("(the app is closed)");
             else if (aPhone.InBackground) sb.AppendLine("(home screen; the app is in the background: " + top.GetType().Name + ")");
+            else if (ActivityThread.ExternalInFront is Android.Content.Intent x)
+                sb.AppendLine("(an outside activity is in front; back or answer returns to the app: " + x.ToString().Replace("\n", "\\n") + ")");
             else
             {
                 sb.AppendLine("== " + top.GetType().Name + " \"" + top.Label + "\" ==");
