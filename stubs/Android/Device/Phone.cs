@@ -150,7 +150,8 @@ namespace StandIn.Device
 
         /// <summary>
         /// The shown view named by the target: "#name" an id, "@tag" a tag, otherwise the first view whose id
-        /// name, then tag, then text, then hint is the target (dialogs' views first, then the top window).
+        /// name, then tag, then text, then hint is the target, the top-most first as a finger reaches it (the newest
+        /// dialog's views first, then the top window's, where stacked children lie the later over the earlier).
         /// </summary>
         public View Find(string aTarget) { return Looper.MainLooper.Invoke(() => FindOnUi(aTarget)); }
 
@@ -161,16 +162,19 @@ namespace StandIn.Device
             if (top != null) yield return top.Window.DecorView;
         }
 
-        internal static IEnumerable<View> Shown(View aRoot)
+        /// <summary>The shown views under the root, parents first; aTopFirst: a FrameLayout's or RelativeLayout's children,
+        /// which lie over one another (the later on top), come last first.</summary>
+        internal static IEnumerable<View> Shown(View aRoot, bool aTopFirst = false)
         {
             if (aRoot == null || aRoot.Visibility != ViewStates.Visible) yield break;
             yield return aRoot;
             if (aRoot is AdapterView av)
             {
-                foreach (var item in av.GetItemViews()) foreach (var v in Shown(item)) yield return v;
+                foreach (var item in av.GetItemViews()) foreach (var v in Shown(item, aTopFirst)) yield return v;
             }
             else if (aRoot is ViewGroup g)
-                for (int i = 0; i < g.ChildCount; i++) foreach (var v in Shown(g.GetChildAt(i))) yield return v;
+                for (int i = 0, n = g.ChildCount; i < n; i++)
+                    foreach (var v in Shown(g.GetChildAt(aTopFirst && (g is FrameLayout || g is RelativeLayout) ? n - 1 - i : i), aTopFirst)) yield return v;
         }
 
         internal static string IdName(View v)
@@ -182,7 +186,7 @@ namespace StandIn.Device
 
         View FindOnUi(string aTarget)
         {
-            var all = Roots().SelectMany(Shown).ToList();
+            var all = Roots().SelectMany(r => Shown(r, true)).ToList();
             if (aTarget.StartsWith("#")) return all.FirstOrDefault(v => IdName(v) == aTarget.Substring(1));
             if (aTarget.StartsWith("@")) return all.FirstOrDefault(v => v.Tag?.ToString() == aTarget.Substring(1));
             return all.FirstOrDefault(v => IdName(v) == aTarget)
@@ -233,14 +237,27 @@ namespace StandIn.Device
             });
         }
 
+        /// <summary>The shown view named by the target, or the nearest parent of it, that is a T.</summary>
+        T Holding<T>(string aTarget, string aCan) where T : View
+        {
+            for (View v = Need(aTarget); v != null; v = v.Parent as View) if (v is T t) return t;
+            throw new InvalidOperationException("\"" + aTarget + "\" can't be " + aCan);
+        }
+
         /// <summary>Pulls down to refresh the list named by the target (its pull-to-refresh layout).</summary>
-        public void Pull(string aTarget)
+        public void Pull(string aTarget) { Do(() => Holding<Android.Support.V4.Widget.SwipeRefreshLayout>(aTarget, "pulled to refresh").PerformRefresh()); }
+
+        /// <summary>Swipes the view pager named by the target (or holding it): a finger's down, move and up across it,
+        /// to the left (the next page) or to the right (the previous page).</summary>
+        public void Swipe(string aTarget, bool aToRight = false)
         {
             Do(() =>
             {
-                View v = Need(aTarget);
-                while (v != null && !(v is Android.Support.V4.Widget.SwipeRefreshLayout)) v = v.Parent as View;
-                ((Android.Support.V4.Widget.SwipeRefreshLayout)v ?? throw new InvalidOperationException("\"" + aTarget + "\" can't be pulled to refresh")).PerformRefresh();
+                var pager = Holding<Android.Support.V4.View.ViewPager>(aTarget, "swiped");
+                float from = aToRight ? 100 : 300, to = 400 - from;
+                pager.DispatchTouchEvent(new MotionEvent(MotionEventActions.Down, from, 100));
+                pager.DispatchTouchEvent(new MotionEvent(MotionEventActions.Move, 200, 100));
+                pager.DispatchTouchEvent(new MotionEvent(MotionEventActions.Up, to, 100));
             });
         }
 
@@ -273,16 +290,18 @@ namespace StandIn.Device
 
         AdapterView FindList(string aList)
         {
-            var v = aList == null ? Roots().SelectMany(Shown).OfType<AdapterView>().FirstOrDefault() : Need(aList);
+            var v = aList == null ? Roots().SelectMany(r => Shown(r, true)).OfType<AdapterView>().FirstOrDefault() : Need(aList);
             return v as AdapterView ?? throw new InvalidOperationException("no list " + (aList ?? "on the screen"));
         }
 
-        /// <summary>The back key: closes the top dialog, else the focused view sees it before the keyboard (OnKeyPreIme),
+        /// <summary>The back key: closes the outside activity in front (returning to the app, Canceled to a waiting
+        /// activity), else the top dialog, else the focused view sees it before the keyboard (OnKeyPreIme),
         /// a shown keyboard takes it (hides), else it goes to the top activity.</summary>
         public void Back()
         {
             Do(() =>
             {
+                if (ActivityThread.ExternalInFront != null) { ActivityThread.AnswerExternal(Result.Canceled, null); return; }
                 var d = Dialog.Showing.LastOrDefault();
                 if (d != null) { d.OnBackPressed(); return; }
                 var top = Top;
@@ -309,7 +328,7 @@ namespace StandIn.Device
             Do(() =>
             {
                 var web = aWebView != null ? Need(aWebView) as Android.Webkit.WebView
-                    : Roots().Reverse().SelectMany(Shown).OfType<Android.Webkit.WebView>().LastOrDefault();
+                    : Roots().Reverse().SelectMany(r => Shown(r)).OfType<Android.Webkit.WebView>().LastOrDefault();
                 if (web == null) throw new InvalidOperationException("no web view on the screen");
                 web.OpenUrl(aUrl);
             });
