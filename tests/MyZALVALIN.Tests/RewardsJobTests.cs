@@ -124,18 +124,19 @@ public class RewardsJobTests : AppTest
 	public void J24_AccountFilledSavedShownInHud_PhotoUploaded_PasswordMismatchSendsNothing()
 	{
 		SignedIn("grace@example.org", "amazing1");
+		See("Prayer Warrior"); // home, built again for the member, hooks its login handler when loaded
 		Menu("Edit Account");
 		See("grace@example.org");
 		Phone.Type("First name", "Gracie");
-		Phone.Tap("Update information");
-		See("#textViewUserName TextView \"Gracie Miller\"");
 		string png = Path.Combine(Path.GetTempPath(), "j24-photo.png");
 		File.WriteAllBytes(png, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
 		Phone.QueueMedia(png);
 		Phone.Tap("Choose photo");
 		See("/files/user1_");
 		Assert.Contains("Update information", Phone.Screen());   // still on the account page
-		See("Gracie");
+		Assert.Contains("@50 EditText \"Gracie\"", Phone.Screen());   // the typed name outlives the photo
+		Phone.Tap("Update information");
+		See("#textViewUserName TextView \"Gracie Miller\"");
 		Phone.Type("New password", "abc12345");
 		Phone.Type("Confirm password", "abc99999");
 		Phone.Tap("Update information");

@@ -42,7 +42,15 @@ namespace CydeRio.Core
         public virtual void Panel_OnTakePicture(byte[] aImage)
         {
             mApp.ShowLoadingPanel("Uploading Photo");
-            mServices.UploadUserImage(aImage, OnUpdate_OnComplete, OnUpdate_OnError);
+            mServices.UploadUserImage(aImage, OnUpload_OnComplete, OnUpdate_OnError);
+        }
+
+        // A new photo redraws only the photo, so what the person has typed stays on the page.
+        public virtual void OnUpload_OnComplete(User aUser)
+        {
+            mApp.ChangeAndHideLoadingPanel("Account Updated", 1000);
+            mApp.SaveUser(aUser);
+            mPanel.SetUserIcon(aUser);
         }
 
         public virtual void Panel_OnMergeWithFacebook(string aToken)
