@@ -33,6 +33,7 @@ namespace CydeRio.UI.CoreV5
         protected int mPageId = 0;
 
         protected string mInitialTag;
+        protected string mSearchString;
 
         protected List<User> mUsers;
 
@@ -74,8 +75,8 @@ namespace CydeRio.UI.CoreV5
 
         private void OnClearPressed(object sender, EventArgs e)
         {
-            mClickableImage.Visibility = ViewStates.Gone;
             OnSearchForUsers(null);
+            mClickableImage.Visibility = ViewStates.Gone;
             mSearchText.Text = "";
         }
 
@@ -147,6 +148,7 @@ namespace CydeRio.UI.CoreV5
         {
             mCanLoadMore = false;
             mDataLoaded = false;
+            mSearchString = aSearch;
 
             CydeRio_App.INSTANCE.ShowLoadingPanel("Loading");
         }
@@ -233,7 +235,7 @@ namespace CydeRio.UI.CoreV5
             if (aMessage.IndexOf("load_more") > -1)
             {
                 mPageId += 1;
-                LoadUsers();
+                LoadUsers(mSearchString);
             }
 
             if (aMessage.IndexOf("view_user") > -1)

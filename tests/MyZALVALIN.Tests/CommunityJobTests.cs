@@ -252,6 +252,23 @@ public class CommunityJobTests : AppTest
 	}
 
 	[Fact]
+	public void J19_MembersList_AnEmptyTagClearsTheList_AFailedPageIsReported()
+	{
+		var ruth = ServerFixture.Session("ruth@example.org", "kindness3");
+		ServerFixture.Call<JToken>((ok, err) => ruth.api.Request(CydeRio_Api.API_USER_SYNCTAGSOFTYPE,
+			new Dictionary<string, string> { ["tags"] = "", ["tag_type"] = "2" }, r => ok(r))); // Ruth leaves Bible Study: it has no members
+		Open(null, "Why do we pray?");
+		Phone.OpenUrl("internal://12/Leaderboards?tag_id=2");
+		See("\"user_firstname\":\"Sam\"");
+		Phone.TapItem("@60", "Bible Study");
+		See("\"tag_name\":\"Bible Study\",\"tag_type\":2,\"tag_preferred\":false},true,[]");
+
+		Backend.Server.StopAsync().GetAwaiter().GetResult(); // the network is gone: the next page fails
+		Phone.OpenUrl("cyderio_response://load_more");
+		Gone("\"Loading\""); // the failure is reported and the loading panel hides
+	}
+
+	[Fact]
 	public void J20_SubscribeToPrayerCategories()
 	{
 		SignIn("grace@example.org", "amazing1");

@@ -42,6 +42,7 @@ namespace CydeRio.UI.CoreV5
 	
 		protected int mPageId;
 		protected string mInitialTag;
+		protected string mSearchString;
 		protected List<UserList> mUserLists;
 		
 
@@ -72,8 +73,8 @@ namespace CydeRio.UI.CoreV5
 			mClickableImage.SetImageResource(Resource.Drawable.hovers_nav_back);
 			mClickableImage.Click += (sender, e) =>
 			{
-				mClickableImage.Visibility = ViewStates.Gone;
 				OnSearchForUsers(null);
+				mClickableImage.Visibility = ViewStates.Gone;
 				mSearchText.Text = "";
 			};
 			mClickableImage.Visibility = ViewStates.Gone;
@@ -149,6 +150,7 @@ namespace CydeRio.UI.CoreV5
 		{
 			mCanLoadMore = false;
 			mDataLoaded = false;
+			mSearchString = aSearch;
 			CydeRio_App.INSTANCE.ShowLoadingPanel("Loading");
 		}
 
@@ -160,8 +162,8 @@ namespace CydeRio.UI.CoreV5
 			{
 				mCanLoadMore = true;
 				mUserLists.AddRange(aList);
-				AsyncWebSetContent();
 			}
+			AsyncWebSetContent();
 		}
 
 		protected virtual void LoadUserLists_OnError(string aError)
@@ -196,6 +198,13 @@ namespace CydeRio.UI.CoreV5
 				CydeRio_Tools.RunOnUIThread(() =>
 				{
 					SendContentToJavascript(true, json, aClearFeed);
+				});
+			}
+			else
+			{
+				CydeRio_Tools.RunOnUIThread(() =>
+				{
+					SendContentToJavascript(false, "[]", aClearFeed);
 				});
 			}
 		}
@@ -247,7 +256,7 @@ namespace CydeRio.UI.CoreV5
 			if (aMessage.IndexOf("load_more") > -1)
 			{
 				mPageId++;
-				LoadLists();
+				LoadUserLists(mSearchString);
 			}
 			if (aMessage.IndexOf("view_list") > -1)
 			{

@@ -201,6 +201,7 @@ namespace CydeRio.UI.CoreV5
         
 		protected virtual void LoadUsers_OnError(String aError)
 		{
+			CydeRio_App.INSTANCE.ChangeAndHideLoadingPanel(aError, 3000);
 		}
 
 		protected virtual void AsyncWebSetContent()
@@ -229,6 +230,13 @@ namespace CydeRio.UI.CoreV5
 				CydeRio_Tools.RunOnUIThread(() =>
 					{
 						SendContentToJavascript(true, json, aClearFeed);
+					});
+			}
+			else
+			{
+				CydeRio_Tools.RunOnUIThread(() =>
+					{
+						SendContentToJavascript(false, "[]", aClearFeed);
 					});
 			}
 		}
