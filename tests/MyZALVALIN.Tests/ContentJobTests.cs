@@ -1,3 +1,5 @@
+using System.Globalization;
+using Android.Content;
 using Android.Support.V4.Widget;
 using Android.Views.InputMethods;
 using Android.Webkit;
@@ -80,6 +82,28 @@ public class ContentJobTests : AppTest
 
 		Phone.TapItem("@75", "Commented On");
 		See("Log in");
+	}
+
+	[Fact]
+	public void J6_ContentListWebview_ACommaDecimalLocaleKeepsTheScrollOffset()
+	{
+		// no route opens the web view list panel: the hub hosts it as it hosts a page
+		var hub = BrateLin.ProjectMainActivity.PINSTANCE;
+		Phone.Do(() => hub.LocalActivityManager.StartActivity("ContentListWebviewPanel", new Intent(hub, typeof(CydeRio.UI.CoreV5.ContentListWebviewPanel))));
+		var panel = Phone.Get(() => (CydeRio.UI.CoreV5.ContentListWebviewPanel)hub.LocalActivityManager.GetActivity("ContentListWebviewPanel"));
+		Phone.Do(() => panel.SetContentView(BrateLin.Resource.Layout.ContentListWebviewPanel));
+		Phone.Do(() => panel.SetOptions(new[] { "Project.js" }, new[] { "Project.css" }, "", new List<string> { "Resources" }, null, "webview-list", false, false, false));
+		var web = Phone.Get(() => BrateLin.Utils.CastedViewWithTag<BrateLin.SwipeableWebView>(panel, 80));
+		var culture = Phone.Get(() => CultureInfo.CurrentCulture);
+		try
+		{
+			Phone.Do(() => CultureInfo.CurrentCulture = new CultureInfo("de-DE"));
+			Phone.Do(() => web.OpenUrl("cyderio_response://navigate_to_url?&url=/2/10&scrollOffset=12.5&lastId=10"));
+			Phone.Do(() => panel.SetContent(new List<Content>()));
+		}
+		finally { Phone.Do(() => CultureInfo.CurrentCulture = culture); }
+		Assert.Equal(12.5f, Phone.Get(() => CydeRio_Services.INSTANCE.GetPageState("webview-list").LastScroll));
+		Assert.Contains("scrollToId(10,12.5)", web.Scripts.Last());
 	}
 
 	[Fact]

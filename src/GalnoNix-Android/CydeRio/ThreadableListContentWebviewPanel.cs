@@ -61,7 +61,7 @@ namespace CydeRio.UI.CoreV5
 					{
 						typeJson += "{name:'" + typ.Lang + "',value:" + ((int)typ.SourceComment).ToString() + "},";
 					}
-					typeJson = typeJson.Substring(0, typeJson.Length - 1);
+					typeJson = typeJson.TrimEnd(',');
 					typeJson += "]";
 				}
 				else

@@ -229,7 +229,7 @@ namespace CydeRio.UI.CoreV5
 				pageState.LastSource = 0;
 			}
 
-			if(mLastSort != null && mSortOptions != null)
+			if(mLastSort != null && mSortOptions != null && mSortOptions.Contains(mLastSort))
 			{
 				pageState.LastSource = mSortOptions.IndexOf(mLastSort);
 			}

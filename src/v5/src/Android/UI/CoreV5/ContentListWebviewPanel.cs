@@ -277,7 +277,7 @@ namespace CydeRio.UI.CoreV5
 					PageState pageState = CydeRio_Services.INSTANCE.GetPageState(mCacheString);
 					if (aClearFeed && pageState.LastId != 0)
 					{
-						CydeRio_Tools.EvaluateJavascript("if(window.scrollToId != null){ window.scrollToId(" + pageState.LastId.ToString() + "," + pageState.LastScroll.ToString() + "); }", mWebView);
+						CydeRio_Tools.EvaluateJavascript("if(window.scrollToId != null){ window.scrollToId(" + pageState.LastId.ToString() + "," + pageState.LastScroll.ToString(System.Globalization.CultureInfo.InvariantCulture) + "); }", mWebView);
 					}
 					mCanLoadMore = aCanLoadMore;
 				});
@@ -328,13 +328,13 @@ namespace CydeRio.UI.CoreV5
 			{
 						
 				PageState pageState = CydeRio_Services.INSTANCE.GetPageState(mCacheString);
-				if(mLastSort != null)
+				if(mLastSort != null && mSortOptions != null && mSortOptions.Contains(mLastSort))
 				{
 					pageState.LastSource = mSortOptions.IndexOf(mLastSort);
 				}
 				if (aParams["scrollOffset"] != null)
 				{
-					pageState.LastScroll = float.Parse(aParams["scrollOffset"]);
+					pageState.LastScroll = float.Parse(aParams["scrollOffset"], System.Globalization.CultureInfo.InvariantCulture);
 				}
 				if (aParams["lastId"] != null)
 				{
