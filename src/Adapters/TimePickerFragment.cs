@@ -33,6 +33,10 @@ namespace BrateLin
 
         public override Dialog OnCreateDialog(Bundle savedInstanceState)
         {
+            if (mCalendar == null)
+            {
+                mCalendar = Calendar.GetInstance(new Java.Util.Locale("en"));
+            }
             int lHour = mCalendar.Get(CalendarField.HourOfDay);
             int lMinute = mCalendar.Get(CalendarField.Minute);
             // Create a new instance of TimePickerDialog and return it

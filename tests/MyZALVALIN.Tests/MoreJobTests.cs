@@ -1,4 +1,5 @@
 using System.Text;
+using Android.Views.InputMethods;
 using Android.Webkit;
 using Newtonsoft.Json.Linq;
 using CydeRio.Core;
@@ -58,6 +59,7 @@ public class MoreJobTests : AppTest
 		See("Journal Entries");
 		Phone.OpenUrl(Action("new_journal"));
 		See("New Journal Entry");
+		Assert.True(Phone.WaitFor(() => InputMethodManager.IsKeyboardShown), "no keyboard for the new entry");
 		Phone.Type("Write your entry", "Grateful today");
 		Phone.Tap("Save");
 		Assert.Contains("window.newJournal('" + B64("Grateful today") + "')", string.Join("\n", Scripts()));
@@ -90,6 +92,18 @@ public class MoreJobTests : AppTest
 		Assert.DoesNotContain("station=", Phone.Screen());
 		Phone.Tap("#radioplayerview_player_rl");
 		See("station=country");
+	}
+
+	[Fact]
+	public void J27_Radio_ClosedWithTheApp_StopsAskingItsPage()
+	{
+		Phone.Tap("#radioplayerview_player_rl");
+		See("station=praise");
+		var radio = (WebView)Phone.Find("#radioPlayerWebView");
+		Phone.Do(() => Phone.Top.Finish());   // the app's screen is closed, the radio inside it destroyed
+		int asked = Phone.Get(() => radio.Scripts.Count);
+		Thread.Sleep(3000);   // past the radio's 2.5 s poll
+		Assert.Equal(asked, Phone.Get(() => radio.Scripts.Count));
 	}
 
 	[Fact]

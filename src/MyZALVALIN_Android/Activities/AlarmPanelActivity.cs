@@ -115,6 +115,8 @@ namespace BrateLin.Activities
             
             Calendar currentCalendar = Calendar.GetInstance(new Java.Util.Locale("en"));
 
+            mCalendar.Set(CalendarField.Year, currentCalendar.Get(CalendarField.Year));
+            mCalendar.Set(CalendarField.Month, currentCalendar.Get(CalendarField.Month));
             mCalendar.Set(CalendarField.DayOfMonth, currentCalendar.Get(CalendarField.DayOfMonth));
 
             lUser.AppData["main_alarm_time"] = mCalendar.TimeInMillis.ToString();

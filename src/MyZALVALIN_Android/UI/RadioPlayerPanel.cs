@@ -154,6 +154,14 @@ namespace CydeRio.Core
         {
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            mRefreshTimer.Stop();
+            mRefreshTimer = null;
+            CydeRio_App.INSTANCE.onNavigateToUrl -= NavigatingToUrl;
+        }
+
         public override void OnBackPressed()
         {
             ProjectMainActivity.PINSTANCE.OnBackPressed();

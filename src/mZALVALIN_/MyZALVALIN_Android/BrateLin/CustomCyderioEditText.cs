@@ -31,15 +31,15 @@ namespace BrateLin
 
         public CydeRioEditText(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
         {
-
+            CustomStuff();
         }
         public CydeRioEditText(Context context, IAttributeSet attrs) : base(context, attrs)
         {
-
+            CustomStuff();
         }
         public CydeRioEditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
         {
-
+            CustomStuff();
         }
         protected CydeRioEditText(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
         {
@@ -47,7 +47,7 @@ namespace BrateLin
         }
         public CydeRioEditText(Context context) : base(context)
         {
-
+            CustomStuff();
         }
 
 
