@@ -187,7 +187,7 @@ namespace BrateLin
 
 				intent.SetDataAndType(uri, "image/*");
 				intent.SetFlags(ActivityFlags.NewTask);
-				intent.SetFlags(ActivityFlags.GrantReadUriPermission);
+				intent.AddFlags(ActivityFlags.GrantReadUriPermission);
 
 				ProjectMainActivity.PINSTANCE.StartActivity(intent);
 			}

@@ -72,7 +72,9 @@ namespace BrateLin
 			mView = inflater.Inflate(Resource.Layout.cell_explore_all_3DMode_PERSIST, container, false);
 
 			mView.Click += (object sender, EventArgs e) => {
-				mOnSelectContent(mContent);
+				if (mOnSelectContent != null) {
+					mOnSelectContent(mContent);
+				}
 			};
 
 
