@@ -107,6 +107,39 @@ public class CommunityJobTests : AppTest
 	}
 
 	[Fact]
+	public void J11_CancelledReplyLeavesTheNextCommentTopLevel()
+	{
+		Open(null, "Why do we pray?");
+		See("It keeps me honest.");
+		Phone.Tap("Reply");
+		Phone.Back();   // the empty reply box closes
+		Phone.Tap("Add a comment");
+		Comment("A word of my own");
+		See("Comments (4)");
+		Assert.Equal("A word of my own", Threads(1)[0].Description);
+	}
+
+	[Fact]
+	public void J11_RemovedPhotoIsNotPosted()
+	{
+		Open(null, "Why do we pray?");
+		Phone.Tap("Add a comment");
+		var photo = Path.Combine(Path.GetTempPath(), "j11-" + Guid.NewGuid() + ".png");
+		File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
+		Phone.QueueMedia(photo);
+		Phone.Tap("#addThreadPhotoButton");
+		Phone.TapDialog("Choose Photo");
+		Gone("#addThreadPhotoButton");
+		Phone.Tap("@37");   // the picked photo
+		Phone.TapDialog("Remove");
+		See("#addThreadPhotoButton");
+		Comment("Words only");
+		See("Comments (4)");
+		var added = Threads(1)[0];
+		Assert.Equal(("Words only", ""), (added.Description, added.Image ?? ""));
+	}
+
+	[Fact]
 	public void J12_LikeAndUnlikeAComment()
 	{
 		Open(null, "Why do we pray?");

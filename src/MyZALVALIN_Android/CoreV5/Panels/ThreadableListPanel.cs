@@ -179,6 +179,7 @@ namespace CydeRio.UI.CoreV5
                 mAddCommentView.Visibility = ViewStates.Gone;
 
                 mParentThreads = new List<CHThread>();
+                mAdapter.Threads = mParentThreads;
                 mAdapter.NotifyDataSetChanged();
             }
             else

@@ -297,7 +297,7 @@ namespace CydeRio.UI.CoreV5
 
 		public virtual void HideUserTagList()
 		{
-			mWebView.Visibility = Android.Views.ViewStates.Invisible;
+			if (mWebView != null) mWebView.Visibility = Android.Views.ViewStates.Invisible;
 			mTagging = false;
 			CydeRio.Core.CydeRio_Tools.EvaluateJavascript("window.endList();", mWebView);
 		}
@@ -440,7 +440,7 @@ namespace CydeRio.UI.CoreV5
 
 		protected void onTextChanged()
 		{
-			if(Confg.MAX_COMMENT_LENGTH_ENABLED)
+			if(Confg.MAX_COMMENT_LENGTH_ENABLED && mCharacterLimit != null)
 			{
 				mCharacterLimit.Text = mEditTextView.Text.Length + "/" + Confg.MAX_COMMENT_LENGTH;
 			}
@@ -551,6 +551,8 @@ namespace CydeRio.UI.CoreV5
 
 		protected virtual void RemoveCommentImage()
 		{
+			mBitmapData = null;
+
 			CydeRio.Core.CydeRio_Tools.RunOnUIThread(() =>{
 				
 				if (mLoadedImage != null)
@@ -575,7 +577,7 @@ namespace CydeRio.UI.CoreV5
 				switch(innerargs.Which)
 				{
 					case 0:
-						mCommentToAdd.Image = "";
+						if (mCommentToAdd != null) mCommentToAdd.Image = "";
 						RemoveCommentImage();
 						break;
 

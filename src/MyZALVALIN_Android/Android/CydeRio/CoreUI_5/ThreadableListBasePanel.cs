@@ -131,6 +131,7 @@ namespace CydeRio.UI.CoreV5
                     lThread.Description = (String)CydeRio.Core.CydeRio_App.INSTANCE.currentUser.AppData[lDraftKey];
                     CydeRio.Core.CydeRio_App.INSTANCE.currentUser.AppData.Remove(lDraftKey);
                 }
+                mParentThread = null;
                 ShowAddCommentBox(lThread, "Add", OnSubmitNewComment);
             } else {
                 CydeRio.Core.CydeRio_App.INSTANCE.RequireLogin (() => {
@@ -241,6 +242,8 @@ namespace CydeRio.UI.CoreV5
 		}
 
 		protected virtual void OnThreadsError(String aError) {
+			mIsLoadingData = false;
+			mPageNum--;
 			CydeRio.Core.CydeRio_App.INSTANCE.ChangeLoadingPanel (aError);
 			CydeRio.Core.CydeRio_App.INSTANCE.HideLoadingPanel (255);
 		}
