@@ -140,6 +140,7 @@ namespace CydeRio.UI.CoreV5
             {                
                 InvokeCloseEvent();
             });
+            if (mCloseTimer != null) mCloseTimer.Dispose();
             mCloseTimer = new Timer(lSuccessTimerCallBack, null, 3000, Timeout.Infinite);
         }
     }

@@ -175,8 +175,11 @@ namespace CydeRio.UI.CoreV5
 			SetUpWebview(mWebView, completedBodyHtml, "dathyphy", true);
 			mWebView.SetBackgroundColor(Android.Graphics.Color.Transparent);
 
-			mLockedImage.SetImageResource(Resource.Drawable.Unlocked);
-			mLockedImage.Visibility = ViewStates.Visible;
+			if (mLockedImage != null)
+			{
+				mLockedImage.SetImageResource(Resource.Drawable.Unlocked);
+				mLockedImage.Visibility = ViewStates.Visible;
+			}
 		}
 
 		protected virtual void OnEarnClicked(object sender, EventArgs e)
