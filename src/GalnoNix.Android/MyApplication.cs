@@ -71,7 +71,7 @@ namespace BrateLin
 
 			Android.App.Notification notification = new Android.App.Notification (Resource.Drawable.ic_stat_logo, lTitle2);
 			notification.Flags = Android.App.NotificationFlags.AutoCancel;
-			Android.App.PendingIntent pintent = Android.App.PendingIntent.GetActivity (context, 0, lIntent, 0);
+			Android.App.PendingIntent pintent = Android.App.PendingIntent.GetActivity (context, 0, lIntent, Android.App.PendingIntentFlags.UpdateCurrent);
 
 			notification.SetLatestEventInfo (context, lTitle2, lText, pintent);
 

@@ -17,6 +17,17 @@ public class AccountJobTests : AppTest
 	}
 
 	[Fact]
+	public void Home_APageClosedBeforeItsDataArrives_ClosesCleanly()
+	{
+		var hub = BrateLin.ProjectMainActivity.PINSTANCE;
+		Phone.Do(() =>
+		{
+			hub.GetViewFromIntent("HomeNotLoaded", typeof(BrateLin.Activities.FeaturedPanelActivity));
+			hub.LocalActivityManager.DestroyActivity("HomeNotLoaded", true);
+		});
+	}
+
+	[Fact]
 	public void J2_LogIn_FromTheHud_AndWhenALoginOnlySortAsks()
 	{
 		SignIn("grace@example.org", "amazing1");

@@ -107,6 +107,18 @@ public class CommunityJobTests : AppTest
 	}
 
 	[Fact]
+	public void J11_EditingATwoLineCommentShowsItsLineBreak()
+	{
+		Open(null, "Why do we pray?");
+		See("Comments (3)");
+		Phone.Tap("Add a comment");
+		Comment("Prayer steadies me\nevery day");
+		See("Comments (4)");
+		Phone.Tap("Edit");
+		Assert.Equal("Prayer steadies me\nevery day", Text("Write a comment"));
+	}
+
+	[Fact]
 	public void J12_LikeAndUnlikeAComment()
 	{
 		Open(null, "Why do we pray?");

@@ -23,6 +23,20 @@ public class HubTests : AppTest
 	}
 
 	[Fact]
+	public void APageChangeKeepsTheLeftPageInPlaceForItsOutAnimation()
+	{
+		var hub = ProjectMainActivity.PINSTANCE;
+		var area = Phone.Get(() => hub.FindViewById<RelativeLayout>(Resource.Id.relativeLayoutForSubviews));
+		var home = Phone.Get(() => area.GetChildAt(area.ChildCount - 1));
+		Assert.True(Phone.Get(() =>
+		{
+			CydeRio.Core.CydeRio_App.INSTANCE.NavigateToUrl("/3/Resources");
+			return home.Parent == area;   // its out animation has not ended yet
+		}));
+		See("Family Prayer Guide");
+	}
+
+	[Fact]
 	public void CastedViewWithTag_FindsTheExactClass_NullWithoutTheTag_RefusesAnotherClass()
 	{
 		Phone.Tap("Menu");

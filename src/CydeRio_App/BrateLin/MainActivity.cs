@@ -319,6 +319,12 @@ namespace BrateLin
 
             CydeRio_Tracker.StopTracker();
         }
+
+        protected override void OnDestroy ()
+        {
+            Application.UnregisterActivityLifecycleCallbacks(this);
+            base.OnDestroy ();
+        }
             
 
         public override void OnBackPressed ()
@@ -905,10 +911,10 @@ namespace BrateLin
         {
             for (int i = 0; i < _relativeLayoutForSubviews.ChildCount; i++)
             {
-                if (_relativeLayoutForSubviews.GetChildAt(i) != newPage || _relativeLayoutForSubviews.GetChildAt(i) != _currentPage)
+                if (_relativeLayoutForSubviews.GetChildAt(i) != newPage && _relativeLayoutForSubviews.GetChildAt(i) != _currentPage)
                 {
                     _relativeLayoutForSubviews.RemoveViewAt(i);
-                    i = 0;
+                    i = -1;
                 }
             }
 

@@ -110,9 +110,9 @@ namespace BrateLin
 			TextView theUserNameTextView = lViewHolder.textViewUserName;
 			ImageView ImageViewUser = lViewHolder.imageViewUser;
 
-			mThread.Description = mThread.Description.Replace("\n", "<br>");
+			string lDescription = mThread.Description.Replace("\n", "<br>");
 
-			string lBody = HttpUtility.HtmlEncode(HttpUtility.HtmlDecode(mThread.Description)).Replace("&lt;br&gt;", "<br>");
+			string lBody = HttpUtility.HtmlEncode(HttpUtility.HtmlDecode(lDescription)).Replace("&lt;br&gt;", "<br>");
 
 			string lString =  "<font color=#3c3c3c>"+lBody+ " </font><font color=#969696>"+mThread.DateAgo+"</font>";
 

@@ -61,6 +61,7 @@ namespace BrateLin
 
             if (mView != null)
             {
+                Picasso.With(MainActivity.INSTANCE.BaseContext).Load(ProjectMainActivity.GetImageUrl(mContent.Image)).Fit().CenterInside().Into(mView.FindViewById<ImageView>(Resource.Id.featuredcontentfragment_image));
                 SetupUI();
             }
         }

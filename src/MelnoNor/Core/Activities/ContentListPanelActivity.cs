@@ -243,9 +243,12 @@ namespace BrateLin.Activities
             }
             else
             {
-                mContent.AddRange(aContent);
-                HeaderizeContentList(mContent);
-                ((ContentListAdapter)mListViewResources.Adapter).NotifyDataSetChanged();
+                this.RunOnUiThread(() =>
+                {
+                    mContent.AddRange(aContent);
+                    HeaderizeContentList(mContent);
+                    ((ContentListAdapter)mListViewResources.Adapter).NotifyDataSetChanged();
+                });
             }
         }
         // ===============================================================================================

@@ -43,6 +43,15 @@ namespace BrateLin.Activities
         // ===============================================================================================
         public void SetUser(User aUser)
         {
+            if (mUser != null)
+            {
+                mUser.onUserLogIn -= LoginChanged;
+                mUser.onUserLogOut -= LoginChanged;
+                mUser.onUserUpdated -= UserUpdated;
+                mUser.onPointsAward -= PointsAwarded;
+                mUser.onCoinsAward -= CoinsAwarded;
+                mUser.onNewRank -= NewRank;
+            }
             mUser = aUser;
             mUser.onUserLogIn += LoginChanged;
             mUser.onUserLogOut += LoginChanged;

@@ -73,7 +73,8 @@ namespace BrateLin.Activities
 			}
 
 
-			mAdImageView.Click -= OnViewAd;
+			if(mAdImageView!=null)
+				mAdImageView.Click -= OnViewAd;
 
 			mThisWeekTextView = null;
 			mGrowthGoalsTextView = null;
@@ -89,9 +90,13 @@ namespace BrateLin.Activities
 
 			mBadges = null;
 
-			mAlarmContainer.Click -= OnAlarmClicked;
+			if(mAlarmContainer!=null)
+				mAlarmContainer.Click -= OnAlarmClicked;
 			mAlarmContainer = null;
 
+			CydeRio_App.INSTANCE.currentUser.onUserLogIn -= OnUserLoginChange;
+			CydeRio_App.INSTANCE.currentUser.onUserLogOut -= OnUserLoginChange;
+			CydeRio_App.INSTANCE.onChangePage -= OnChangePage;
 
 			base.OnDestroy ();
 		}
@@ -133,6 +138,8 @@ namespace BrateLin.Activities
 
 					mBadges = null;
 
+					if(mAlarmContainer!=null)
+						mAlarmContainer.Click -= OnAlarmClicked;
 					mAlarmContainer = null;
 
 
