@@ -56,7 +56,7 @@ namespace BrateLin.Activities
     	{
     		if(mActivity==null)
     		{
-    			return true;
+    			return false;
     		}
 
     		if (mActivity is BaseActivity)
@@ -66,9 +66,9 @@ namespace BrateLin.Activities
     			i.AddCategory(Intent.CategoryOpenable);
     			i.SetType("image/*");
     			mActivity.StartActivityForResult(Intent.CreateChooser(i, "File Chooser"), ((BaseActivity)mActivity).FILECHOOSER_RESULTCODE);
-    			return false;
+    			return true;
     		}
-    		return true;
+    		return false;
     	}
 
     	public virtual void SetParseFunction(OnUserInput_SelectString aOnParseHtml)
@@ -127,6 +127,8 @@ namespace BrateLin.Activities
             mCustomViewContainer.Visibility = ViewStates.Gone;
             MainActivity.INSTANCE.hoverView.RemoveView(mCustomViewContainer);
             MainActivity.INSTANCE.hoverView.Visibility = ViewStates.Gone;
+            mCustomViewCallback.OnCustomViewHidden();
+            mCustomViewCallback = null;
         }
 
         public override bool OnConsoleMessage(ConsoleMessage consoleMessage)

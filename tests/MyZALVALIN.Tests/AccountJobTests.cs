@@ -41,6 +41,23 @@ public class AccountJobTests : AppTest
 	}
 
 	[Fact]
+	public void J2_LogIn_AskedByAPage_CompletesAfterThePageWasLeft()
+	{
+		Phone.Tap("@50");
+		See("Prayer & Meditation");
+		Phone.OpenUrl("cyderio_response://login");
+		See("Forgot password?");
+		Phone.Tap("Menu");
+		Phone.Tap("Home"); // the meditate page is left (destroyed) while the login panel stays
+		Phone.Type("Email or username", "grace@example.org");
+		Phone.Type("Password", "amazing1");
+		Phone.Tap("Log in");
+		See("Grace Miller");
+		Phone.Settle();
+		Assert.Null(Phone.LastError);
+	}
+
+	[Fact]
 	public void J3_LogOut_ShowsLoginAndReloadsHome()
 	{
 		SignIn("grace@example.org", "amazing1");

@@ -138,6 +138,29 @@ public class ContentJobTests : AppTest
 		See("Content not found.");
 	}
 
+	// a page of server HTML (the card's fragment, Spark's activity) reads no local file and has no file:// origin
+	[Fact]
+	public void J8_ServerHtmlPages_HaveNoFileAccess_NorAFileBaseUrl()
+	{
+		Phone.Tap("Resources");
+		See("Family Prayer Guide");
+		Phone.Tap("Family Prayer Guide");
+		See("Comments (0)");
+		NoFileAccess("#contentPanelWebView");
+		Phone.Tap("Menu");
+		Phone.Tap("ZALVALIN Spark");
+		Assert.True(Phone.WaitFor(() => (Phone.Find("#webViewQuestion") as WebView)?.Html != null));
+		NoFileAccess("#webViewQuestion");
+	}
+
+	static void NoFileAccess(string aWebView)
+	{
+		var web = (WebView)Phone.Find(aWebView);
+		var s = web.Settings;
+		Assert.Equal((false, false, false), Phone.Get(() => (s.AllowFileAccess, s.AllowFileAccessFromFileURLs, s.AllowUniversalAccessFromFileURLs)));
+		Assert.DoesNotContain("file:", Phone.Get(() => web.Url));
+	}
+
 	[Fact]
 	public void J9_Track_StartWalkFinishAndQuit()
 	{

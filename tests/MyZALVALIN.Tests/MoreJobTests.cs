@@ -146,6 +146,60 @@ public class MoreJobTests : AppTest
 		Assert.Equal(page, Phone.ExternalIntents.Last().Data.ToString());
 	}
 
+	// what the web view asks of a page's chrome client (the stand-in runs no page, so the test asks as the web view would):
+	// the fullscreen video's end, a file input's answer
+	sealed class PageCallbacks : Java.Lang.Object, IValueCallback, WebChromeClient.ICustomViewCallback
+	{
+		public bool Hidden; public int Answers;
+		public void OnCustomViewHidden() { Hidden = true; }
+		public void OnReceiveValue(Java.Lang.Object aValue) { Answers++; }
+	}
+
+	[Fact]
+	public void J30_PageVideoLeavesFullscreen_FileInputIsAnsweredEvenWhenCancelled()
+	{
+		Phone.Tap("@50");
+		See("Prayer & Meditation");
+		var web = (WebView)Phone.Find("@999");
+		var page = Phone.Get(() => (BrateLin.Activities.BaseActivity)BrateLin.MainActivity.INSTANCE.LocalActivityManager.GetActivity("MeditatePanel"));
+		var asks = new PageCallbacks();
+		Phone.Do(() => { web.WebChromeClient.OnShowCustomView(new Android.Views.View(page), asks); web.WebChromeClient.OnHideCustomView(); });
+		Assert.True(asks.Hidden);
+		Assert.False(Phone.Get(() => web.WebChromeClient.OnShowFileChooser(web, asks, null))); // no activity to pick with: not handled
+		Assert.True(Phone.Get(() => new BrateLin.Activities.VideoEnabledWebChromeClient(page).OnShowFileChooser(web, asks, null)));
+		Phone.Back(); // the person cancels the chooser
+		Assert.Equal(1, asks.Answers);
+	}
+
+	[Fact]
+	public void J30_APagesPhoto_UploadFailing_HidesThePagesSpinner()
+	{
+		Phone.Tap("@50");
+		See("Prayer & Meditation");
+		var photo = Path.Combine(Path.GetTempPath(), "j30-" + Guid.NewGuid() + ".png");
+		File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
+		Phone.QueueMedia(photo);
+		Phone.OpenUrl("cyderio_response://android_choose_image");
+		Confg.APP_API_LOCATION = "http://127.0.0.1:1/"; // the network fails
+		Phone.TapDialog("Choose from Library");
+		Assert.True(Phone.WaitFor(() => Scripts().Any(s => s.Contains("mPage.hideSpinner()"))), string.Join("\n", Scripts()));
+	}
+
+	[Fact]
+	public void J30_ALeftPage_NoLongerHearsTheAppPauseAndResume()
+	{
+		Phone.Tap("@50");
+		See("Prayer & Meditation");
+		var page = Phone.Get(() => BrateLin.MainActivity.INSTANCE.LocalActivityManager.GetActivity("MeditatePanel"));
+		Phone.Tap("Home");
+		Assert.True(Phone.WaitFor(() => page.IsDestroyed));
+		foreach (var e in new[] { "onAppPaused", "onAppResumed" })
+		{
+			var handlers = (Delegate)typeof(BrateLin.MainActivity).GetField(e, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(BrateLin.MainActivity.INSTANCE);
+			Assert.DoesNotContain(handlers?.GetInvocationList() ?? Array.Empty<Delegate>(), d => d.Target == page);
+		}
+	}
+
 	[Fact]
 	public void J31_Conversation_OpensTheContentsDiscussion()
 	{

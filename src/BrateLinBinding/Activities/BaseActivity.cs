@@ -102,9 +102,11 @@ namespace BrateLin.Activities
 			if (mWebViews != null) {
 				mWebViews.IndexOf (aWebView);
 				int indexOf = mWebViews.IndexOf (aWebView);
-				mWebViews.Remove (aWebView);
-				mClients.RemoveAt (indexOf);
-				mWebClients.RemoveAt (indexOf);
+				if (indexOf > -1) {
+					mWebViews.Remove (aWebView);
+					mClients.RemoveAt (indexOf);
+					mWebClients.RemoveAt (indexOf);
+				}
 
                 if (BuildVersionCodes.JellyBean == Android.OS.Build.VERSION.SdkInt || BuildVersionCodes.JellyBeanMr1 == Android.OS.Build.VERSION.SdkInt || 
 					BuildVersionCodes.JellyBeanMr2 == Android.OS.Build.VERSION.SdkInt || BuildVersionCodes.IceCreamSandwich == Android.OS.Build.VERSION.SdkInt ||
@@ -135,9 +137,9 @@ namespace BrateLin.Activities
 			aSettings.JavaScriptEnabled = true;
 			aSettings.UseWideViewPort = true;
 			aSettings.LoadWithOverviewMode = true;
-			aSettings.AllowFileAccess = true;
-			aSettings.AllowFileAccessFromFileURLs = true;
-			aSettings.AllowUniversalAccessFromFileURLs = true;
+			aSettings.AllowFileAccess = false;
+			aSettings.AllowFileAccessFromFileURLs = false;
+			aSettings.AllowUniversalAccessFromFileURLs = false;
 			aSettings.JavaScriptCanOpenWindowsAutomatically = true;
 			aSettings.SetSupportZoom (false);
 			aSettings.DefaultZoom = DEFAULTZOOM;
@@ -172,11 +174,11 @@ namespace BrateLin.Activities
 						aWebView.LoadDataWithBaseURL ("http://www.example.com", aDescription, "text/html", "UTF-8", null);
 						
 					} else{
-						aWebView.LoadDataWithBaseURL("file:///android_asset/", aDescription, "text/html", "UTF-8", null);
+						aWebView.LoadDataWithBaseURL("http://www.example.com", aDescription, "text/html", "UTF-8", null);
 					}
 				}
 				else {
-					aWebView.LoadDataWithBaseURL("file:///android_asset/", aDescription, "text/html; charset=utf-8", "utf-8", "");
+					aWebView.LoadDataWithBaseURL("http://www.example.com", aDescription, "text/html; charset=utf-8", "utf-8", "");
 				}
 			}
 
@@ -262,7 +264,10 @@ namespace BrateLin.Activities
         protected override async void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Android.Content.Intent data)
         {
 			if (resultCode == Result.Canceled) {
-				
+				if (requestCode == FILECHOOSER_RESULTCODE && FILECHOOSER_CALLBACK != null) {
+					FILECHOOSER_CALLBACK.OnReceiveValue (null);
+					FILECHOOSER_CALLBACK = null;
+				}
 				return;
 			}
 			if (uk != null) {
@@ -307,7 +312,7 @@ namespace BrateLin.Activities
 
 				EmbeddableMessageReceived (url, aCollection);
 				return true;
-			} else if (url.IndexOf ("internal://") == -1) {
+			} else if (!url.StartsWith ("internal://")) {
 				CydeRio_Tracker.TrackEvent ("Outbound", ItemName, url);
 
 				NavigateToExternalUrl (url);
@@ -372,6 +377,8 @@ namespace BrateLin.Activities
 				mRefreshControl.Refresh -= Refresh;
 			}
             StopWebviews();
+			MainActivity.INSTANCE.onAppPaused -= onAppPaused;
+			MainActivity.INSTANCE.onAppResumed -= onAppResumed;
 			base.OnDestroy ();
 		}
 
@@ -394,6 +401,8 @@ namespace BrateLin.Activities
 
 			if (data.IndexOf("://login")>-1 && data.IndexOf("force_live_login")==-1) {
                 CydeRio_App.INSTANCE.RequireLogin (delegate{
+					if (mWebViews == null)
+						return;
 					CydeRio_Tools.EvaluateJavascript("setAppUser(" + CydeRio_App.INSTANCE.currentUser.RawData.ToString(Formatting.None) + ")", mWebViews[0]);
 					CydeRio_Tools.EvaluateJavascript("reembed()", mWebViews[0]);
 				});
@@ -627,8 +636,14 @@ namespace BrateLin.Activities
 							aOnComplete(aJsonObject);
 						});
 					} else {
-						aOnError((string)aJsonObject ["message"]);
+						RunOnUiThread (delegate {
+							aOnError((string)aJsonObject ["message"]);
+						});
 					}
+				} else {
+					RunOnUiThread (delegate {
+						aOnError(response.ErrorMessage);
+					});
 				}
 			});
 		}

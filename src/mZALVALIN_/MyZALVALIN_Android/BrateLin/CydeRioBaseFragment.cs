@@ -71,10 +71,10 @@ namespace BrateLin
             lSettings.JavaScriptEnabled=true;
             lSettings.UseWideViewPort=false;
             lSettings.LoadWithOverviewMode=(true);
-            lSettings.AllowFileAccess=(true);
+            lSettings.AllowFileAccess=(false);
 
-            lSettings.AllowFileAccessFromFileURLs = true;
-            lSettings.AllowUniversalAccessFromFileURLs = true;
+            lSettings.AllowFileAccessFromFileURLs = false;
+            lSettings.AllowUniversalAccessFromFileURLs = false;
 
             lSettings.JavaScriptCanOpenWindowsAutomatically = true;
             lSettings.SetSupportZoom(false);
@@ -104,12 +104,12 @@ namespace BrateLin
                 }
                 else
                 {
-                    aWebView.LoadDataWithBaseURL("file:///android_asset/", aDescription, "text/html", "UTF-8", null);
+                    aWebView.LoadDataWithBaseURL("http://www.example.com", aDescription, "text/html", "UTF-8", null);
                 }
             }
             else
             {
-                aWebView.LoadDataWithBaseURL("file:///android_asset/", aDescription, "text/html; charset=utf-8", "utf-8", "");
+                aWebView.LoadDataWithBaseURL("http://www.example.com", aDescription, "text/html; charset=utf-8", "utf-8", "");
             }
 
             CydeRioWebClient lClient = new CydeRioWebClient();
@@ -122,6 +122,7 @@ namespace BrateLin
             mWebViews.Add(aWebView);
             mClients.Add(lNewVideoEnabledWebChromeClient);
             mWebClients.Add(lClient);
+            ProjectMainActivity.PINSTANCE.onAppPaused -= OnMainAppPused;
             ProjectMainActivity.PINSTANCE.onAppPaused += OnMainAppPused;
         }
 
@@ -173,7 +174,7 @@ namespace BrateLin
                 return true;
             }
 
-            if (url.IndexOf("internal://") == -1)
+            if (!url.StartsWith("internal://"))
             {
                 CydeRio_Tracker.TrackEvent("Outbound", ItemName, url);
                 NavigateToExternalUrl(url);
@@ -287,7 +288,7 @@ namespace BrateLin
             if (aMessage.IndexOf("://login") > -1)
             {
                 CydeRio_App.INSTANCE.RequireLogin(()=> {
-                    if (mWebViews[0] != null)
+                    if (mWebViews != null && mWebViews[0] != null)
                     {
                         CydeRio_Tools.EvaluateJavascript("setAppUser(" + CydeRio_App.INSTANCE.currentUser.ToJson().ToString(Formatting.None) + ")", mWebViews[0]);
                         CydeRio_Tools.EvaluateJavascript("reembed()", mWebViews[0]);

@@ -33,7 +33,7 @@ namespace BrateLin.Activities
 			if (ShouldStartDelegate != null)
 				return ShouldStartDelegate(view, url, ItemName);
 
-			if (url.IndexOf("internal://") == -1)
+			if (!url.StartsWith("internal://"))
 			{
 				CydeRio_Tracker.TrackEvent("Outbound", ItemName, url);
 
