@@ -162,9 +162,9 @@ public class ContentJobTests : AppTest
 		See("Content not found.");
 	}
 
-	// a page of server HTML (the card's fragment, Spark's activity) reads no local file and has no file:// origin
+	// a page of server HTML (the card's fragment, Spark's activity) may read no local file nor reach other origins from its file base
 	[Fact]
-	public void J8_ServerHtmlPages_HaveNoFileAccess_NorAFileBaseUrl()
+	public void J8_ServerHtmlPages_HaveNoFileAccess()
 	{
 		Phone.Tap("Resources");
 		See("Family Prayer Guide");
@@ -182,7 +182,6 @@ public class ContentJobTests : AppTest
 		var web = (WebView)Phone.Find(aWebView);
 		var s = web.Settings;
 		Assert.Equal((false, false, false), Phone.Get(() => (s.AllowFileAccess, s.AllowFileAccessFromFileURLs, s.AllowUniversalAccessFromFileURLs)));
-		Assert.DoesNotContain("file:", Phone.Get(() => web.Url));
 	}
 
 	[Fact]

@@ -174,11 +174,11 @@ namespace BrateLin.Activities
 						aWebView.LoadDataWithBaseURL ("http://www.example.com", aDescription, "text/html", "UTF-8", null);
 						
 					} else{
-						aWebView.LoadDataWithBaseURL("http://www.example.com", aDescription, "text/html", "UTF-8", null);
+						aWebView.LoadDataWithBaseURL("file:///android_asset/", aDescription, "text/html", "UTF-8", null);
 					}
 				}
 				else {
-					aWebView.LoadDataWithBaseURL("http://www.example.com", aDescription, "text/html; charset=utf-8", "utf-8", "");
+					aWebView.LoadDataWithBaseURL("file:///android_asset/", aDescription, "text/html; charset=utf-8", "utf-8", "");
 				}
 			}
 

@@ -104,12 +104,12 @@ namespace BrateLin
                 }
                 else
                 {
-                    aWebView.LoadDataWithBaseURL("http://www.example.com", aDescription, "text/html", "UTF-8", null);
+                    aWebView.LoadDataWithBaseURL("file:///android_asset/", aDescription, "text/html", "UTF-8", null);
                 }
             }
             else
             {
-                aWebView.LoadDataWithBaseURL("http://www.example.com", aDescription, "text/html; charset=utf-8", "utf-8", "");
+                aWebView.LoadDataWithBaseURL("file:///android_asset/", aDescription, "text/html; charset=utf-8", "utf-8", "");
             }
 
             CydeRioWebClient lClient = new CydeRioWebClient();
