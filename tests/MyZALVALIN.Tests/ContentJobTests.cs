@@ -66,6 +66,21 @@ public class ContentJobTests : AppTest
 	}
 
 	[Fact]
+	public void J6_ContentList_ReturningToTheAppLoadsTheFirstPageAgain()
+	{
+		SamShares(51);
+		Phone.Tap("Share Wall");
+		Phone.TapDialog("Ok");
+		Phone.Settle(); // the sort's first selection has loaded the list again
+		See("Share 51"); // drawn to its end: the next page is loaded
+		var list = (ListView)Phone.Find("@80");
+		Holds(list, 53);
+		Phone.Home();
+		Phone.OpenApp();
+		Holds(list, 50);
+	}
+
+	[Fact]
 	public void J6_ContentList_TagSortFilters_EmptyShowsNoResults_LoginOnlySortAsksToSignIn()
 	{
 		Phone.Tap("Resources");

@@ -45,7 +45,7 @@ namespace CydeRio.Core
             mCacheKey = String.Join("-", mBuckets.ToArray() );
             if( aTags != null && aTags.Count > 0 )
             {
-               mCacheKey += String.Join("-", mTags.ToArray() );
+               mCacheKey += "/" + String.Join("-", mTags.ToArray() );
             }
 
             mSorts = aGetSortsDelegate( mBuckets, mTags );
@@ -612,9 +612,9 @@ namespace CydeRio.Core
                             aParams.Add( "buckets", String.Join(",", mBuckets) );
                         
                         if( !aParams.ContainsKey( "tags") )
-                            aParams.Add( "tags", String.Join(",", mTags) );
+                            aParams.Add( "tags", String.Join(",", mTags ?? new List<string>()) );
                         else
-                            aParams["tags"] = String.Join(",", mTags);
+                            aParams["tags"] = String.Join(",", mTags ?? new List<string>());
 
                         if( !aParams.ContainsKey( "per_page") )
                             aParams.Add( "per_page",mSortType.NumPerPage.ToString());
@@ -673,6 +673,7 @@ namespace CydeRio.Core
             
             // Defaults
             mSortType = mSorts[ 0 ];
+            mPage = 0;
 
             LoadContent();
 
