@@ -36,6 +36,21 @@ public abstract class AppTest : IDisposable
 		Phone.Tap("Log in");
 	}
 
+	/// <summary>Taps the views one right after the other, as a quick finger does: no answer to a tap comes back in between.</summary>
+	protected static void TapAtOnce(params string[] aTargets)
+	{
+		var views = aTargets.Select(t => Phone.Find(t) ?? throw new InvalidOperationException("no shown view " + t)).ToList();
+		Phone.Do(() =>
+		{
+			foreach (var v in views)
+			{
+				var p = v;
+				while (p != null && !p.HasClickHandler && !p.Clickable) p = p.Parent as Android.Views.View;
+				if (p == null) v.PerformClick(); else if (p.Enabled) p.PerformClick();
+			}
+		});
+	}
+
 	public void Dispose()
 	{
 		var crash = Phone.LastError;

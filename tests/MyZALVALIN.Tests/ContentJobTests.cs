@@ -193,6 +193,50 @@ public class ContentJobTests : AppTest
 	}
 
 	[Fact]
+	public void J9_Track_LeftWhileItOrItsStepLoads()
+	{
+		SignIn("grace@example.org", "amazing1");
+		See("Logout");
+		Phone.Tap("Tracks");
+		See("initiativesrowbase_nameTV TextView \"Foundations of Faith\"");
+		Phone.Tap("Foundations of Faith");
+		See("Comments (0)");
+		Phone.OpenUrl("cyderio_response://button_action?&action=StartIterator");
+		See("Step 1: Grace");
+		Phone.Tap("Step 1: Grace");
+		See("Day Completed!", 20000);
+		Phone.Settle(); // the step is done: the answers kept are dropped
+		TapAtOnce("Back", "Home"); // the track loads again
+		See("Today on myZALVALIN");
+		Phone.Tap("Tracks");
+		See("initiativesrowbase_nameTV TextView \"Foundations of Faith\"");
+		Phone.Tap("Foundations of Faith");
+		See("Step 2: Prayer");
+		TapAtOnce("Step 2: Prayer", "Home"); // its step
+		See("Today on myZALVALIN");
+		Phone.Settle(); // the answers come back to the screens left
+	}
+
+	[Fact]
+	public void J9_Track_QuitWithoutACompleteAction()
+	{
+		var sam = ServerFixture.Session("sam@example.org", "shepherd2");
+		ServerFixture.Call<JToken>((ok, err) => sam.api.Request(CydeRio_Api.API_CONTENT_CREATE, new Dictionary<string, string>
+			{ ["content_name"] = "Quiet Week", ["content_description"] = "A week of rest", ["buckets"] = "Tracks", ["actions"] = "4" }, r => ok(r)));
+		SignIn("grace@example.org", "amazing1");
+		See("Logout");
+		Phone.Tap("Tracks");
+		See("Quiet Week");
+		Phone.Tap("Quiet Week");
+		See("Comments (0)");
+		Phone.OpenUrl("cyderio_response://button_action?&action=StartIterator");
+		See("Settings");
+		Phone.Tap("Settings");
+		Phone.TapDialog("Quit Track");
+		See("Today on myZALVALIN");
+	}
+
+	[Fact]
 	public void J10_PostToShareWall_PrayerAndCategories()
 	{
 		var grace = ServerFixture.Session("grace@example.org", "amazing1");

@@ -28,6 +28,17 @@ public class RewardsJobTests : AppTest
 	}
 
 	[Fact]
+	public void J21_ClearAllThenLeftBeforeItIsDone()
+	{
+		SignedIn("grace@example.org", "amazing1");
+		Phone.Tap("#textViewAlert");
+		See("Sam replied to you");
+		TapAtOnce("Clear all", "Home");
+		See("Today on myZALVALIN");
+		Phone.Settle(); // the clear is answered after the list was left
+	}
+
+	[Fact]
 	public void J22_GoalCellShowsProgressEarnGoesToUrl_HudListsBadges()
 	{
 		SignedIn("grace@example.org", "amazing1");

@@ -68,7 +68,10 @@ namespace CydeRio.Core
         {
             ChangeLoadingPanel("Clear!");
             HideLoadingPanel();
-            mOnClear();
+            if (mOnClear != null)
+            {
+                mOnClear();
+            }
         }
 
         protected virtual void LoadNotifications()

@@ -98,6 +98,7 @@ namespace CydeRio.Core
         protected virtual void ShowContent()
         {
             HideLoadingPanel();
+            if (mCreatePanelDelegate == null) return; // left before the content came
 
             if (mTags == null || mBuckets == null)
             {

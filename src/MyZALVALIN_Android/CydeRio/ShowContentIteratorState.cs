@@ -90,6 +90,7 @@ namespace CydeRio.Core
             {
                 mContentIterator = aIterator;
                 HideLoadingPanel();
+                if (mCreatePanelDelegate == null) return; // left before the track came
                 if (mHud != null)
                 {
                     mHud.SetSection(aIterator.LinkedContent.Name);

@@ -29,8 +29,8 @@ namespace CydeRio.Core
 
         void OnIteratorQuit(string aSuccess)
         {
-            mContentIterator.LinkedContent.GetActionById(7).UnComplete(mContentIterator.LinkedContent.Id);
-            mContentIterator.LinkedContent.GetActionById(4).UnComplete(mContentIterator.LinkedContent.Id);
+            mContentIterator.LinkedContent.GetActionById(7)?.UnComplete(mContentIterator.LinkedContent.Id);
+            mContentIterator.LinkedContent.GetActionById(4)?.UnComplete(mContentIterator.LinkedContent.Id);
             CydeRio_Services.INSTANCE.ResetPageStates();
             CydeRio_App.INSTANCE.HideLoadingPanel();
             CydeRio_App.INSTANCE.NavigateToUrl("/" + ((int)CydeRio_Tools.VIEW_MENU).ToString());
@@ -54,7 +54,7 @@ namespace CydeRio.Core
                 builder.SetMessage("Would you like to set an alarm for this track?");
                 builder.SetPositiveButton("Yes", (zsender, args) =>
                 {
-                    OnViewSettings(null, null);
+                    BrateLin.ProjectMainActivity.PINSTANCE.OnShouldShowAlarmPanel(true);
                 });
 
                 builder.SetNegativeButton("Not Now", (zsender, args) =>
