@@ -51,6 +51,21 @@ public class MoreJobTests : AppTest
 	}
 
 	[Fact]
+	public void J25_BackClosesThePlayerThenLeaves()
+	{
+		Phone.Tap("@50");
+		See("Prayer & Meditation");
+		Phone.OpenUrl(Action("meditate_get_duration", "&type=1"));
+		Phone.TapDialog("Start");
+		Assert.NotNull(Phone.Find("#bodyOverlay"));
+		var page = Phone.Get(() => ((Android.App.ActivityGroup)Phone.Top).LocalActivityManager.GetActivity("MeditatePanel"));
+		Phone.Do(() => page.OnBackPressed()); // the back key, which the page's activity takes while it has the focus
+		Assert.Null(Phone.Find("#bodyOverlay"));
+		Phone.Do(() => page.OnBackPressed());
+		See("Today on myZALVALIN");
+	}
+
+	[Fact]
 	public void J26_Journal_NewEditAndDeleteReachThePage()
 	{
 		Phone.Tap("@50");

@@ -1,3 +1,5 @@
+using System.Text.RegularExpressions;
+using CydeRio.Core;
 using Xunit;
 
 namespace MyZALVALIN.Tests;
@@ -129,6 +131,29 @@ public class RewardsJobTests : AppTest
 		Phone.Tap("Buy");
 		See("Saved wallpaper.png");
 		Assert.True(File.Exists(Path.Combine(files, "wallpaper.png")));
+	}
+
+	[Fact]
+	public void J23_ExternalCodeHandsTheItemOn_FailedDownloadClosesTheLoadingPanel()
+	{
+		SignedIn("ruth@example.org", "kindness3");
+		Menu("Rewards");
+		See("Bookstore Coupon");
+		var (items, _) = ServerFixture.Call<List<StoreItem>>((ok, err) => CydeRio_Services.INSTANCE.GetStoreItems(i => ok(i), e => err(e)));
+		StoreItem bought = null;
+		Phone.Do(() => CydeRio_App.INSTANCE.PurchaseItem(items.Find(i => i.Name == "Bookstore Coupon"), i => bought = i, null)); // as the store list asks, with its callback
+		Phone.Tap("Buy");
+		Assert.True(SpinWait.SpinUntil(() => bought != null, 5000));
+		Assert.Equal("Bookstore Coupon", bought.Name);
+		Assert.True(SpinWait.SpinUntil(() => !Phone.Screen().Contains("\"Cancel\""), 5000)); // the purchase popup has closed
+
+		Confg.S3_IMAGEBUCKET_LOCATION = "http://127.0.0.1:9/"; // the file store can't be reached
+		Phone.Tap("Show Newest");
+		See("Verse Wallpaper");
+		Phone.Tap("Verse Wallpaper");
+		Phone.Tap("Buy");
+		See("\"Purchased\"");
+		Assert.True(SpinWait.SpinUntil(() => !Regex.IsMatch(Phone.Screen(), "#upperView LinearLayout\r?\n"), 6000), Phone.Screen()); // the loading panel has closed
 	}
 
 	[Fact]

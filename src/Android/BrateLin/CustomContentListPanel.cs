@@ -141,6 +141,11 @@ namespace CydeRio.Core
             }, delegate (string aError)
             {
                 Console.WriteLine(aError);
+                for (int i = 0; i < mSelectedTags.Count; i++)
+                {
+                    mSelectedTags[i].Preferred = CydeRio_App.INSTANCE.currentUser.HasPrefferedTagId(mSelectedTags[i].Id);
+                }
+                CydeRio_App.INSTANCE.OnError(aError);
             });
         }
 

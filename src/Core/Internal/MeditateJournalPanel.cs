@@ -189,6 +189,7 @@ namespace CydeRio.Core
 				ProjectMainActivity.PINSTANCE.HidePanel (mMessageEntryPanel.FindViewById(Resource.Id.bodyOverlay));
 
 				mMessageEntryPanel.onSendMessage -= SubmitNewJournal;
+				mMessageEntryPanel.onSendMessage -= UpdateJournal;
 				mMessageEntryPanel.onCancel -= CancelJournal;
 			}
 			mMessageEntryPanel = null;

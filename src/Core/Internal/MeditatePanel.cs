@@ -38,6 +38,7 @@ namespace CydeRio.Core
 				currentPlayPanel.StopWebviews ();
 
 				ProjectMainActivity.PINSTANCE.HidePanel (currentPlayPanel.FindViewById (Resource.Id.bodyOverlay));
+				currentPlayPanel = null;
 
 				return;
 			}

@@ -137,6 +137,7 @@ namespace CydeRio.Core
 				if (e.Cancelled == true || e.Error != null)
 				{
 					Console.WriteLine("ERROR: " + e.Error.Message);
+					OnItem_OnError(e.Error.Message);
 					return;
 				}
 
@@ -149,6 +150,7 @@ namespace CydeRio.Core
 				if (!fullPath.StartsWith(baseWithSeparator, StringComparison.Ordinal))
 				{
 					Console.WriteLine("ERROR: invalid file name " + filename);
+					OnItem_OnError("Invalid file name " + filename);
 					return;
 				}
 				System.IO.File.WriteAllBytes(fullPath, data);
@@ -169,9 +171,10 @@ Console.WriteLine(@Confg.S3_IMAGEBUCKET_LOCATION + Uri.EscapeUriString(mStoreIte
 		{
 			mApp.ChangeLoadingPanel(aString);
 			mApp.HideLoadingPanel(3000);
+			StoreItem item = mStoreItem;
 			mController.RemoveFlow(this);
 
-			if(mOnComplete != null) mOnComplete(mStoreItem);
+			if(mOnComplete != null) mOnComplete(item);
 		}
 
 		// Panel Handlers
