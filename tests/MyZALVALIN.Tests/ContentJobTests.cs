@@ -50,6 +50,7 @@ public class ContentJobTests : AppTest
 		See("\"Foundations of Faith\"");
 		Phone.Tap("Share Wall");
 		Phone.TapDialog("Ok");
+		Phone.Settle(); // the sort's first selection has loaded the list again
 		See("Share 51");
 		var list = (ListView)Phone.Find("@80");
 		Holds(list, 53);
