@@ -219,7 +219,7 @@ namespace CydeRio.Core
                     {
                         if (Confg.TAGS[i].Type == 2)
                         {
-                            sortTypes.Add(new SortType(Confg.TAGS[i].Name, SortType.SOURCE_CONTENT.BYTAG, Custom_App.BUCKET_RESOURCES, Confg.TAGS[i].Name));
+                            sortTypes.Add(new SortType(Confg.TAGS[i].Name, SortType.SOURCE_CONTENT.BYTAG, aBuckets[0], Confg.TAGS[i].Name));
                         }
                     }
                     break;
@@ -243,7 +243,7 @@ namespace CydeRio.Core
                     break;
                 case BUCKET_TRACKSCHILDREN:
                     sortTypes.Add(new SortType("Sort By Newest", SortType.SOURCE_CONTENT.NONE));
-                    sortTypes.Add(new SortType("Events I'm Following", SortType.SOURCE_CONTENT.BYACTION_COMPLETE, 8));
+                    sortTypes.Add(new SortType("Events I'm Following", SortType.SOURCE_CONTENT.BYACTION_COMPLETE, ACTION_FOLLOW));
                     break;
 
             }

@@ -119,7 +119,8 @@ namespace CydeRio.Core
         public const string API_USER_UPLOADPHOTOS3 = "api_user_uploadphotos3.php";
 
         // Successful answers of reads (get, list, search, count) are kept this long per url and parameters;
-        // any other call changes the backend, so its answer is not kept and what was kept is dropped.
+        // any other call changes the backend, so its answer is not kept and what was kept is dropped
+        // (with the answers of reads still on their way: they were asked before the change).
         public static int CACHE_SECONDS = 60;
 
         static bool IsRead(string aUrl)
@@ -129,6 +130,7 @@ namespace CydeRio.Core
 
         protected User mUser;
         protected Dictionary<string, KeyValuePair<DateTime, JToken>> mCache = new Dictionary<string, KeyValuePair<DateTime, JToken>>();
+        protected int mCacheClears;
 
         public CydeRio_Api(User aUser)
         {
@@ -152,6 +154,7 @@ namespace CydeRio.Core
 
             string lKey = aUrl + "?" + string.Join("&", lParams.OrderBy(p => p.Key, StringComparer.Ordinal).Select(p => p.Key + "=" + p.Value));
             bool lRead = IsRead(aUrl);
+            int lClears = mCacheClears;
             if (!aSkipCache && lRead)
             {
                 JToken lCached = null;
@@ -189,7 +192,7 @@ namespace CydeRio.Core
                 {
                     lock (mCache)
                     {
-                        mCache[lKey] = new KeyValuePair<DateTime, JToken>(DateTime.UtcNow.AddSeconds(CACHE_SECONDS), lResult.DeepClone());
+                        if (lClears == mCacheClears) mCache[lKey] = new KeyValuePair<DateTime, JToken>(DateTime.UtcNow.AddSeconds(CACHE_SECONDS), lResult.DeepClone());
                     }
                 }
                 CydeRio_Tools.RunOnUIThread(() =>
@@ -227,6 +230,7 @@ namespace CydeRio.Core
             lock (mCache)
             {
                 mCache.Clear();
+                mCacheClears++;
             }
         }
 
@@ -250,7 +254,7 @@ namespace CydeRio.Core
         }
 
         // Always an object with "success": a failed request or a body that is not a JSON object gives success "false".
-        protected static JToken Parse(IRestResponse aResponse)
+        public static JToken Parse(IRestResponse aResponse)
         {
             if (aResponse.ErrorException != null || string.IsNullOrEmpty(aResponse.Content))
             {

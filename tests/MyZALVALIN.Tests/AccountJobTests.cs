@@ -41,6 +41,19 @@ public class AccountJobTests : AppTest
 	}
 
 	[Fact]
+	public void J2_UserData_NullDimensionsSignIn_AFailedReloadStillCompletes()
+	{
+		var user = new User();
+		user.Login(Newtonsoft.Json.Linq.JToken.Parse("{\"user_id\":\"4\",\"user_firstname\":\"Lee\",\"token\":\"t4\",\"dimensions\":null}"));
+		Assert.True(user.IsLoggedIn());
+		Assert.Empty(user.Dimensions);
+
+		bool done = false;
+		Phone.Do(() => user.ReloadUser(() => done = true));   // user 4 is not on the backend
+		Assert.True(Phone.WaitFor(() => done));
+	}
+
+	[Fact]
 	public void J3_LogOut_ShowsLoginAndReloadsHome()
 	{
 		SignIn("grace@example.org", "amazing1");

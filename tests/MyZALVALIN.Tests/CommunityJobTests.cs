@@ -107,6 +107,51 @@ public class CommunityJobTests : AppTest
 	}
 
 	[Fact]
+	public void J11_PhotoCommentWhenTheUploadFails_TellsSo()
+	{
+		Open(null, "Why do we pray?");
+		Phone.Tap("Add a comment");
+		var photo = Path.Combine(Path.GetTempPath(), "j11-" + Guid.NewGuid() + ".png");
+		File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
+		Phone.QueueMedia(photo);
+		Phone.Tap("#addThreadPhotoButton");
+		Phone.TapDialog("Choose Photo");
+		Gone("#addThreadPhotoButton");
+		Phone.Type("Write a comment", "Prayer steadies me");
+		Confg.APP_API_LOCATION = "http://127.0.0.1:1/";   // the network is gone
+		try
+		{
+			Phone.Tap("#addThreadButton");
+			Phone.Settle();
+			Gone("Uploading Image");
+		}
+		finally { Backend.Use(); }
+	}
+
+	[Fact]
+	public void J12_UnlikeWhileSignedOut_UnlikesOnceSignedIn()
+	{
+		var liked = Threads(1).First(t => t.Id == 1);   // Sam's, liked by Grace and Ruth
+		Phone.Do(() => liked.Dislike());
+		Phone.Type("Email or username", "grace@example.org");
+		Phone.Type("Password", "amazing1");
+		Phone.Tap("Log in");
+		Assert.True(Phone.WaitFor(() => liked.NumLikes != 2));   // signed in, the unlike (or a like) is sent
+		Phone.Settle();
+		Assert.Equal((1, false), (liked.NumLikes, liked.IsLiked));
+		Assert.Equal(1, Threads(1).First(t => t.Id == 1).NumLikes);
+	}
+
+	[Fact]
+	public void J12_ALikedCommentAsJson_ReadsBackTheSame()
+	{
+		var liked = Threads(1).First(t => t.Id == 1);
+		liked.Description = "He said \"pray\" \\ and\nrest";
+		var back = new CHThread(JToken.Parse(liked.ToJsonString()));
+		Assert.Equal((2, true, liked.Description), (back.NumLikes, back.IsLiked, back.Description));
+	}
+
+	[Fact]
 	public void J12_LikeAndUnlikeAComment()
 	{
 		Open(null, "Why do we pray?");

@@ -83,6 +83,34 @@ public class ContentJobTests : AppTest
 	}
 
 	[Fact]
+	public void J6_ContentTagSortsFilterContent_FollowingListsFollowedEvents()
+	{
+		var grace = ServerFixture.Session("grace@example.org", "amazing1");
+		foreach (var (name, action) in new[] { ("Followed event", 3), ("Prayed event", 8) })
+		{
+			var made = ServerFixture.Call<JToken>((ok, err) => grace.api.Request(CydeRio_Api.API_CONTENT_CREATE, new Dictionary<string, string>
+				{ ["content_name"] = name, ["buckets"] = "TracksChildren", ["actions"] = "3,8" }, r => ok(r))).value;
+			ServerFixture.Call<string>((ok, err) => grace.CompleteAction(action, (int)made["content"]["content_id"], s => ok(s), e => err(e)));
+		}
+		SignIn("grace@example.org", "amazing1");
+		See("Grace Miller");
+		Phone.Do(() => CydeRio_App.INSTANCE.NavigateToUrl("/3/Content"));   // a link the server gives
+		See("Hope in hard seasons");
+		Phone.TapItem("@75", "Family");
+		See("No results");
+		Assert.DoesNotContain("Family Prayer Guide", Phone.Screen());
+		Phone.TapItem("@75", "Faith");
+		Gone("No results");
+		See("Hope in hard seasons");
+
+		Phone.Do(() => CydeRio_App.INSTANCE.NavigateToUrl("/3/TracksChildren"));
+		See("Prayed event");
+		Phone.TapItem("@75", "Events I'm Following");
+		See("Followed event");
+		Gone("Prayed event");
+	}
+
+	[Fact]
 	public void J7_Search_FindsByNameOrDescriptionPagesAndClears()
 	{
 		SamShares(51);
@@ -136,6 +164,25 @@ public class ContentJobTests : AppTest
 		See("Comments (0)");
 		Phone.OpenUrl("internal://2/999");
 		See("Content not found.");
+	}
+
+	[Fact]
+	public void J8_ContentData_CoordinatesReadAlikeUnderACommaLocale_CampaignKeepsItsDescription()
+	{
+		var content = JToken.Parse("{\"content_id\":\"50\",\"content_name\":\"Prayer walk\",\"content_lat\":\"36.85\",\"content_long\":\"-76.29\",\"distance\":\"1.5\"," +
+			"\"attached_campaign\":{\"campaign_id\":\"4\",\"campaign_name\":\"Lent\",\"campaign_description\":\"Forty days of prayer\"}}");
+		var list = JToken.Parse("{\"list_id\":\"7\",\"list_name\":\"Walkers\",\"list_lat\":\"36.85\",\"list_long\":\"-76.29\"}");
+		var culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			var walk = new Content(content);
+			var walkers = new UserList(list);
+			Assert.Equal((36.85, -76.29, 1.5), (walk.Lat, walk.Long, walk.Distance));
+			Assert.Equal((36.85, -76.29), (walkers.Lat, walkers.Long));
+			Assert.Equal("Forty days of prayer", walk.AttachedCampaign.Description);
+		}
+		finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
 	}
 
 	[Fact]

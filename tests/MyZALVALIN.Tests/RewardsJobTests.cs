@@ -147,6 +147,36 @@ public class RewardsJobTests : AppTest
 	}
 
 	[Fact]
+	public void J24_PhotoWhenTheUploadFails_TellsSo()
+	{
+		SignedIn("grace@example.org", "amazing1");
+		See("Prayer Warrior");
+		Menu("Edit Account");
+		See("grace@example.org");
+		string png = Path.Combine(Path.GetTempPath(), "j24-photo.png");
+		File.WriteAllBytes(png, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
+		Phone.QueueMedia(png);
+		CydeRio.Core.Confg.APP_API_LOCATION = "http://127.0.0.1:1/";   // the network is gone
+		try
+		{
+			Phone.Tap("Choose photo");
+			Phone.Settle();
+			Assert.True(SpinWait.SpinUntil(() => !Phone.Screen().Contains("Uploading Photo"), 10000), Phone.Screen());
+		}
+		finally { Backend.Use(); }
+		Assert.Contains("Update information", Phone.Screen());
+	}
+
+	[Fact]
+	public void J35_StatsWithANewRank_UpdateAUserNobodyWatches()
+	{
+		var user = new CydeRio.Core.User();
+		user.UpdateStats(Newtonsoft.Json.Linq.JToken.Parse("{\"xp_reward\":20,\"coin_reward\":5,\"activities\":[],\"new_rank\":{\"rank_id\":\"4\"}," +
+			"\"user\":{\"user_points\":\"320\",\"next_level_points\":\"600\",\"user_coins\":\"125\"}}"));
+		Assert.Equal((4, 320, 125), (user.Rank, user.Points, user.Coins));
+	}
+
+	[Fact]
 	public void J35_TrackStepMessageClosesItselfAfterThreeSeconds()
 	{
 		SignedIn("grace@example.org", "amazing1");

@@ -235,7 +235,7 @@ namespace CydeRio.Core {
                 if (response.Content != null && response.Content != "")
                 {
                     Console.WriteLine("UPLOAD COMPLETE:::" + response.Content);
-                    JObject lJsonObject = JObject.Parse(response.Content);
+                    JToken lJsonObject = CydeRio_Api.Parse(response);
                     CydeRio_Tools.RunOnUIThread(() => {
                         if ((string)lJsonObject["success"] == "true")
                         {
@@ -246,6 +246,10 @@ namespace CydeRio.Core {
                             aOnError((string)lJsonObject["message"]);
                         }
                     });
+                }
+                else
+                {
+                    CydeRio_Tools.RunOnUIThread(() => aOnError(response.ErrorMessage ?? "No Network Connection"));
                 }
             });
         }
@@ -272,7 +276,7 @@ namespace CydeRio.Core {
 
                 Console.WriteLine("UPLOAD COMPLETE:::" + response.Content);
 
-                JObject lJsonObject = JObject.Parse(response.Content);
+                JToken lJsonObject = CydeRio_Api.Parse(response);
                 CydeRio_Tools.RunOnUIThread(() => {
                     if ((string)lJsonObject["success"] == "true") {
                         mUser.Login(lJsonObject["user"]);
@@ -1144,7 +1148,7 @@ namespace CydeRio.Core {
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add("content_id", id.ToString());
             parameters.Add("content_description", aNewDescription);
-            parameters.Add("content_social_description", aNewDescription);
+            parameters.Add("content_social_description", aNewSocial);
             parameters.Add("content_image", aNewImage??"");
             parameters.Add("content_icon", aNewIcon??"");
             mApi.Request(CydeRio_Api.API_CONTENT_UPDATE, parameters, delegate (JToken response) {
@@ -1733,8 +1737,8 @@ namespace CydeRio.Core {
             parameters["list_name"] = aName??"";
             parameters["list_description"] = aDescription??"";
             parameters["list_image"] = aImage??"";
-            parameters["list_lat"] = aLat.ToString();
-            parameters["list_long"] = aLong.ToString();
+            parameters["list_lat"] = aLat.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            parameters["list_long"] = aLong.ToString(System.Globalization.CultureInfo.InvariantCulture);
             parameters["list_max"] = aMax.ToString();
             
             mApi.Request(CydeRio_Api.API_USERLIST_CREATE, parameters, delegate (JToken response) {

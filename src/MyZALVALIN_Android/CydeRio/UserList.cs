@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -69,10 +70,10 @@ namespace CydeRio.Core
                 MaxUsers = Convert.ToInt32((string)aData["list_max"]);
 
             if (aData["list_lat"] != null)
-                Lat = Convert.ToDouble((string)aData["list_lat"]);
+                Lat = Convert.ToDouble((string)aData["list_lat"], CultureInfo.InvariantCulture);
 
             if (aData["list_long"] != null)
-                Long = Convert.ToDouble((string)aData["list_long"]);
+                Long = Convert.ToDouble((string)aData["list_long"], CultureInfo.InvariantCulture);
 
             if (aData["num_users"] != null)
                 NumUsers = Convert.ToInt32((string)aData["num_users"]);

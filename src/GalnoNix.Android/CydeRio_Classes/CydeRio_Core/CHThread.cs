@@ -160,7 +160,7 @@ namespace CydeRio.Core
             else
             {
                 CydeRio_App.INSTANCE.RequireLogin(() => {
-                    Like();
+                    Dislike();
                 });
             }
         }
@@ -211,10 +211,10 @@ namespace CydeRio.Core
         {
             return "{" +
                 "\"thread_likes\":\"" + NumLikes.ToString() + "\"" +
-                ", \"thread_description\":\"" + Description + "\"" +
+                ", \"thread_description\":" + JsonConvert.ToString(Description) +
                 ", \"thread_date\":\"" + Date + "\"" +
                 ", \"thread_date_ago\":\"" + DateAgo + "\"" +
-                ", \"is_liked\":" + IsLiked.ToString().ToLower() +
+                ", \"is_liked\":" + (IsLiked ? "1" : "0") +
                 ", \"thread_id\":\"" + Id.ToString() + "\"" +
                 ", \"thread_type\":\"" + Type.ToString() + "\"" +
                 ", \"thread_image\":\"" + Image + "\"" +

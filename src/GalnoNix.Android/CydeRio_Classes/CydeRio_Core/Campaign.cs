@@ -46,7 +46,7 @@ namespace CydeRio.Core
             Name = HttpUtility.HtmlDecode((string)aData["campaign_name"]);
             Icon = HttpUtility.HtmlDecode((string)aData["campaign_icon"]);
             Tease = HttpUtility.HtmlDecode((string)aData["campaign_tease"]);
-            Description = HttpUtility.HtmlDecode((string)aData["campaign_name"]);
+            Description = HttpUtility.HtmlDecode((string)aData["campaign_description"]);
             StartDate = HttpUtility.HtmlDecode((string)aData["campaign_startdate"]);
             EndDate = HttpUtility.HtmlDecode((string)aData["campaign_enddate"]);
             DateLiteralRange = HttpUtility.HtmlDecode((string)aData["campaign_date_literal_range"]);

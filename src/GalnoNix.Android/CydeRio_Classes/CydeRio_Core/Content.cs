@@ -208,17 +208,17 @@ namespace CydeRio.Core
 
             if (aData["content_lat"] != null)
             {
-                Lat = Convert.ToDouble((string)aData["content_lat"]);
+                Lat = Convert.ToDouble((string)aData["content_lat"], CultureInfo.InvariantCulture);
             }
 
             if (aData["content_long"] != null)
             {
-                Long = Convert.ToDouble((string)aData["content_long"]);
+                Long = Convert.ToDouble((string)aData["content_long"], CultureInfo.InvariantCulture);
             }
 
             if (aData["distance"] != null)
             {
-                Distance = Convert.ToDouble((string)aData["distance"]);
+                Distance = Convert.ToDouble((string)aData["distance"], CultureInfo.InvariantCulture);
             }
 
             Tags = new List<Tag>();

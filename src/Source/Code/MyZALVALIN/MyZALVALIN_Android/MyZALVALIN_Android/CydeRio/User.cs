@@ -342,7 +342,7 @@ namespace CydeRio.Core
                 },
                 error =>
                 {
-
+                    aOnComplete?.Invoke();
                 });
         }
 
@@ -428,7 +428,7 @@ namespace CydeRio.Core
                 ReceiveReplyToNotification = true;
             }
 
-            if (aData["dimensions"] != null)
+            if (aData["dimensions"] != null && aData["dimensions"].HasValues)
             {
                 Dimensions = (JArray)aData["dimensions"];
             }
@@ -580,7 +580,7 @@ namespace CydeRio.Core
             {
                 int lRank = Convert.ToInt32((string)aUserData["new_rank"]["rank_id"]);
                 Rank = lRank;
-                onNewRank(this, lRank);
+                onNewRank?.Invoke(this, lRank);
             }
 
             if (lPointsReward != 0 || lTempPoints != Points)
@@ -600,7 +600,7 @@ namespace CydeRio.Core
                 }
             }
 
-            onUserUpdated(this);
+            onUserUpdated?.Invoke(this);
         }
 
 
