@@ -1147,6 +1147,7 @@ namespace CydeRio.Core {
         public virtual void UpdateContentNameSocialImageAndDescription(int id, string aNewContentName, string aNewSocial, string aNewDescription, string aNewImage, string aNewIcon, OnContent aOnComplete, OnError aOnError) {
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add("content_id", id.ToString());
+            parameters.Add("content_name", aNewContentName);
             parameters.Add("content_description", aNewDescription);
             parameters.Add("content_social_description", aNewSocial);
             parameters.Add("content_image", aNewImage??"");
