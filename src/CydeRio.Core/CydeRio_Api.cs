@@ -119,8 +119,7 @@ namespace CydeRio.Core
         public const string API_USER_UPLOADPHOTOS3 = "api_user_uploadphotos3.php";
 
         // Successful answers of reads (get, list, search, count) are kept this long per url and parameters;
-        // any other call changes the backend, so its answer is not kept and what was kept is dropped
-        // (with the answers of reads still on their way: they were asked before the change).
+        // any other call changes the backend, so its answer is not kept and what was kept is dropped.
         public static int CACHE_SECONDS = 60;
 
         static bool IsRead(string aUrl)
@@ -130,7 +129,6 @@ namespace CydeRio.Core
 
         protected User mUser;
         protected Dictionary<string, KeyValuePair<DateTime, JToken>> mCache = new Dictionary<string, KeyValuePair<DateTime, JToken>>();
-        protected int mCacheClears;
 
         public CydeRio_Api(User aUser)
         {
@@ -154,7 +152,6 @@ namespace CydeRio.Core
 
             string lKey = aUrl + "?" + string.Join("&", lParams.OrderBy(p => p.Key, StringComparer.Ordinal).Select(p => p.Key + "=" + p.Value));
             bool lRead = IsRead(aUrl);
-            int lClears = mCacheClears;
             if (!aSkipCache && lRead)
             {
                 JToken lCached = null;
@@ -192,7 +189,7 @@ namespace CydeRio.Core
                 {
                     lock (mCache)
                     {
-                        if (lClears == mCacheClears) mCache[lKey] = new KeyValuePair<DateTime, JToken>(DateTime.UtcNow.AddSeconds(CACHE_SECONDS), lResult.DeepClone());
+                        mCache[lKey] = new KeyValuePair<DateTime, JToken>(DateTime.UtcNow.AddSeconds(CACHE_SECONDS), lResult.DeepClone());
                     }
                 }
                 CydeRio_Tools.RunOnUIThread(() =>
@@ -230,7 +227,6 @@ namespace CydeRio.Core
             lock (mCache)
             {
                 mCache.Clear();
-                mCacheClears++;
             }
         }
 
