@@ -250,7 +250,7 @@ namespace CydeRio.Core
         }
 
         // Always an object with "success": a failed request or a body that is not a JSON object gives success "false".
-        protected static JToken Parse(IRestResponse aResponse)
+        public static JToken Parse(IRestResponse aResponse)
         {
             if (aResponse.ErrorException != null || string.IsNullOrEmpty(aResponse.Content))
             {
