@@ -36,6 +36,14 @@ public abstract class AppTest : IDisposable
 		Phone.Tap("Log in");
 	}
 
+	/// <summary>Hands the phone's picker a one-pixel PNG for its next pick.</summary>
+	protected static void QueuePhoto()
+	{
+		var photo = Path.Combine(Path.GetTempPath(), "photo-" + Guid.NewGuid() + ".png");
+		File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
+		Phone.QueueMedia(photo);
+	}
+
 	/// <summary>Taps the views one right after the other, as a quick finger does: no answer to a tap comes back in between.</summary>
 	protected static void TapAtOnce(params string[] aTargets)
 	{

@@ -30,6 +30,15 @@ public class CommunityJobTests : AppTest
 		See("Comments (");
 	}
 
+	// a photo from the picker in the open comment box: the picked photo shows in place of the button
+	static void PickPhoto()
+	{
+		QueuePhoto();
+		Phone.Tap("#addThreadPhotoButton");
+		Phone.TapDialog("Choose Photo");
+		Gone("#addThreadPhotoButton");
+	}
+
 	static void Comment(string aText)
 	{
 		Phone.Type("Write a comment", aText);
@@ -55,12 +64,7 @@ public class CommunityJobTests : AppTest
 		Open(null, "Why do we pray?");
 		See("Comments (3)");
 		Phone.Tap("Add a comment");
-		var photo = Path.Combine(Path.GetTempPath(), "j11-" + Guid.NewGuid() + ".png");
-		File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
-		Phone.QueueMedia(photo);
-		Phone.Tap("#addThreadPhotoButton");
-		Phone.TapDialog("Choose Photo");
-		Gone("#addThreadPhotoButton");   // the picked photo shows in its place
+		PickPhoto();
 		Comment("Prayer steadies me");
 		See("Comments (4)");
 		Assert.Contains("files/photo_", Threads(1)[0].Image);
@@ -124,12 +128,7 @@ public class CommunityJobTests : AppTest
 	{
 		Open(null, "Why do we pray?");
 		Phone.Tap("Add a comment");
-		var photo = Path.Combine(Path.GetTempPath(), "j11-" + Guid.NewGuid() + ".png");
-		File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
-		Phone.QueueMedia(photo);
-		Phone.Tap("#addThreadPhotoButton");
-		Phone.TapDialog("Choose Photo");
-		Gone("#addThreadPhotoButton");
+		PickPhoto();
 		Phone.Tap("@37");   // the picked photo
 		Phone.TapDialog("Remove");
 		See("#addThreadPhotoButton");
@@ -156,12 +155,7 @@ public class CommunityJobTests : AppTest
 	{
 		Open(null, "Why do we pray?");
 		Phone.Tap("Add a comment");
-		var photo = Path.Combine(Path.GetTempPath(), "j11-" + Guid.NewGuid() + ".png");
-		File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
-		Phone.QueueMedia(photo);
-		Phone.Tap("#addThreadPhotoButton");
-		Phone.TapDialog("Choose Photo");
-		Gone("#addThreadPhotoButton");
+		PickPhoto();
 		Phone.Type("Write a comment", "Prayer steadies me");
 		Confg.APP_API_LOCATION = "http://127.0.0.1:1/";   // the network is gone
 		try

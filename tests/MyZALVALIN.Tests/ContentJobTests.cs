@@ -373,9 +373,7 @@ public class ContentJobTests : AppTest
 		See("Illegal Input");
 		Phone.TapDialog("OK");
 
-		var photo = Path.Combine(Path.GetTempPath(), "j10-" + Guid.NewGuid() + ".png");
-		File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
-		Phone.QueueMedia(photo);
+		QueuePhoto();
 		Phone.Type("Description", "Asking for a friend #doubt");
 		Phone.Tap("Attach image");
 		Phone.TapDialog("Choose Image");

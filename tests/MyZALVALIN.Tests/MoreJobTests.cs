@@ -205,9 +205,7 @@ public class MoreJobTests : AppTest
 	{
 		Phone.Tap("@50");
 		See("Prayer & Meditation");
-		var photo = Path.Combine(Path.GetTempPath(), "j30-" + Guid.NewGuid() + ".png");
-		File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
-		Phone.QueueMedia(photo);
+		QueuePhoto();
 		Phone.OpenUrl("cyderio_response://android_choose_image");
 		Confg.APP_API_LOCATION = "http://127.0.0.1:1/"; // the network fails
 		Phone.TapDialog("Choose from Library");

@@ -164,9 +164,7 @@ public class RewardsJobTests : AppTest
 		Menu("Edit Account");
 		See("grace@example.org");
 		Phone.Type("First name", "Gracie");
-		string png = Path.Combine(Path.GetTempPath(), "j24-photo.png");
-		File.WriteAllBytes(png, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
-		Phone.QueueMedia(png);
+		QueuePhoto();
 		Phone.Tap("Choose photo");
 		See("/files/user1_");
 		Assert.Contains("Update information", Phone.Screen());   // still on the account page
@@ -189,9 +187,7 @@ public class RewardsJobTests : AppTest
 		See("Prayer Warrior");
 		Menu("Edit Account");
 		See("grace@example.org");
-		string png = Path.Combine(Path.GetTempPath(), "j24-photo.png");
-		File.WriteAllBytes(png, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
-		Phone.QueueMedia(png);
+		QueuePhoto();
 		CydeRio.Core.Confg.APP_API_LOCATION = "http://127.0.0.1:1/";   // the network is gone
 		try
 		{
