@@ -254,7 +254,7 @@ namespace BrateLin
                     CydeRio_App.INSTANCE.NavigateToUrl("/" + 3 + "/ShareWall");
                     break;
                 case 4:
-                    CydeRio_App.INSTANCE.NavigateToUrl("/" + BottomNavigationCell.TEXTVIEWA + "/Meditate");
+                    CydeRio_App.INSTANCE.NavigateToUrl("/" + (int)PageTypes.MEDITATE + "/Meditate");
                     SelectButton(navButtons[4], true);
                     break;
             }
