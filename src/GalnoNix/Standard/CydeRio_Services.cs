@@ -232,25 +232,18 @@ namespace CydeRio.Core {
                 System.GC.WaitForPendingFinalizers();
                 System.GC.Collect(); // this seems to work in keeping memory low
 
-                if (response.Content != null && response.Content != "")
-                {
-                    Console.WriteLine("UPLOAD COMPLETE:::" + response.Content);
-                    JToken lJsonObject = CydeRio_Api.Parse(response);
-                    CydeRio_Tools.RunOnUIThread(() => {
-                        if ((string)lJsonObject["success"] == "true")
-                        {
-                            aOnComplete(lJsonObject);
-                        }
-                        else
-                        {
-                            aOnError((string)lJsonObject["message"]);
-                        }
-                    });
-                }
-                else
-                {
-                    CydeRio_Tools.RunOnUIThread(() => aOnError(response.ErrorMessage ?? "No Network Connection"));
-                }
+                Console.WriteLine("UPLOAD COMPLETE:::" + response.Content);
+                JToken lJsonObject = CydeRio_Api.Parse(response);
+                CydeRio_Tools.RunOnUIThread(() => {
+                    if ((string)lJsonObject["success"] == "true")
+                    {
+                        aOnComplete(lJsonObject);
+                    }
+                    else
+                    {
+                        aOnError((string)lJsonObject["message"]);
+                    }
+                });
             });
         }
 
