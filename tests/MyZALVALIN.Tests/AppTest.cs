@@ -36,6 +36,23 @@ public abstract class AppTest : IDisposable
 		Phone.Tap("Log in");
 	}
 
+	/// <summary>Opens the seeded track's card from the Tracks tab, once its row is drawn.</summary>
+	protected static void OpenTrack()
+	{
+		Phone.Tap("Tracks");
+		See("initiativesrowbase_nameTV TextView \"Foundations of Faith\"");
+		Phone.Tap("Foundations of Faith");
+	}
+
+	/// <summary>Opens the seeded track's card and starts the track: its first step shows.</summary>
+	protected static void StartTrack()
+	{
+		OpenTrack();
+		See("Comments (0)");
+		Phone.OpenUrl("cyderio_response://button_action?&action=StartIterator");
+		See("Step 1: Grace");
+	}
+
 	/// <summary>Hands the phone's picker a one-pixel PNG for its next pick.</summary>
 	protected static void QueuePhoto()
 	{

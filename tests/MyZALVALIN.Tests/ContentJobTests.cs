@@ -253,11 +253,7 @@ public class ContentJobTests : AppTest
 		var grace = ServerFixture.Session("grace@example.org", "amazing1");
 		SignIn("grace@example.org", "amazing1");
 		See("Logout");
-		void OpenTrack() { Phone.Tap("Tracks"); See("initiativesrowbase_nameTV TextView \"Foundations of Faith\""); Phone.Tap("Foundations of Faith"); }
-		OpenTrack();
-		See("Comments (0)");
-		Phone.OpenUrl("cyderio_response://button_action?&action=StartIterator");
-		See("Step 1: Grace");
+		StartTrack();
 		See("Settings");
 		int id = ContentIteratorPanel.ITERATOR.Id;
 		Phone.Tap("Step 3: Church"); // beyond the current step: nothing
@@ -291,20 +287,13 @@ public class ContentJobTests : AppTest
 	{
 		SignIn("grace@example.org", "amazing1");
 		See("Logout");
-		Phone.Tap("Tracks");
-		See("initiativesrowbase_nameTV TextView \"Foundations of Faith\"");
-		Phone.Tap("Foundations of Faith");
-		See("Comments (0)");
-		Phone.OpenUrl("cyderio_response://button_action?&action=StartIterator");
-		See("Step 1: Grace");
+		StartTrack();
 		Phone.Tap("Step 1: Grace");
 		See("Day Completed!", 20000);
 		Phone.Settle(); // the step is done: the answers kept are dropped
 		TapAtOnce("Back", "Home"); // the track loads again
 		See("Today on myZALVALIN");
-		Phone.Tap("Tracks");
-		See("initiativesrowbase_nameTV TextView \"Foundations of Faith\"");
-		Phone.Tap("Foundations of Faith");
+		OpenTrack();
 		See("Step 2: Prayer");
 		TapAtOnce("Step 2: Prayer", "Home"); // its step
 		See("Today on myZALVALIN");

@@ -212,12 +212,7 @@ public class RewardsJobTests : AppTest
 	public void J35_TrackStepMessageClosesItselfAfterThreeSeconds()
 	{
 		SignedIn("grace@example.org", "amazing1");
-		Phone.Tap("Tracks");
-		See("Foundations of Faith");
-		Phone.Tap("Foundations of Faith");
-		See("Comments (0)");
-		Phone.OpenUrl("cyderio_response://button_action?&action=StartIterator");
-		See("Step 1: Grace");
+		StartTrack();
 		Phone.Tap("Step 1: Grace");
 		See("Day Completed!", 20000);
 		Assert.True(SpinWait.SpinUntil(() => !Phone.Screen().Contains("Day Completed!"), 6000), Phone.Screen());
