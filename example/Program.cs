@@ -7,8 +7,8 @@ using CydeRio.Stub;
 using StandIn.Device;
 
 var server = StubServer.Start(Environment.GetEnvironmentVariable("MYZALVALIN_BACKEND") ?? "http://127.0.0.1:0");
-Confg.APP_API_LOCATION = Confg.APP_API_ROOT = Confg.APP_TRACKING_LOCATION = StubServer.Address(server);
-Console.WriteLine("Backend stand-in at " + Confg.APP_API_LOCATION + "; type help for the phone's commands.");
+Config.APP_API_LOCATION = Config.APP_API_ROOT = Config.APP_TRACKING_LOCATION = StubServer.Address(server);
+Console.WriteLine("Backend stand-in at " + Config.APP_API_LOCATION + "; type help for the phone's commands.");
 Phone.Current.Start(typeof(BrateLin.ProjectMainActivity).Assembly);
 Phone.Current.Run(Console.In, Console.Out);
 server.StopAsync().GetAwaiter().GetResult();

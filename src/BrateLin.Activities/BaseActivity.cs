@@ -439,7 +439,7 @@ namespace BrateLin.Activities
 			}
 
 			if (data.IndexOf ("://view_other_user") > -1) {
-				if (((ViewGroup)ProjectMainActivity.PINSTANCE.hoverView).ChildCount < Confg.HOVERVIEWCOUNT) {
+				if (((ViewGroup)ProjectMainActivity.PINSTANCE.hoverView).ChildCount < Config.HOVERVIEWCOUNT) {
 					User tempUser = new User ();
 					tempUser.Id = int.Parse (aCollection ["viewing_id"]);
 					CydeRio_App.INSTANCE.ViewUser (tempUser);
@@ -609,14 +609,14 @@ namespace BrateLin.Activities
         }
 
 		public virtual void UploadPhoto(byte[] aUserImage, int aSmallSize, int aLargeSize, OnRawReturn aOnComplete, OnPhotoError aOnError){
-			RestClient restClient = new RestClient (Confg.APP_API_LOCATION);
+			RestClient restClient = new RestClient (Config.APP_API_LOCATION);
 			RestRequest r = new RestRequest(CydeRio_Api.API_PHOTO_UPLOAD, Method.POST);
 			Console.WriteLine("UploadPhoto");
 			r.AddParameter ("small_size", aSmallSize);
 			r.AddParameter ("large_size", aLargeSize);
 			r.AddParameter ("story_img", true);
-			r.AddParameter ("salt", Confg.APP_KEY);
-			r.AddParameter ("app", Confg.APP_ID);
+			r.AddParameter ("salt", Config.APP_KEY);
+			r.AddParameter ("app", Config.APP_ID);
 			r.AddFile ("photo", aUserImage, "photo.jpg", "image/jpeg");
 
 
@@ -734,7 +734,7 @@ namespace BrateLin.Activities
 
 		protected virtual void DeletePost_Success(string aStatus){
 			CydeRio_App.INSTANCE.ChangeAndHideLoadingPanel (aStatus, 1500);
-			CydeRio_App.INSTANCE.NavigateToUrl (Confg.APP_OPENURL);
+			CydeRio_App.INSTANCE.NavigateToUrl (Config.APP_OPENURL);
 		}
 
 		protected virtual void DeletePost_Error(string aError){

@@ -62,7 +62,7 @@ namespace BrateLin.Activities
         public void BuildTagsList()
         {
             mSelectedTags = new List<Tag>();
-            foreach (Tag lSourceTag in Confg.TAGS)
+            foreach (Tag lSourceTag in Config.TAGS)
             {
                 if (lSourceTag.Type == 4)
                 {

@@ -30,7 +30,7 @@ namespace BrateLin.Activities
         protected LinearLayout mLinearLayoutPostNew;
 
         public event OnUserInput_SelectString onViewUrl;
-        public event OnUserInput_Emtpy onLoadMore;
+        public event OnUserInput_Empty onLoadMore;
         public event OnUserInput_SelectSortType onChangeSort;
 
         // ===============================================================================================

@@ -21,7 +21,7 @@ namespace BrateLin.Activities
 
 		protected bool mEmbedded;
 
-		public event OnUserInput_Emtpy onLoadFinished;
+		public event OnUserInput_Empty onLoadFinished;
 
 		public event OnUserInput_SelectEmbeddableMessage onEmbeddableMessageReceived;
 
@@ -85,20 +85,20 @@ namespace BrateLin.Activities
 					return;
 				}
 
-				System.Console.WriteLine("embed('" + Confg.APP_EMBEDLOCATION + "'," + CydeRio_App.INSTANCE.currentUser.Id + ",'***','" + Confg.APP_STYLESHEET + "');");
+				System.Console.WriteLine("embed('" + Config.APP_EMBEDLOCATION + "'," + CydeRio_App.INSTANCE.currentUser.Id + ",'***','" + Config.APP_STYLESHEET + "');");
 
 				if ((int) Android.OS.Build.VERSION.SdkInt < 19)
 				{
 					//hack for old android versions
 					aWebView.LoadUrl("javascript:"
-					 + "if(typeof(embed) != \"undefined\"){embed('" + Confg.APP_EMBEDLOCATION + "',"
+					 + "if(typeof(embed) != \"undefined\"){embed('" + Config.APP_EMBEDLOCATION + "',"
                      + CydeRio_App.INSTANCE.currentUser.Id + ",'" + CydeRio_App.INSTANCE.currentUser.Token + "','"
-					 + Confg.APP_STYLESHEET + "');}");
+					 + Config.APP_STYLESHEET + "');}");
 				} else
 				{
-					aWebView.EvaluateJavascript("if(typeof(embed) != 'undefined')embed('" + Confg.APP_EMBEDLOCATION + "',"
+					aWebView.EvaluateJavascript("if(typeof(embed) != 'undefined')embed('" + Config.APP_EMBEDLOCATION + "',"
 					+ CydeRio_App.INSTANCE.currentUser.Id + ",'" + CydeRio_App.INSTANCE.currentUser.Token + "','"
-					+ Confg.APP_STYLESHEET + "');", null);
+					+ Config.APP_STYLESHEET + "');", null);
 				}
 			} catch (System.Exception)
 			{

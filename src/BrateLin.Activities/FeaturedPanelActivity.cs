@@ -173,7 +173,7 @@ namespace BrateLin.Activities
 					SetLang ();
 
 					CydeRio_App.INSTANCE.ShowLoadingPanel("Loading");
-					CydeRio_Services.INSTANCE.api.Request(Confg.APP_API_ROOT+ "cyderio_zalvalin/api_home_get.php", new Dictionary<string, string> (), OnFeaturedLoaded);
+					CydeRio_Services.INSTANCE.api.Request(Config.APP_API_ROOT+ "cyderio_zalvalin/api_home_get.php", new Dictionary<string, string> (), OnFeaturedLoaded);
 
 				});
 		}

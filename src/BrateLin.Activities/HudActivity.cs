@@ -18,14 +18,14 @@ namespace BrateLin.Activities
         protected LinearLayout linearLayoutMenuLogin;
         protected LinearLayout linearLayoutMenuLogout;
 
-        public event OnUserInput_Emtpy onViewSearch;
-        public event OnUserInput_Emtpy onViewQuestions;
-        public event OnUserInput_Emtpy onViewAccount;
-        public event OnUserInput_Emtpy onViewMyNotifications;  
-        public event OnUserInput_Emtpy onLogin;
-        public event OnUserInput_Emtpy onLogout;
-        public event OnUserInput_Emtpy onViewStore;
-        public event OnUserInput_Emtpy onViewHistory;
+        public event OnUserInput_Empty onViewSearch;
+        public event OnUserInput_Empty onViewQuestions;
+        public event OnUserInput_Empty onViewAccount;
+        public event OnUserInput_Empty onViewMyNotifications;  
+        public event OnUserInput_Empty onLogin;
+        public event OnUserInput_Empty onLogout;
+        public event OnUserInput_Empty onViewStore;
+        public event OnUserInput_Empty onViewHistory;
 
         // ===============================================================================================
         protected override void OnCreate(Bundle bundle)
@@ -148,7 +148,7 @@ namespace BrateLin.Activities
         // ===============================================================================================
         private void linearLayoutMenuHelp_Click(object sender, EventArgs e)
         {
-            CydeRio_App.INSTANCE.NavigateToUrl("/" + (int)MenuElements.ENMenuElement.VIEW_CONTENT + "/" + Confg.HELP_RESOURCE_ID);
+            CydeRio_App.INSTANCE.NavigateToUrl("/" + (int)MenuElements.ENMenuElement.VIEW_CONTENT + "/" + Config.HELP_RESOURCE_ID);
         }
         // ===============================================================================================
         private void linearLayoutMenuGizmo_Click(object sender, EventArgs e)
@@ -163,7 +163,7 @@ namespace BrateLin.Activities
         // ===============================================================================================
         private void linearLayoutAbout_Click(object sender, EventArgs e)
         {
-            CydeRio_App.INSTANCE.NavigateToUrl("/" + (int)MenuElements.ENMenuElement.VIEW_CONTENT + "/" + Confg.ABOUT_PARTNER_ID);
+            CydeRio_App.INSTANCE.NavigateToUrl("/" + (int)MenuElements.ENMenuElement.VIEW_CONTENT + "/" + Config.ABOUT_PARTNER_ID);
         }
         // ===============================================================================================
         private void linearLayoutMenuStore_Click(object sender, EventArgs e)

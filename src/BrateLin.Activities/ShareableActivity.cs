@@ -50,7 +50,7 @@ namespace BrateLin.Activities
             Intent sharingIntent = new Intent(Intent.ActionSend);
             sharingIntent.SetType("text/plain");
             sharingIntent.PutExtra(Intent.ExtraSubject, c.Name);
-            sharingIntent.PutExtra(Intent.ExtraText, Confg.APP_SHARE_LOCATION + (Int32) Confg.SHARE_TYPE.ITERATORSINGLE + "/" + c.Id);
+            sharingIntent.PutExtra(Intent.ExtraText, Config.APP_SHARE_LOCATION + (Int32) Config.SHARE_TYPE.ITERATORSINGLE + "/" + c.Id);
             sharingIntent.AddFlags(ActivityFlags.ClearWhenTaskReset);
             StartActivityForResult(sharingIntent, 0);
         }
@@ -71,7 +71,7 @@ namespace BrateLin.Activities
                 Intent sharingIntent = new Intent(Intent.ActionSend);
                 sharingIntent.SetType("text/plain");
                 sharingIntent.PutExtra(Intent.ExtraSubject, aContent.Name);
-                sharingIntent.PutExtra(Intent.ExtraText, aDescription + "  " + Confg.APP_SHARE_LOCATION + (Int32)Confg.SHARE_TYPE.ITERATORSINGLE + "/" + aUrl);
+                sharingIntent.PutExtra(Intent.ExtraText, aDescription + "  " + Config.APP_SHARE_LOCATION + (Int32)Config.SHARE_TYPE.ITERATORSINGLE + "/" + aUrl);
                 sharingIntent.AddFlags(ActivityFlags.ClearWhenTaskReset);
                 StartActivityForResult(sharingIntent, 0);
             });
@@ -134,7 +134,7 @@ namespace BrateLin.Activities
         {
             Console.WriteLine(aUrl);
 
-            if (CydeRio_App.INSTANCE.currentUser.IsLoggedIn() && aUrl.Contains(Confg.FACEBOOK_ONCOMPLETESTRING_ANDROID) && mFacebookShareAction != null)
+            if (CydeRio_App.INSTANCE.currentUser.IsLoggedIn() && aUrl.Contains(Config.FACEBOOK_ONCOMPLETESTRING_ANDROID) && mFacebookShareAction != null)
             {
                 mFacebookShareAction.Complete(mFacebookShareAction.ContentId);
             }
@@ -144,7 +144,7 @@ namespace BrateLin.Activities
         {
             Console.WriteLine(aUrl);
 
-            if (CydeRio_App.INSTANCE.currentUser.IsLoggedIn() && aUrl.Contains(Confg.TWITTER_ONCOMPLETESTRING_ANDROID) && mTwitterShareAction != null)
+            if (CydeRio_App.INSTANCE.currentUser.IsLoggedIn() && aUrl.Contains(Config.TWITTER_ONCOMPLETESTRING_ANDROID) && mTwitterShareAction != null)
             {
                 mTwitterShareAction.Complete(mTwitterShareAction.ContentId);
             }

@@ -269,9 +269,9 @@ namespace BrateLin.Activities {
             alert.SetMessage("Login on zalvalin.com to update your account information.  You will need to login again on the app to see your changes.  Continue?");
             alert.SetPositiveButton("Yes", (zsender, args) => {
                 CydeRio_App.INSTANCE.currentUser.Logout();
-                CydeRio_App.INSTANCE.NavigateToUrl(Confg.APP_OPENURL);    
+                CydeRio_App.INSTANCE.NavigateToUrl(Config.APP_OPENURL);    
 
-                Android.Net.Uri uri = Android.Net.Uri.Parse(Confg.APP_EXTERNALACCOUNTUPDATE);
+                Android.Net.Uri uri = Android.Net.Uri.Parse(Config.APP_EXTERNALACCOUNTUPDATE);
                 Intent intent = new Intent(Intent.ActionView, uri);
                 StartActivity(intent);
 

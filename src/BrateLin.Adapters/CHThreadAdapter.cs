@@ -12,7 +12,7 @@ namespace BrateLin.Adapters
 {
 	public class  CHThreadAdapter : BaseExpandableListAdapter  
 	{ 
-        public event OnUserInput_Emtpy onLoadMore;
+        public event OnUserInput_Empty onLoadMore;
 
         protected List<CHThread> mThreads;
         protected Activity mContext;

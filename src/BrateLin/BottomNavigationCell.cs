@@ -242,7 +242,7 @@ namespace BrateLin
             switch (navButtons.IndexOf(button))
             {
                 case 0:
-                    CydeRio_App.INSTANCE.NavigateToUrl(Confg.APP_OPENURL);
+                    CydeRio_App.INSTANCE.NavigateToUrl(Config.APP_OPENURL);
                     break;
                 case 1:
                     CydeRio_App.INSTANCE.NavigateToUrl("/" + 3 + "/Resources");

@@ -26,8 +26,8 @@ namespace BrateLin
         protected bool shouldBlockCopyPaste;
         public bool IsDestroying;
 
-        public event OnUserInput_Emtpy onKeyboardDismiss;
-        public event OnUserInput_Emtpy onKeyboardShown;
+        public event OnUserInput_Empty onKeyboardDismiss;
+        public event OnUserInput_Empty onKeyboardShown;
 
         public CydeRioEditText(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
         {
@@ -75,9 +75,9 @@ namespace BrateLin
             shouldBlockCopyPaste = false;
             string lModelLower = Build.Model.ToLower();
             
-            if (Confg.ANDROID_COPY_PASTE_BLOCK.Length > 0)
+            if (Config.ANDROID_COPY_PASTE_BLOCK.Length > 0)
             {
-                JArray lArray = JArray.Parse(Confg.ANDROID_COPY_PASTE_BLOCK);
+                JArray lArray = JArray.Parse(Config.ANDROID_COPY_PASTE_BLOCK);
 
                 foreach (JObject ljson in lArray)
                 {

@@ -17,8 +17,8 @@ namespace BrateLin
 	{
 		protected bool shouldBlockCopyPaste = false;
 
-		public event OnUserInput_Emtpy onKeyboardDismiss;
-		public event OnUserInput_Emtpy onKeyboardShown;
+		public event OnUserInput_Empty onKeyboardDismiss;
+		public event OnUserInput_Empty onKeyboardShown;
 		public bool IsDestroying = false;
 
         [Android.Runtime.RegisterAttribute(".ctor", "(Landroid/content/Context;Landroid/util/AttributeSet;II)V", "", ApiSince = 21)]

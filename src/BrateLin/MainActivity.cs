@@ -100,13 +100,13 @@ namespace BrateLin
 
         public Dictionary<View, Activity> RunningActivities;
 
-        public event OnUserInput_Emtpy onResize;
-        public event OnUserInput_Emtpy onShowMenu;
-        public event OnUserInput_Emtpy onBack;
-        public event OnUserInput_Emtpy onNotifications;
-        public event OnUserInput_Emtpy onHome;
-        public event OnUserInput_Emtpy onAppPaused;
-        public event OnUserInput_Emtpy onAppResumed;
+        public event OnUserInput_Empty onResize;
+        public event OnUserInput_Empty onShowMenu;
+        public event OnUserInput_Empty onBack;
+        public event OnUserInput_Empty onNotifications;
+        public event OnUserInput_Empty onHome;
+        public event OnUserInput_Empty onAppPaused;
+        public event OnUserInput_Empty onAppResumed;
 
         public Animation slideUp
         {
@@ -243,7 +243,7 @@ namespace BrateLin
                         JObject temp2 = JObject.Parse((string)temp["u"]);
                         if (temp2["url"] != null)
                         {
-                            Confg.APP_CUSTOMURL = (string)temp2["url"];
+                            Config.APP_CUSTOMURL = (string)temp2["url"];
                             return;
                         }
 
@@ -281,7 +281,7 @@ namespace BrateLin
 
                     System.Console.WriteLine(potentialExtras.GetString("notification_url"));
                     System.Console.WriteLine(Intent.Extras.GetString("notification_url"));
-                    Confg.APP_CUSTOMURL = potentialExtras.GetString("notification_url");
+                    Config.APP_CUSTOMURL = potentialExtras.GetString("notification_url");
                     potentialExtras.PutString("notification_url", "");
                     Intent.Extras.PutString("notification_url", "");
                     Intent.Extras.Remove("notification_url");
@@ -295,7 +295,7 @@ namespace BrateLin
                     if (potentialUrl != null && potentialUrl.Length > 0)
                     {
                         Console.WriteLine("SETTING CUSTOM URL: " + potentialUrl);
-                        Confg.APP_CUSTOMURL = potentialUrl;
+                        Config.APP_CUSTOMURL = potentialUrl;
                     }
 
                 }
@@ -1329,14 +1329,14 @@ namespace BrateLin
                     editor.PutString("url", (string)bstPopupObject["url"]);
                     editor.Apply();
                     string final = (string)bstPopupObject["url"];
-                    Confg.APP_CUSTOMURL = (string)bstPopupObject["url"];
+                    Config.APP_CUSTOMURL = (string)bstPopupObject["url"];
                     AlertDialog.Builder alert = new AlertDialog.Builder(this);
                     alert.SetTitle("View Notification?");
                     alert.SetMessage(message);
                     alert.SetPositiveButton("Yes", (zsender, args) =>
                     {
                         CydeRio_App.INSTANCE.NavigateToUrl(final);
-                        Confg.APP_CUSTOMURL = null;
+                        Config.APP_CUSTOMURL = null;
                     });
                     alert.SetNegativeButton("Not Now", (zsender, args) =>
                     {
@@ -1369,7 +1369,7 @@ namespace BrateLin
             {
 
                 CydeRio_App.INSTANCE.NavigateToUrl(aUrl);
-                Confg.APP_CUSTOMURL = null;
+                Config.APP_CUSTOMURL = null;
             });
             alert.SetNegativeButton(aNo, (zsender, args) =>
             {
@@ -1533,7 +1533,7 @@ namespace BrateLin
                             {
 
                                 CydeRio_App.INSTANCE.NavigateToUrl(aUrl);
-                                Confg.APP_CUSTOMURL = null;
+                                Config.APP_CUSTOMURL = null;
                             });
                             alert.SetNegativeButton("Not Now", (zsender, args) =>
                             {
@@ -1559,7 +1559,7 @@ namespace BrateLin
                 {
                     if (aUrl != "")
                     {
-                        Confg.APP_CUSTOMURL = aUrl;
+                        Config.APP_CUSTOMURL = aUrl;
                     }
 
                     return false;
@@ -1592,7 +1592,7 @@ namespace BrateLin
 
                 if (aUrl != null && aUrl != "")
                 {
-                    Confg.APP_CUSTOMURL = aUrl;
+                    Config.APP_CUSTOMURL = aUrl;
                 }
 
 

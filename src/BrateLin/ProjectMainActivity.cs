@@ -56,7 +56,7 @@ namespace BrateLin
                 return aPath;
             }
 
-            return Confg.S3_IMAGEBUCKET_LOCATION + aPath.TrimStart('/');
+            return Config.S3_IMAGEBUCKET_LOCATION + aPath.TrimStart('/');
         }
 
         protected override void OnCreate(Bundle aBundle)
@@ -274,12 +274,12 @@ namespace BrateLin
         protected virtual List<Tag> GetMemberListTags()
         {
             List<Tag> lTags = new List<Tag>();
-            if (Confg.TAGS == null)
+            if (Config.TAGS == null)
             {
                 return lTags;
             }
 
-            foreach (Tag lTag in Confg.TAGS)
+            foreach (Tag lTag in Config.TAGS)
             {
                 if (lTag.Type == 2)
                 {
@@ -289,7 +289,7 @@ namespace BrateLin
 
             if (lTags.Count == 0)
             {
-                lTags.AddRange(Confg.TAGS);
+                lTags.AddRange(Config.TAGS);
             }
 
             return lTags;

@@ -11,7 +11,7 @@ namespace BrateLin
 	{
 		protected int mHeight;
 
-		public event OnUserInput_Emtpy OnScrolled;
+		public event OnUserInput_Empty OnScrolled;
 
 		public int GetScrollHeight
 		{

@@ -15,7 +15,7 @@ namespace CydeRio.Core
 		public string Link { get; set; }
 
 		// Photo
-		public event OnUserInput_Emtpy onPhotoUpdated;
+		public event OnUserInput_Empty onPhotoUpdated;
 	
 		// Constructor
 		//------------------------------

@@ -64,8 +64,8 @@ namespace CydeRio.Core
             get { return mRawData; }
         }
 
-        public event OnUserInput_Emtpy onCommentAdded;
-        public event OnUserInput_Emtpy onHonored;
+        public event OnUserInput_Empty onCommentAdded;
+        public event OnUserInput_Empty onHonored;
         public event OnUserInput_SelectCHThread onCommentHonored;
 
         public CHThread(JToken aData)

@@ -20,7 +20,7 @@ namespace CydeRio.Core
     public partial class ContentIteratorPanel : Android.App.Activity, IContentIteratorPanel
     {
         public event OnUserInput_SelectString onViewUrl;
-        public event OnUserInput_Emtpy onLoadMore;
+        public event OnUserInput_Empty onLoadMore;
         public event OnUserInput_SelectSortType onChangeSort;
 
 

@@ -22,7 +22,7 @@ namespace CydeRio.Core
     public interface IContentIteratorPanel
     {
         event OnUserInput_SelectString onViewUrl;
-        event OnUserInput_Emtpy onLoadMore;
+        event OnUserInput_Empty onLoadMore;
         event OnUserInput_SelectSortType onChangeSort;
         void SetContentIterator(ContentIterator aContent);
     }
@@ -30,7 +30,7 @@ namespace CydeRio.Core
     public interface IContentListPanel
     {
         event OnUserInput_SelectString onViewUrl;
-        event OnUserInput_Emtpy onLoadMore;
+        event OnUserInput_Empty onLoadMore;
         event OnUserInput_SelectSortType onChangeSort;
         void SetContent(List<Content> aContent);
         void PageReset();
@@ -60,7 +60,7 @@ namespace CydeRio.Core
     public interface ICreateAccountPanel
     {
         event OnUserInput_Register onCreateAccount;
-        event OnUserInput_Emtpy onCancel;
+        event OnUserInput_Empty onCancel;
     }
 
     public interface ICustomPanel
@@ -79,21 +79,21 @@ namespace CydeRio.Core
     public interface IForgotPasswordPanel
     {
         event OnUserInput_SelectString onResetWithEmail;
-        event OnUserInput_Emtpy onCancel;
+        event OnUserInput_Empty onCancel;
         void SetEmail(string aEmail);
     }
 
     public interface IHelpPanel
     {
-        event OnUserInput_Emtpy onClose;
+        event OnUserInput_Empty onClose;
     }
 
     public interface IHud
     {
-        event OnUserInput_Emtpy onShowMenu;
-        event OnUserInput_Emtpy onBack;
-        event OnUserInput_Emtpy onNotifications;
-        event OnUserInput_Emtpy onHome;
+        event OnUserInput_Empty onShowMenu;
+        event OnUserInput_Empty onBack;
+        event OnUserInput_Empty onNotifications;
+        event OnUserInput_Empty onHome;
         void ShowBackButton(bool aVisible);
         void SetSection(string aString);
         void SetUser(User aUser);
@@ -102,14 +102,14 @@ namespace CydeRio.Core
 
     public interface IIframePanel
     {
-        event OnUserInput_Emtpy onClose;
+        event OnUserInput_Empty onClose;
         void SetUrl(string aUrl, OnUserInput_SelectString aOnPageSwitch, OnUserInput_SelectString aOnUrlChange);
     }
 
     public interface ILevelUpPanel
     {
-        event OnUserInput_Emtpy onClose;
-        event OnUserInput_Emtpy onStore;
+        event OnUserInput_Empty onClose;
+        event OnUserInput_Empty onStore;
         void SetLevel(int aLevel);
     }
 
@@ -122,18 +122,18 @@ namespace CydeRio.Core
     {
         event OnUserInput_Login onLogin;
         event OnUserInput_SelectString onForgotPassword;
-        event OnUserInput_Emtpy onCancel;
-        event OnUserInput_Emtpy onRegister;
+        event OnUserInput_Empty onCancel;
+        event OnUserInput_Empty onRegister;
         event OnUserInput_SelectString onLoginWithFacebook;
     }
 
     public interface IMenu
     {
-        event OnUserInput_Emtpy onViewAccount;
-        event OnUserInput_Emtpy onViewStore;
-        event OnUserInput_Emtpy onViewSearch;
-        event OnUserInput_Emtpy onLogin;
-        event OnUserInput_Emtpy onLogout;
+        event OnUserInput_Empty onViewAccount;
+        event OnUserInput_Empty onViewStore;
+        event OnUserInput_Empty onViewSearch;
+        event OnUserInput_Empty onLogin;
+        event OnUserInput_Empty onLogout;
         void SetUser(User aUser);
     }
 
@@ -147,7 +147,7 @@ namespace CydeRio.Core
     public interface IRegisterPanel
     {
         event OnUserInput_Register onRegister;
-        event OnUserInput_Emtpy onCancel;
+        event OnUserInput_Empty onCancel;
     }
 
     public interface IScrollViewListener
@@ -158,10 +158,10 @@ namespace CydeRio.Core
     public interface IStoreListPanel
     {
         event OnUserInput_SelectStoreItem onViewItem;
-        event OnUserInput_Emtpy onViewHelp;
-        event OnUserInput_Emtpy onViewUsers;
-        event OnUserInput_Emtpy onViewNewest;
-        event OnUserInput_Emtpy onViewExpiring;
+        event OnUserInput_Empty onViewHelp;
+        event OnUserInput_Empty onViewUsers;
+        event OnUserInput_Empty onViewNewest;
+        event OnUserInput_Empty onViewExpiring;
         void SetStoreItems(List<StoreItem> aStoreItems);
         void SetUserItem(User aUser);
         void UpdateUserItem(User aUser);
@@ -172,7 +172,7 @@ namespace CydeRio.Core
         event OnUserInput_SelectStoreItem onBuyItem;
         event OnUserInput_SelectStoreItem onGoToItem;
         event OnUserInput_SelectStoreItem onRequestItem;
-        event OnUserInput_Emtpy onCancel;
+        event OnUserInput_Empty onCancel;
         void SetStoreItem(StoreItem aStoreItems);
         void SetUserItem(User aUser);
         void DownloadComplete(string aPath, string aFileName, byte[] aBytes);
@@ -206,7 +206,7 @@ namespace CydeRio.Core
 
     public interface IUserMessagePanel
     {
-        event OnUserInput_Emtpy onCloseMessage;
+        event OnUserInput_Empty onCloseMessage;
         void SetUserMessage(UserMessage aUserMessage);
     }
 
@@ -214,7 +214,7 @@ namespace CydeRio.Core
     {
         event OnUserInput_SelectNotification onViewNotification;
         event OnUserInput_SelectAd onViewAd;
-        event OnUserInput_Emtpy onClearNotifications;
+        event OnUserInput_Empty onClearNotifications;
         void SetNotifications(List<Notification> aNotification);
         void SetAd(Ad aAd);
     }
@@ -222,7 +222,7 @@ namespace CydeRio.Core
     public interface IViewUserPanel
     {
         event OnUserInput_MessageUser onEmailUser;
-        event OnUserInput_Emtpy onCancel;
+        event OnUserInput_Empty onCancel;
         event OnUserInput_SelectInt onReportUser;
         void SetUser(User aUser);
         void SetReportButton(bool aBool);

@@ -10,14 +10,14 @@ namespace CydeRio.Core
     {
     }
 
-    public class UserListNotificaiton
+    public class UserListNotification
     {
         public int Id { get; set; }
         public string Title { get; set; }
         public string Date { get; set; }
         public JToken RawData { get; set; }
 
-        public UserListNotificaiton(JToken aData)
+        public UserListNotification(JToken aData)
         {
             RawData = aData;
             Id = System.Convert.ToInt32((string)aData["notification_id"]);

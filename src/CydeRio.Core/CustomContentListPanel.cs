@@ -68,9 +68,9 @@ namespace CydeRio.Core
         public void BuildTagsList()
         {
             mSelectedTags = new List<Tag>();
-            for (int i = 0; i < Confg.TAGS.Count; i++)
+            for (int i = 0; i < Config.TAGS.Count; i++)
             {
-                Tag tag = Confg.TAGS[i];
+                Tag tag = Config.TAGS[i];
                 if (tag.Type == Custom_App.TAGTYPE_PRAYERCATEGORY)
                 {
                     mSelectedTags.Add(tag);

@@ -184,10 +184,10 @@ namespace CydeRio.Core
 
 		public virtual void UpdatePrayedFor(UserAction aAction)
 		{
-			String wPNG = Confg.S3_IMAGEBUCKET_LOCATION + "Icon_Add@2x.png";
+			String wPNG = Config.S3_IMAGEBUCKET_LOCATION + "Icon_Add@2x.png";
 			if (aAction.UserCompleted)
 			{
-				wPNG = Confg.S3_IMAGEBUCKET_LOCATION + "Icon_Action_Complete@2x.png";
+				wPNG = Config.S3_IMAGEBUCKET_LOCATION + "Icon_Action_Complete@2x.png";
 			}
 			CydeRio_Tools.EvaluateJavascript("updatePrayerButtons('" + wPNG + "', " + aAction.TotalCompleted + ")", mWebView);
 		}
@@ -296,7 +296,7 @@ namespace CydeRio.Core
 			String wCommitments = mContent.RawData["commitments"].ToString(Newtonsoft.Json.Formatting.None, new JsonConverter[] { });
 
 			CydeRio_Tools.EvaluateJavascript("setContentCommitments(" + wCommitments + "," + CydeRio_App.INSTANCE.currentUser.Id +
-			",'" + CydeRio_App.INSTANCE.currentUser.Token + "', '" + Confg.S3_IMAGEBUCKET_LOCATION +
+			",'" + CydeRio_App.INSTANCE.currentUser.Token + "', '" + Config.S3_IMAGEBUCKET_LOCATION +
 			"Icon_Add@2x.png');", mWebView);
 
 			string wLinked = "";
@@ -309,7 +309,7 @@ namespace CydeRio.Core
 				wLinked = "[]";
 			}
 			CydeRio_Tools.EvaluateJavascript("setLinkedCommitments(" + wLinked + "," + CydeRio_App.INSTANCE.currentUser.Id + ",'" +
-			CydeRio_App.INSTANCE.currentUser.Token + "', '" + Confg.S3_IMAGEBUCKET_LOCATION +
+			CydeRio_App.INSTANCE.currentUser.Token + "', '" + Config.S3_IMAGEBUCKET_LOCATION +
 			"Icon_Add@2x.png');", mWebView);
 		}
 

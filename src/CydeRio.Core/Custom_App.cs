@@ -125,7 +125,7 @@ namespace CydeRio.Core
                 }
             }
 
-            var url = Confg.APP_TRACKING_LOCATION + "custom/api/omni_postback_apps.php?appname=" + appname + "&useragent=" + useragent + "&screenname=" + mLastScreen + "&cbnid=" + zalvalinId + "&eventname=none&logged=" + isLoggedIn + "&vid=" + vendorId + "&os=android&os-version=" + os_version + "&resolution=none&app_version=" + info.VersionName + "&language=english";
+            var url = Config.APP_TRACKING_LOCATION + "custom/api/omni_postback_apps.php?appname=" + appname + "&useragent=" + useragent + "&screenname=" + mLastScreen + "&cbnid=" + zalvalinId + "&eventname=none&logged=" + isLoggedIn + "&vid=" + vendorId + "&os=android&os-version=" + os_version + "&resolution=none&app_version=" + info.VersionName + "&language=english";
             Console.WriteLine("ScreenTrack " + url);
 
             CydeRio_Services.INSTANCE.api.RawGetRequest(url, delegate (JToken response)
@@ -182,11 +182,11 @@ namespace CydeRio.Core
                     sortTypes.Add(new SortType("Commented On", SortType.SOURCE_CONTENT.THREADED));
                     sortTypes.Add(new SortType("Favorites", SortType.SOURCE_CONTENT.BYACTION_COMPLETE, 2));
 
-                    for (int i = 0; i < Confg.TAGS.Count; i++)
+                    for (int i = 0; i < Config.TAGS.Count; i++)
                     {
-                        if (Confg.TAGS[i].Type == 2)
+                        if (Config.TAGS[i].Type == 2)
                         {
-                            sortTypes.Add(new SortType(Confg.TAGS[i].Name, SortType.SOURCE_CONTENT.BYTAG, Custom_App.BUCKET_QUESTIONS, Confg.TAGS[i].Name));
+                            sortTypes.Add(new SortType(Config.TAGS[i].Name, SortType.SOURCE_CONTENT.BYTAG, Custom_App.BUCKET_QUESTIONS, Config.TAGS[i].Name));
                         }
                     }
 
@@ -215,11 +215,11 @@ namespace CydeRio.Core
                     sortTypes.Add(new SortType("Commented On", SortType.SOURCE_CONTENT.THREADED));
                     sortTypes.Add(new SortType("My Favorites", SortType.SOURCE_CONTENT.BYACTION_COMPLETE, 2));
 
-                    for (int i = 0; i < Confg.TAGS.Count; i++)
+                    for (int i = 0; i < Config.TAGS.Count; i++)
                     {
-                        if (Confg.TAGS[i].Type == 2)
+                        if (Config.TAGS[i].Type == 2)
                         {
-                            sortTypes.Add(new SortType(Confg.TAGS[i].Name, SortType.SOURCE_CONTENT.BYTAG, aBuckets[0], Confg.TAGS[i].Name));
+                            sortTypes.Add(new SortType(Config.TAGS[i].Name, SortType.SOURCE_CONTENT.BYTAG, aBuckets[0], Config.TAGS[i].Name));
                         }
                     }
                     break;
@@ -229,11 +229,11 @@ namespace CydeRio.Core
                     sortTypes.Add(new SortType("Shares I've Prayed For", SortType.SOURCE_CONTENT.BYACTION_COMPLETE, 8));
                     sortTypes.Add(new SortType("My Shares", SortType.SOURCE_CONTENT.AUTHOR));
 
-                    for (int i = 0; i < Confg.TAGS.Count; i++)
+                    for (int i = 0; i < Config.TAGS.Count; i++)
                     {
-                        if (Confg.TAGS[i].Type == TAGTYPE_PRAYERCATEGORY)
+                        if (Config.TAGS[i].Type == TAGTYPE_PRAYERCATEGORY)
                         {
-                            sortTypes.Add(new SortType(Confg.TAGS[i].Name, SortType.SOURCE_CONTENT.BYTAG, Custom_App.BUCKET_SHAREWALL, Confg.TAGS[i].Name));
+                            sortTypes.Add(new SortType(Config.TAGS[i].Name, SortType.SOURCE_CONTENT.BYTAG, Custom_App.BUCKET_SHAREWALL, Config.TAGS[i].Name));
                         }
                     }
 

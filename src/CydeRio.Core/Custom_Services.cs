@@ -33,7 +33,7 @@ namespace CydeRio.Core
         {
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add("tag", aTag ?? "");
-            mApi.Request(Confg.APP_API_ROOT + SPECIAL_API_LOCATION + API_GETRANDOMCONTENT, parameters, delegate (JToken response) {
+            mApi.Request(Config.APP_API_ROOT + SPECIAL_API_LOCATION + API_GETRANDOMCONTENT, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true")
                 {
                     Content content = null;
@@ -55,7 +55,7 @@ namespace CydeRio.Core
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add("commitment_id", aId.ToString() ?? "");
             parameters.Add("commitment_status", aStatus.ToString() ?? "");
-            mApi.Request(Confg.APP_API_ROOT + SPECIAL_API_LOCATION + API_CHANGECOMMITMENTSTATUS, parameters, delegate (JToken response) {
+            mApi.Request(Config.APP_API_ROOT + SPECIAL_API_LOCATION + API_CHANGECOMMITMENTSTATUS, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true")
                 {
                     Commitment com = null;
@@ -78,7 +78,7 @@ namespace CydeRio.Core
             parameters.Add("journal_content", aContent.ToString() ?? "");
             parameters.Add("journal_type", aType.ToString() ?? "");
             parameters.Add("journal_description", aDescription);
-            mApi.Request(Confg.APP_API_ROOT + SPECIAL_API_LOCATION + API_JOURNALADD, parameters, delegate (JToken response) {
+            mApi.Request(Config.APP_API_ROOT + SPECIAL_API_LOCATION + API_JOURNALADD, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true")
                 {
                     aOnComplete(response);
@@ -99,7 +99,7 @@ namespace CydeRio.Core
             parameters.Add("content_id", aContent.ToString() ?? "");
             parameters.Add("commitment_description", aCommitment);
 
-            mApi.Request(Confg.APP_API_ROOT + SPECIAL_API_LOCATION + API_ADDCOMMITMENT, parameters, delegate (JToken response) {
+            mApi.Request(Config.APP_API_ROOT + SPECIAL_API_LOCATION + API_ADDCOMMITMENT, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true")
                 {
                     aOnComplete(response);
@@ -120,7 +120,7 @@ namespace CydeRio.Core
             parameters.Add("commitment_id", aId.ToString() ?? "");
             parameters.Add("commitment_description", aCommitment);
 
-            mApi.Request(Confg.APP_API_ROOT + SPECIAL_API_LOCATION + API_UPDATECOMMITMENT, parameters, delegate (JToken response) {
+            mApi.Request(Config.APP_API_ROOT + SPECIAL_API_LOCATION + API_UPDATECOMMITMENT, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true")
                 {
                     aOnComplete(response);

@@ -6,7 +6,7 @@ using RestSharp;
 
 namespace CydeRio.Core
 {
-    // HTTP transport of the JSON API: a form POST to Confg.APP_API_LOCATION + endpoint (or to a full url),
+    // HTTP transport of the JSON API: a form POST to Config.APP_API_LOCATION + endpoint (or to a full url),
     // with the signed-in user's credentials added, the answer parsed and handed back on the UI thread.
     public class CydeRio_Api
     {
@@ -147,8 +147,8 @@ namespace CydeRio.Core
             AddImplicitParam(lParams, "user_id", mUser.Id.ToString());
             AddImplicitParam(lParams, "user_password", mUser.PasswordMD5);
             AddImplicitParam(lParams, "token", mUser.Token);
-            AddImplicitParam(lParams, "salt", Confg.APP_KEY);
-            AddImplicitParam(lParams, "app", Confg.APP_ID);
+            AddImplicitParam(lParams, "salt", Config.APP_KEY);
+            AddImplicitParam(lParams, "app", Config.APP_ID);
 
             string lKey = aUrl + "?" + string.Join("&", lParams.OrderBy(p => p.Key, StringComparer.Ordinal).Select(p => p.Key + "=" + p.Value));
             bool lRead = IsRead(aUrl);
@@ -171,7 +171,7 @@ namespace CydeRio.Core
             }
 
             bool lAbsolute = aUrl.StartsWith("http://") || aUrl.StartsWith("https://");
-            RestClient lClient = new RestClient(lAbsolute ? aUrl : Confg.APP_API_LOCATION);
+            RestClient lClient = new RestClient(lAbsolute ? aUrl : Config.APP_API_LOCATION);
             RestRequest lRequest = lAbsolute ? new RestRequest(Method.POST) : new RestRequest(aUrl, Method.POST);
             foreach (KeyValuePair<string, string> p in lParams)
             {

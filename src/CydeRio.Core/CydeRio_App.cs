@@ -127,7 +127,7 @@ namespace CydeRio.Core
             mServices = new CydeRio_Services(currentUser);
         }
 
-        // The config answer: {"config": {"<Confg field>": value, ...}, "lang": {"<Lang field>": text, ...}, "tags": [tag, ...]}.
+        // The config answer: {"config": {"<Config field>": value, ...}, "lang": {"<Lang field>": text, ...}, "tags": [tag, ...]}.
         public virtual void OnConfigsLoaded(string aJson)
         {
             JToken lJson = JToken.Parse(aJson);
@@ -135,7 +135,7 @@ namespace CydeRio.Core
             {
                 foreach (JProperty p in ((JObject)lJson["config"]).Properties())
                 {
-                    FieldInfo lField = typeof(Confg).GetField(p.Name, BindingFlags.Public | BindingFlags.Static);
+                    FieldInfo lField = typeof(Config).GetField(p.Name, BindingFlags.Public | BindingFlags.Static);
                     // the backend urls are the start's to set, never the backend's
                     if (lField != null && p.Name != "APP_API_LOCATION" && p.Name != "APP_API_ROOT")
                     {
@@ -158,7 +158,7 @@ namespace CydeRio.Core
                 {
                     lTags.Add(new Tag(t));
                 }
-                Confg.TAGS = lTags;
+                Config.TAGS = lTags;
             }
         }
 
@@ -176,10 +176,10 @@ namespace CydeRio.Core
                 OPENTONOTIFICATIONS = false;
                 Hud_OnNotifications();
             }
-            else if (!string.IsNullOrEmpty(Confg.APP_CUSTOMURL))
+            else if (!string.IsNullOrEmpty(Config.APP_CUSTOMURL))
             {
-                string lUrl = Confg.APP_CUSTOMURL;
-                Confg.APP_CUSTOMURL = null;
+                string lUrl = Config.APP_CUSTOMURL;
+                Config.APP_CUSTOMURL = null;
                 NavigateToUrl(lUrl);
             }
             else if (mStateController.state is MobileState)
@@ -201,7 +201,7 @@ namespace CydeRio.Core
         public virtual void OnReceivedRemoteUrl(string aUrl)
         {
             if (launched) NavigateToUrl(aUrl);
-            else Confg.APP_CUSTOMURL = aUrl;
+            else Config.APP_CUSTOMURL = aUrl;
         }
 
         // A null token: the one the push service gave (Pushwoosh registers first, then calls this; again after a login).
@@ -297,15 +297,15 @@ namespace CydeRio.Core
             NavigateToUrl("/" + (int)aType + "/" + aLink);
         }
 
-        // Starts over at the pending deep link (Confg.APP_CUSTOMURL) or the start page (Confg.APP_OPENURL).
+        // Starts over at the pending deep link (Config.APP_CUSTOMURL) or the start page (Config.APP_OPENURL).
         public virtual void NavigateToFirstUrl()
         {
             mHistory.Clear();
-            string lUrl = Confg.APP_OPENURL;
-            if (!string.IsNullOrEmpty(Confg.APP_CUSTOMURL))
+            string lUrl = Config.APP_OPENURL;
+            if (!string.IsNullOrEmpty(Config.APP_CUSTOMURL))
             {
-                lUrl = Confg.APP_CUSTOMURL;
-                Confg.APP_CUSTOMURL = null;
+                lUrl = Config.APP_CUSTOMURL;
+                Config.APP_CUSTOMURL = null;
             }
             NavigateToUrl(lUrl);
         }
@@ -515,7 +515,7 @@ namespace CydeRio.Core
             mFlowController.AddFlow(new UserMessageFlow(ShowUserMessagePanelDelegate, HideUserMessagePanelDelegate, aMessage));
         }
 
-        public virtual void PurchaseItem(StoreItem aItem, OnUserInput_SelectStoreItem aOnPurchaseItem, OnUserInput_Emtpy aOnCancel)
+        public virtual void PurchaseItem(StoreItem aItem, OnUserInput_SelectStoreItem aOnPurchaseItem, OnUserInput_Empty aOnCancel)
         {
             RequireLogin(() => mFlowController.AddFlow(new PurchaseItemFlow(aItem, ShowPurchasePanelDelegate, HidePurchasePanelDelegate,
                 (int aLink) => NavigateToUrl("/" + (int)PageTypes.CARD + "/" + aLink), this, mServices, aOnPurchaseItem, aOnCancel)));

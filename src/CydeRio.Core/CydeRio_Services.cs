@@ -40,8 +40,8 @@ namespace CydeRio.Core {
 
         public delegate void OnUserList(UserList aList);
         public delegate void OnUserLists(List<UserList> aList);
-        public delegate void OnUserListNotifications(List<UserListNotificaiton> aList);
-        public delegate void OnUserListNotification(UserListNotificaiton aItem);
+        public delegate void OnUserListNotifications(List<UserListNotification> aList);
+        public delegate void OnUserListNotification(UserListNotification aItem);
 
         protected CydeRio_Api mApi = null;
 
@@ -60,7 +60,7 @@ namespace CydeRio.Core {
         {
             mUser = aUser;
             mApi = new CydeRio_Api(mUser);
-            mClient = new RestClient(Confg.APP_API_LOCATION);
+            mClient = new RestClient(Config.APP_API_LOCATION);
             mPageStates = new Dictionary<string, PageState>();
             CydeRio_Services.INSTANCE = this;
         }
@@ -151,7 +151,7 @@ namespace CydeRio.Core {
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add("user_email", aEmail);
             
-            if (Confg.ENCRYPTPASSWORD) {
+            if (Config.ENCRYPTPASSWORD) {
                 parameters.Add("user_password", CydeRio_Services.GetMd5Hash(aPassword));
             } else {
                 parameters.Add("user_password", aPassword);
@@ -219,12 +219,12 @@ namespace CydeRio.Core {
             request.AddParameter("user_id", mUser.Id);
             request.AddParameter("user_password", mUser.PasswordMD5);
             request.AddParameter("token", mUser.Token);
-            request.AddParameter("salt", Confg.APP_KEY);
-            request.AddParameter("app", Confg.APP_ID);
+            request.AddParameter("salt", Config.APP_KEY);
+            request.AddParameter("app", Config.APP_ID);
 
             request.AddFile("photo", aUserImage, "photo.jpg", "image/jpeg");
 
-            var client = new RestClient(Confg.APP_API_LOCATION);
+            var client = new RestClient(Config.APP_API_LOCATION);
             client.ExecuteAsync(request, response => {
 
                 aUserImage = null;
@@ -251,7 +251,7 @@ namespace CydeRio.Core {
             
             RestRequest request;
             
-            if (Confg.IMAGE_TYPE == CydeRio_Defaults.IMAGE_TYPES.IMAGE_TYPE_S3) {
+            if (Config.IMAGE_TYPE == CydeRio_Defaults.IMAGE_TYPES.IMAGE_TYPE_S3) {
                 request = new RestRequest(CydeRio_Api.API_USER_UPLOADPHOTOS3, Method.POST);
             } else {
                 request = new RestRequest(CydeRio_Api.API_USER_UPLOADPHOTO, Method.POST);
@@ -260,11 +260,11 @@ namespace CydeRio.Core {
             request.AddParameter("user_id", mUser.Id);
             request.AddParameter("user_password", mUser.PasswordMD5);
             request.AddParameter("token", mUser.Token);
-            request.AddParameter("salt", Confg.APP_KEY);
-            request.AddParameter("app", Confg.APP_ID);
+            request.AddParameter("salt", Config.APP_KEY);
+            request.AddParameter("app", Config.APP_ID);
             request.AddFile("photo", aUserImage, "photo.jpg", "image/jpeg");
 
-            var client = new RestClient(Confg.APP_API_LOCATION);
+            var client = new RestClient(Config.APP_API_LOCATION);
             client.ExecuteAsync(request, response => {
 
                 Console.WriteLine("UPLOAD COMPLETE:::" + response.Content);
@@ -1684,9 +1684,9 @@ namespace CydeRio.Core {
             mApi.Request(CydeRio_Api.API_USERLIST_LISTNOTIFICATIONS, parameters, delegate (JToken response) {
 
                 if ((string)response["success"] == "true") {
-                    List<UserListNotificaiton> lItems = new List<UserListNotificaiton>();
+                    List<UserListNotification> lItems = new List<UserListNotification>();
                     foreach (JToken lData in response["list"].Children()) {
-                        lItems.Add(new UserListNotificaiton(lData));
+                        lItems.Add(new UserListNotification(lData));
                     }
                     aOnComplete(lItems);
                 } else {
@@ -1945,7 +1945,7 @@ namespace CydeRio.Core {
             });
         }
 
-        public virtual void MarkThreadAsRead(int aThreadId, OnUserInput_Emtpy aOnComplete, OnError aOnError) {
+        public virtual void MarkThreadAsRead(int aThreadId, OnUserInput_Empty aOnComplete, OnError aOnError) {
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add("thread_id", aThreadId.ToString());
             mApi.Request(CydeRio_Api.API_THREAD_MARKASREAD, parameters, delegate (JToken response) {

@@ -39,8 +39,8 @@ namespace CydeRio.Core
 		private int mType;
 		private int mDuration;
 
-		public OnUserInput_Emtpy OnPanelClosing;
-		public OnUserInput_Emtpy OnRestart;
+		public OnUserInput_Empty OnPanelClosing;
+		public OnUserInput_Empty OnRestart;
 
 
 
@@ -129,7 +129,7 @@ namespace CydeRio.Core
 					values.Add ("duration", mDuration.ToString ());
 					values.Add ("type", mType.ToString ());
 
-					CydeRio_Services.INSTANCE.api.Request (Confg.APP_API_ROOT + "cyderio_zalvalin/api_meditation_track.php", values, new CydeRio_Api.OnApiComplete (MeditationResultFunction));
+					CydeRio_Services.INSTANCE.api.Request (Config.APP_API_ROOT + "cyderio_zalvalin/api_meditation_track.php", values, new CydeRio_Api.OnApiComplete (MeditationResultFunction));
 				}
 
 				string titlestr = "You've reached the end of your prayer & meditation";

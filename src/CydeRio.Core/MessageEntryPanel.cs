@@ -26,7 +26,7 @@ namespace CydeRio.Core
 
 
         public event OnUserInput_SelectString onSendMessage;
-        public event OnUserInput_Emtpy onCancel;
+        public event OnUserInput_Empty onCancel;
 
         protected string mTitle;
         protected string mText;

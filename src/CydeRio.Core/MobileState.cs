@@ -78,7 +78,7 @@ namespace CydeRio.Core
             mApp.RequireLogin(aOnComplete);
         }
 
-        public virtual void PurchaseItem(StoreItem aItem, OnUserInput_SelectStoreItem aOnPurchaseItem, OnUserInput_Emtpy aOnCancel)
+        public virtual void PurchaseItem(StoreItem aItem, OnUserInput_SelectStoreItem aOnPurchaseItem, OnUserInput_Empty aOnCancel)
         {
             mApp.PurchaseItem(aItem, aOnPurchaseItem, aOnCancel);
         }

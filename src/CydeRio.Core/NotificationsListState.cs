@@ -8,11 +8,11 @@ namespace CydeRio.Core
 
         protected IViewMyNotificationsPanel mPanel;
 
-        protected OnUserInput_Emtpy mOnClear;
+        protected OnUserInput_Empty mOnClear;
 
         protected OnUserInput_SelectNotification mOnView;
 
-        public NotificationsListState(OnShowUi_ViewMyNotificationsPanel aCreateScreen, OnUserInput_Emtpy aOnClear, OnUserInput_SelectNotification aOnView)
+        public NotificationsListState(OnShowUi_ViewMyNotificationsPanel aCreateScreen, OnUserInput_Empty aOnClear, OnUserInput_SelectNotification aOnView)
         {
             mCreatePanelDelegate = aCreateScreen;
             mOnClear = aOnClear;

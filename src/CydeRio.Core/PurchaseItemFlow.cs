@@ -26,11 +26,11 @@ namespace CydeRio.Core
 		
 		// Callback
 		protected OnUserInput_SelectStoreItem mOnComplete;
-		protected OnUserInput_Emtpy mOnCancel;
+		protected OnUserInput_Empty mOnCancel;
 
 		protected WebClient mWebClient;
 
-		public PurchaseItemFlow(StoreItem aStoreItem, OnShowUI_StorePurchasePanel aCreatePanel, OnHideUI_StorePurchasePanel aDestroyPanel, OnUserInput_SelectInt aOnViewResource, CydeRio_App aApp, CydeRio_Services aServices, OnUserInput_SelectStoreItem aOnComplete, OnUserInput_Emtpy aOnCancel)
+		public PurchaseItemFlow(StoreItem aStoreItem, OnShowUI_StorePurchasePanel aCreatePanel, OnHideUI_StorePurchasePanel aDestroyPanel, OnUserInput_SelectInt aOnViewResource, CydeRio_App aApp, CydeRio_Services aServices, OnUserInput_SelectStoreItem aOnComplete, OnUserInput_Empty aOnCancel)
 		{
 			mCreatePanel = aCreatePanel;
 			mDestroyPanel = aDestroyPanel;	
@@ -160,9 +160,9 @@ namespace CydeRio.Core
 
 			};
 
-Uri myUri = new Uri( @Confg.S3_IMAGEBUCKET_LOCATION + Uri.EscapeUriString(mStoreItem.File));
+Uri myUri = new Uri( @Config.S3_IMAGEBUCKET_LOCATION + Uri.EscapeUriString(mStoreItem.File));
 
-Console.WriteLine(@Confg.S3_IMAGEBUCKET_LOCATION + Uri.EscapeUriString(mStoreItem.File));
+Console.WriteLine(@Config.S3_IMAGEBUCKET_LOCATION + Uri.EscapeUriString(mStoreItem.File));
 			mWebClient.DownloadDataAsync (myUri);
 
 		}

@@ -28,7 +28,7 @@ namespace CydeRio.Core
 
         protected System.Timers.Timer mRefreshTimer;
 
-        public OnUserInput_Emtpy onHide;
+        public OnUserInput_Empty onHide;
         public OnUserInput_SelectString onAlbumChange;
 
         #region Embed

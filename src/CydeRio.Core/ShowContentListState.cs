@@ -12,7 +12,7 @@ namespace CydeRio.Core
 	public class ShowContentListState : MobileState
 	{
         protected OnShowUI_ContentListPanel mCreatePanelDelegate;
-        protected OnUserInput_Emtpy mPostHurdle;
+        protected OnUserInput_Empty mPostHurdle;
         protected IContentListPanel mPanel;
 
         protected List<string> mBuckets;

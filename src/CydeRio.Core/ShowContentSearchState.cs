@@ -12,7 +12,7 @@ namespace CydeRio.Core
 	public class ShowContentSearchState : MobileState
 	{
         protected OnShowUI_ContentListPanel mCreatePanelDelegate;
-        protected OnUserInput_Emtpy mPostHurdle;
+        protected OnUserInput_Empty mPostHurdle;
         protected IContentListPanel mPanel;
 
         protected PageState mPageState;

@@ -12,16 +12,16 @@ namespace CydeRio.Core
         }
 
         protected OnShowUI_StoreListPanel mCreatePanelDelegate;
-        protected OnUserInput_Emtpy mSelectHelp;           
+        protected OnUserInput_Empty mSelectHelp;           
         protected IStoreListPanel mPanel;
-		protected OnUserInput_Emtpy mOnViewMyStore;
+		protected OnUserInput_Empty mOnViewMyStore;
 
         protected int mLink;
         protected SOURCE mSource;
 
 
-	    public StoreListState( OnShowUI_StoreListPanel aCreateScreen, OnUserInput_Emtpy aSelectHelp,
-		    OnUserInput_Emtpy aOnViewMyStore )
+	    public StoreListState( OnShowUI_StoreListPanel aCreateScreen, OnUserInput_Empty aSelectHelp,
+		    OnUserInput_Empty aOnViewMyStore )
 	    {
             mCreatePanelDelegate = aCreateScreen;       
             mSource = SOURCE.NONE;
@@ -30,7 +30,7 @@ namespace CydeRio.Core
 	    }
 
         public StoreListState( OnShowUI_StoreListPanel aCreateScreen, SOURCE aSource, int aLink,
-            OnUserInput_Emtpy aSelectHelp )
+            OnUserInput_Empty aSelectHelp )
         {
             mLink = aLink;
 
@@ -180,7 +180,7 @@ namespace CydeRio.Core
         public virtual void StoreListPanel_OnViewHelp()
         {
             CydeRio_Tracker.TrackEvent( "Purchase", "View Help", "Tap" );
-	        mApplication.NavigateToUrl("/" + 2.ToString() + "/" + Confg.STORE_RESOURCE_ID.ToString());
+	        mApplication.NavigateToUrl("/" + 2.ToString() + "/" + Config.STORE_RESOURCE_ID.ToString());
         }
     }
 }

@@ -85,8 +85,8 @@ namespace CydeRio.Core
 			}else if(mCreatePanelWithUser != null){
 				mViewUserPanel = mCreatePanelWithUser(mUser);
 			}
-			if(Confg.LOADCOMPLETEUSERDATA == "true") LoadUserData(false);
-			else if(Confg.LOADDETAILEDUSERDATA == "true" || mUser.Firstname == null) LoadUserData(true);
+			if(Config.LOADCOMPLETEUSERDATA == "true") LoadUserData(false);
+			else if(Config.LOADDETAILEDUSERDATA == "true" || mUser.Firstname == null) LoadUserData(true);
 			else SetUser();
 			mViewUserPanel.onCancel += ViewUserPanel_OnCancel;
 			mViewUserPanel.onEmailUser += ViewUserPanel_OnEmail;

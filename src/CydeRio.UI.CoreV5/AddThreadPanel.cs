@@ -54,7 +54,7 @@ namespace CydeRio.UI.CoreV5
 		protected bool mResponseBeganTyping = false;
 
 		public event OnUserInput_SelectCHThread onAddCHThread;
-		public event OnUserInput_Emtpy onCancelledAddThread;
+		public event OnUserInput_Empty onCancelledAddThread;
 
 		protected CHThread mCommentToAdd;
 		protected byte[] mBitmapData;
@@ -103,11 +103,11 @@ namespace CydeRio.UI.CoreV5
 			if (mLoadedImage != null) mLoadedImage.Click += OnEditImageClicked;
 
 			mCharacterLimit = ((View)mView).CastedViewWithTag<TextView> (CHARACTERLIMIT);
-			if (Confg.MAX_COMMENT_LENGTH_ENABLED)
+			if (Config.MAX_COMMENT_LENGTH_ENABLED)
 			{
 				if (mCharacterLimit != null)
 				{
-					mCharacterLimit.Text = "0/" + Confg.MAX_COMMENT_LENGTH;
+					mCharacterLimit.Text = "0/" + Config.MAX_COMMENT_LENGTH;
 				}
 			} else
 			{
@@ -143,7 +143,7 @@ namespace CydeRio.UI.CoreV5
 			{
 
 				case "tag_user":
-					if (!Confg.TAGGING_ENABLED) return;
+					if (!Config.TAGGING_ENABLED) return;
 
 					if (mEditTextView.RequestFocus())
 					{
@@ -341,7 +341,7 @@ namespace CydeRio.UI.CoreV5
 			{
 				mPanel.onTextChanged ();
 
-				if (!Confg.TAGGING_ENABLED) return;
+				if (!Config.TAGGING_ENABLED) return;
 
 				if (count == 0)
 				{
@@ -423,9 +423,9 @@ namespace CydeRio.UI.CoreV5
 				mEditTextView.TextFormatted = ssb;
 			}
 
-			if (Confg.MAX_COMMENT_LENGTH_ENABLED)
+			if (Config.MAX_COMMENT_LENGTH_ENABLED)
 			{
-				mEditTextView.SetFilters(new IInputFilter[] {new InputFilterLengthFilter(Convert.ToInt32(Confg.MAX_COMMENT_LENGTH))});
+				mEditTextView.SetFilters(new IInputFilter[] {new InputFilterLengthFilter(Convert.ToInt32(Config.MAX_COMMENT_LENGTH))});
 			}
 
 			mOnSubmit = aOnSubmit;
@@ -440,9 +440,9 @@ namespace CydeRio.UI.CoreV5
 
 		protected void onTextChanged()
 		{
-			if(Confg.MAX_COMMENT_LENGTH_ENABLED && mCharacterLimit != null)
+			if(Config.MAX_COMMENT_LENGTH_ENABLED && mCharacterLimit != null)
 			{
-				mCharacterLimit.Text = mEditTextView.Text.Length + "/" + Confg.MAX_COMMENT_LENGTH;
+				mCharacterLimit.Text = mEditTextView.Text.Length + "/" + Config.MAX_COMMENT_LENGTH;
 			}
 		}
 

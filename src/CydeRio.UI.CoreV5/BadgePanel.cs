@@ -21,7 +21,7 @@ namespace CydeRio.UI.CoreV5
 	public class BadgePanel : BaseActivity, IBackablePopup
 	{
 		protected WebView mWebView;
-		public OnUserInput_Emtpy onClose;
+		public OnUserInput_Empty onClose;
 
 		public const int CLOSEBUTTON = 10;
 		public const int CLOSEBUTTONCONTAINER = 20;

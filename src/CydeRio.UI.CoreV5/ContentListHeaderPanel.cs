@@ -53,7 +53,7 @@ namespace CydeRio.UI.CoreV5
 		public LinearLayout mHeaderContainer;
 
 		public event OnUserInput_SelectString onViewUrl;
-		public event OnUserInput_Emtpy onLoadMore;
+		public event OnUserInput_Empty onLoadMore;
 		public event OnUserInput_SelectSortType onChangeSort;
 
 		public virtual void PageReset()

@@ -171,7 +171,7 @@ namespace CydeRio.UI.CoreV5
 
 		public event OnUserInput_SelectAd onViewAd;
 		public event OnUserInput_MessageUser onEmailUser;
-		public event OnUserInput_Emtpy onCancel;
+		public event OnUserInput_Empty onCancel;
 		public event OnUserInput_SelectInt onReportUser;
 	}
 }

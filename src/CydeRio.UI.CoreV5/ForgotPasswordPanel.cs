@@ -22,7 +22,7 @@ namespace CydeRio.UI.CoreV5
 		EditText mEditTextEmail;
 
 		public event OnUserInput_SelectString	onResetWithEmail;
-		public event OnUserInput_Emtpy			onCancel;
+		public event OnUserInput_Empty			onCancel;
 
 		public void SetEmail(string aEmail)
 		{

@@ -24,7 +24,7 @@ namespace CydeRio.UI.CoreV5
     [Activity(Label = "myCBN")]
     public class HelpPanel : FragmentActivity, IHelpPanel, IBackablePopup
     {
-        public event OnUserInput_Emtpy onClose;
+        public event OnUserInput_Empty onClose;
 
         protected const int CLOSEBUTTON = 10;
         protected const int SCROLLVIEW = 20;

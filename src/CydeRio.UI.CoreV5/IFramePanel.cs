@@ -38,7 +38,7 @@ namespace CydeRio.UI.CoreV5
         protected ImageView mCloseButton;
 
         // MARK: Events
-        public event OnUserInput_Emtpy onClose;
+        public event OnUserInput_Empty onClose;
 
         // MARK: Public Methods
         public override void SetContentView(int layoutResID)

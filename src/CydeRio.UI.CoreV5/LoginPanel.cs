@@ -23,8 +23,8 @@ namespace CydeRio.UI.CoreV5
 
 		public event OnUserInput_Login			onLogin;
 		public event OnUserInput_SelectString	onForgotPassword;
-		public event OnUserInput_Emtpy			onCancel;
-		public event OnUserInput_Emtpy			onRegister;
+		public event OnUserInput_Empty			onCancel;
+		public event OnUserInput_Empty			onRegister;
 		public event OnUserInput_SelectString	onLoginWithFacebook;
 
 		public override void

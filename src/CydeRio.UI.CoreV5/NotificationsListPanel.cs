@@ -49,7 +49,7 @@ namespace CydeRio.UI.CoreV5
 
         public event OnUserInput_SelectNotification onViewNotification;
         public event OnUserInput_SelectAd onViewAd;
-        public event OnUserInput_Emtpy onClearNotifications;
+        public event OnUserInput_Empty onClearNotifications;
 
         public override void SetContentView(int layoutResID)
         {

@@ -33,7 +33,7 @@ namespace CydeRio.UI.CoreV5
 		CheckBox mCheckBoxGetEmail;
 
 		public event OnUserInput_Register	onRegister;
-		public event OnUserInput_Emtpy		onCancel;
+		public event OnUserInput_Empty		onCancel;
 
 		public override void
 		SetContentView (int layoutResID)

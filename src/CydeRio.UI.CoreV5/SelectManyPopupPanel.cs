@@ -34,7 +34,7 @@ namespace CydeRio.UI.CoreV5
         }
 
         // MARK: Events
-        public event OnUserInput_Emtpy onClose;
+        public event OnUserInput_Empty onClose;
 
         // MARK: Public Methods
         public void SetOptions(List<string> aNames, List<bool> aOptions)

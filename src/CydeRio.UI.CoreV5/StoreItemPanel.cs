@@ -32,7 +32,7 @@ namespace CydeRio.UI.CoreV5
         public event OnUserInput_SelectStoreItem onBuyItem;
         public event OnUserInput_SelectStoreItem onGoToItem;
         public event OnUserInput_SelectStoreItem onRequestItem;
-        public event OnUserInput_Emtpy onCancel;
+        public event OnUserInput_Empty onCancel;
 
         public override void SetContentView(int layoutResID)
         {

@@ -30,10 +30,10 @@ namespace CydeRio.UI.CoreV5
         // MARK: Events
         public event OnUserInput_SelectStoreItem onViewItem;
         
-        public event OnUserInput_Emtpy onViewHelp;
-        public event OnUserInput_Emtpy onViewUsers;
-        public event OnUserInput_Emtpy onViewNewest;
-        public event OnUserInput_Emtpy onViewExpiring;
+        public event OnUserInput_Empty onViewHelp;
+        public event OnUserInput_Empty onViewUsers;
+        public event OnUserInput_Empty onViewNewest;
+        public event OnUserInput_Empty onViewExpiring;
 
         public override void SetContentView(int layoutResID)
         {

@@ -262,7 +262,7 @@ namespace CydeRio.UI.CoreV5
 			else if (aMessage.IndexOf("://view_user") > -1)
 			{
 				//we are checking < because we want to leave some hoverviews open.  Not too many.
-				if (ProjectMainActivity.PINSTANCE.hoverView.ChildCount < Confg.HOVERVIEWCOUNT)
+				if (ProjectMainActivity.PINSTANCE.hoverView.ChildCount < Config.HOVERVIEWCOUNT)
 				{
 					int threadId = Convert.ToInt32(aParams["threadId"]);
 					var thread = ThreadForId(threadId);
@@ -336,7 +336,7 @@ namespace CydeRio.UI.CoreV5
 			{
 				//respond with a share request
 				UserAction shareAction = mContent.GetActionById(5);
-				string url = Confg.APP_SHARE_LOCATION + "2/" + mContent.Id.ToString();
+				string url = Config.APP_SHARE_LOCATION + "2/" + mContent.Id.ToString();
 				string title = mContent.SocialDescription;
 				if (shareAction != null)
 				{

@@ -343,7 +343,7 @@ namespace CydeRio.UI.CoreV5
 
         protected bool mShowCommentsCount;
 
-        public event OnUserInput_Emtpy onAddComment;
+        public event OnUserInput_Empty onAddComment;
 		public event OnUserInput_SelectSortType onChangeSortType;
 
         protected virtual void OnOptionSelected(SortType aInt)

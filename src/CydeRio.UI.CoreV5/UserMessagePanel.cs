@@ -33,7 +33,7 @@ namespace CydeRio.UI.CoreV5
         protected LinearLayout mProgressBar;
         protected Timer mCloseTimer; // kept, so the collector can't take it before it fires
 
-        public event OnUserInput_Emtpy onCloseMessage;
+        public event OnUserInput_Empty onCloseMessage;
 
         protected void InvokeCloseEvent()
         {

@@ -46,7 +46,7 @@ namespace CydeRio.UI.CoreV5
         
         // MARK: Events
         public event OnUserInput_MessageUser onEmailUser;
-        public event OnUserInput_Emtpy onCancel;
+        public event OnUserInput_Empty onCancel;
         public event OnUserInput_SelectInt onReportUser;
 
         // MARK: Public Methods

@@ -80,7 +80,7 @@ internal sealed partial class Store
 			return One("devices", Logged("device").Count(x => N(x, "user_id") == r.MeId));
 		});
 
-		// ---- config: Confg fields under "config", Lang strings under "lang", every tag under "tags" ----
+		// ---- config: Config fields under "config", Lang strings under "lang", every tag under "tags" ----
 		Api("config_get", r =>
 		{
 			var cfg = mData["config"].DeepClone().AsObject();
@@ -289,7 +289,7 @@ internal sealed partial class Store
 		return h;
 	}
 
-	/// <summary>The password, plain or as its MD5 (Confg.ENCRYPTPASSWORD, User.PasswordMD5), is the user's.</summary>
+	/// <summary>The password, plain or as its MD5 (Config.ENCRYPTPASSWORD, User.PasswordMD5), is the user's.</summary>
 	static bool Pw(JsonObject u, string s) => s == T(u, "password") || Md5(s) == T(u, "password");
 	JsonObject Cn(Req r) => Need(mContent, "content_id", r.I("content_id"), "Content");
 	JsonObject ByEmail(string aEmail) => mUsers.FirstOrDefault(u => T(u, "user_email").Equals(aEmail.Trim(), IC));

@@ -157,7 +157,7 @@ public class CommunityJobTests : AppTest
 		Phone.Tap("Add a comment");
 		PickPhoto();
 		Phone.Type("Write a comment", "Prayer steadies me");
-		Confg.APP_API_LOCATION = "http://127.0.0.1:1/";   // the network is gone
+		Config.APP_API_LOCATION = "http://127.0.0.1:1/";   // the network is gone
 		try
 		{
 			Phone.Tap("#addThreadButton");
@@ -272,7 +272,7 @@ public class CommunityJobTests : AppTest
 		Assert.True(SpinWait.SpinUntil(() => Phone.ExternalIntents.Count > 0, 10000));
 		var send = Phone.ExternalIntents[^1];
 		Assert.Equal(Intent.ActionSend, send.Action);
-		Assert.EndsWith(Confg.APP_SHARE_LOCATION + "2/1", send.GetStringExtra(Intent.ExtraText));
+		Assert.EndsWith(Config.APP_SHARE_LOCATION + "2/1", send.GetStringExtra(Intent.ExtraText));
 		Phone.AnswerActivity(null);
 		Assert.True(SpinWait.SpinUntil(() => Card(1).GetActionById(5).UserCompleted, 10000));
 	}

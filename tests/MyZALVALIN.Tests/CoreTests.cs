@@ -126,7 +126,7 @@ namespace MyZALVALIN.Tests
         public void SortListsFollowTheBucketAndTheBackendsTags()
         {
             Launch();
-            Assert.Equal(30, Confg.HELP_RESOURCE_ID);
+            Assert.Equal(30, Config.HELP_RESOURCE_ID);
             var app = new Custom_App();
 
             var questions = app.GetSortListDelegate(new List<string> { "Questions" }, new List<string>());
@@ -163,7 +163,7 @@ namespace MyZALVALIN.Tests
         class Hud : IHud
         {
             public string Section;
-            public event OnUserInput_Emtpy onShowMenu, onBack, onNotifications, onHome;
+            public event OnUserInput_Empty onShowMenu, onBack, onNotifications, onHome;
             public void ShowBackButton(bool aVisible) { }
             public void SetSection(string aString) { Section = aString; }
             public void SetUser(User aUser) { }
@@ -174,7 +174,7 @@ namespace MyZALVALIN.Tests
         {
             public event OnUserInput_Login onLogin;
             public event OnUserInput_SelectString onForgotPassword, onLoginWithFacebook;
-            public event OnUserInput_Emtpy onCancel, onRegister;
+            public event OnUserInput_Empty onCancel, onRegister;
             public void Login(string aName, string aPassword) { onLogin(aName, aPassword); }
         }
 
@@ -196,7 +196,7 @@ namespace MyZALVALIN.Tests
         class ListPanel : IContentListPanel
         {
             public event OnUserInput_SelectString onViewUrl;
-            public event OnUserInput_Emtpy onLoadMore;
+            public event OnUserInput_Empty onLoadMore;
             public event OnUserInput_SelectSortType onChangeSort;
             public void SetContent(List<Content> aContent) { }
             public void PageReset() { }

@@ -207,7 +207,7 @@ public class MoreJobTests : AppTest
 		See("Prayer & Meditation");
 		QueuePhoto();
 		Phone.OpenUrl("cyderio_response://android_choose_image");
-		Confg.APP_API_LOCATION = "http://127.0.0.1:1/"; // the network fails
+		Config.APP_API_LOCATION = "http://127.0.0.1:1/"; // the network fails
 		Phone.TapDialog("Choose from Library");
 		Assert.True(Phone.WaitFor(() => Scripts().Any(s => s.Contains("mPage.hideSpinner()"))), string.Join("\n", Scripts()));
 	}
@@ -274,7 +274,7 @@ public class MoreJobTests : AppTest
 		See(next);
 		Phone.Shake();
 		See(first);
-		Confg.APP_API_ROOT = "http://127.0.0.1:1/";
+		Config.APP_API_ROOT = "http://127.0.0.1:1/";
 		Phone.Tap("#linearLayoutTapToLoad");
 		See("What are you most thankful for in life?");
 	}

@@ -147,7 +147,7 @@ public class RewardsJobTests : AppTest
 		Assert.Equal("Bookstore Coupon", bought.Name);
 		Assert.True(SpinWait.SpinUntil(() => !Phone.Screen().Contains("\"Cancel\""), 5000)); // the purchase popup has closed
 
-		Confg.S3_IMAGEBUCKET_LOCATION = "http://127.0.0.1:9/"; // the file store can't be reached
+		Config.S3_IMAGEBUCKET_LOCATION = "http://127.0.0.1:9/"; // the file store can't be reached
 		Phone.Tap("Show Newest");
 		See("Verse Wallpaper");
 		Phone.Tap("Verse Wallpaper");
@@ -188,7 +188,7 @@ public class RewardsJobTests : AppTest
 		Menu("Edit Account");
 		See("grace@example.org");
 		QueuePhoto();
-		CydeRio.Core.Confg.APP_API_LOCATION = "http://127.0.0.1:1/";   // the network is gone
+		CydeRio.Core.Config.APP_API_LOCATION = "http://127.0.0.1:1/";   // the network is gone
 		try
 		{
 			Phone.Tap("Choose photo");

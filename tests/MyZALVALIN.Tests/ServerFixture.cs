@@ -1,5 +1,5 @@
 // Starts the backend stand-in (stubs/Server) on a free loopback port; Use() points the app's backend URLs at it.
-// Confg is static: a test class using it belongs to the "CydeRio_App" collection, whose tests run one at a time.
+// Config is static: a test class using it belongs to the "CydeRio_App" collection, whose tests run one at a time.
 using CydeRio.Core;
 using CydeRio.Stub;
 using Microsoft.AspNetCore.Builder;
@@ -20,9 +20,9 @@ public sealed class ServerFixture : IDisposable
 
 	public void Use()
 	{
-		Confg.APP_API_LOCATION = Url;
-		Confg.APP_API_ROOT = Url;
-		Confg.APP_TRACKING_LOCATION = Url;
+		Config.APP_API_LOCATION = Url;
+		Config.APP_API_ROOT = Url;
+		Config.APP_TRACKING_LOCATION = Url;
 	}
 
 	public void Dispose() => Server.StopAsync().GetAwaiter().GetResult();

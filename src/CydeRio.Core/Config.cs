@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 namespace CydeRio.Core {
-    public class Confg
+    public class Config
     {
         // constants loaded from cloud_defaults (preferences)
         public static string APP_NAME;
