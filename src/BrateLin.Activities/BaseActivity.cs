@@ -50,8 +50,8 @@ namespace BrateLin.Activities
 		protected List<WebView> mWebViews;
 		protected List<VideoEnabledWebChromeClient> mClients;
 		protected List<CydeRioWebClient> mWebClients;
-        protected UserAction uk;
-		protected WebView ul;
+        protected UserAction mShareAction;
+		protected WebView mMainWebView;
 		protected SwipeRefreshLayout mRefreshControl;
 		protected MemoryStream memStream;
 
@@ -79,8 +79,8 @@ namespace BrateLin.Activities
 			adjustFontScale (this.Resources.Configuration);
 		}
 
-		protected virtual void onAppPaused(){ if (ul != null)ul.OnPause (); }
-		protected virtual void onAppResumed(){ if (ul != null)ul.OnResume (); }
+		protected virtual void onAppPaused(){ if (mMainWebView != null)mMainWebView.OnPause (); }
+		protected virtual void onAppResumed(){ if (mMainWebView != null)mMainWebView.OnResume (); }
 
 		public virtual void SetUpWebview(WebView aWebView, string aDescription, string aName, bool aScalePageToFit){
 			SetUpWebview (aWebView, aDescription, aName, aScalePageToFit, false);
@@ -126,9 +126,9 @@ namespace BrateLin.Activities
 			if (mWebClients == null)
 				mWebClients = new List<CydeRioWebClient> ();
 
-			if (ul == null) {
-				ul = aWebView;
-				ul.SetBackgroundColor(Color.Transparent);
+			if (mMainWebView == null) {
+				mMainWebView = aWebView;
+				mMainWebView.SetBackgroundColor(Color.Transparent);
 			}
 
 			WebSettings aSettings = aWebView.Settings;
@@ -208,8 +208,8 @@ namespace BrateLin.Activities
 
 		public virtual void ScrollToTop(){
 			Console.WriteLine ("Scroll To Top!");
-			if (ul != null)
-				ul.ScrollTo (0, 1);
+			if (mMainWebView != null)
+				mMainWebView.ScrollTo (0, 1);
 		}
 
 		public virtual void SetUpWebview (WebView aWebView, string aDescription, string aName)
@@ -219,21 +219,21 @@ namespace BrateLin.Activities
 
 		protected virtual void OnWebviewLoadCompleted(){
 			if (mWebClients != null) {
-				if (ul != null) {
+				if (mMainWebView != null) {
                     if (mFadeInWebviews){
-                        ul.Alpha = 0f;
+                        mMainWebView.Alpha = 0f;
 
                         RunOnUiThread(() =>
                         {
-                            ObjectAnimator animation = ObjectAnimator.OfFloat(ul, "alpha", 0f, 1f);
+                            ObjectAnimator animation = ObjectAnimator.OfFloat(mMainWebView, "alpha", 0f, 1f);
                             animation.SetDuration(250);
                             animation.StartDelay = 250;
                             animation.Start();
-                            ul.Visibility = ViewStates.Visible;
+                            mMainWebView.Visibility = ViewStates.Visible;
                         });
                     } else{
-                        ul.Visibility = ViewStates.Visible;
-                        ul.Alpha = 1;
+                        mMainWebView.Visibility = ViewStates.Visible;
+                        mMainWebView.Alpha = 1;
                     }
 				}
 				mWebClients [0].onLoadFinished -= OnWebviewLoadCompleted;
@@ -270,8 +270,8 @@ namespace BrateLin.Activities
 				}
 				return;
 			}
-			if (uk != null) {
-				uk.Complete (uk.ContentId);
+			if (mShareAction != null) {
+				mShareAction.Complete (mShareAction.ContentId);
 			}
 			if (requestCode == FILECHOOSER_RESULTCODE) {
 				
@@ -364,11 +364,11 @@ namespace BrateLin.Activities
 					mWebViews [j].Destroy ();
 				}
 			}
-			ul = null;
+			mMainWebView = null;
 			mWebViews = null;
 			mClients = null;
 			mWebClients = null;
-			uk = null;
+			mShareAction = null;
 		}
 
 		protected override void OnDestroy(){
@@ -601,7 +601,7 @@ namespace BrateLin.Activities
                 if (memStream.Length > 1)
                 {
                     Console.WriteLine("memStream.Length > 1");
-                    CydeRio_Tools.EvaluateJavascript("if (mPage != null && mPage.showSpinner != null) { mPage.showSpinner(); }", ul);
+                    CydeRio_Tools.EvaluateJavascript("if (mPage != null && mPage.showSpinner != null) { mPage.showSpinner(); }", mMainWebView);
                     UploadPhoto(memStream.ToArray(), 128, 1000, OnPhotoUploadSuccess, OnPhotoUploadError);
                     memStream = null;
                 }
@@ -650,18 +650,18 @@ namespace BrateLin.Activities
 
 		protected virtual void OnPhotoUploadSuccess(JToken successToken){
 			Console.WriteLine ("Android Photo Upload WIN: " + AndroidImageUrl + " " + AndroidIconUrl);
-			CydeRio_Tools.EvaluateJavascript("if (mPage != null) { mPage.stopSpinnerShowIcon('" + AndroidImageUrl + "'); }", ul);
+			CydeRio_Tools.EvaluateJavascript("if (mPage != null) { mPage.stopSpinnerShowIcon('" + AndroidImageUrl + "'); }", mMainWebView);
 		}
 
 		private void OnPhotoUploadError(string errorString){
 			Console.WriteLine ("Android Photo Upload FAILED: " + errorString);
-			CydeRio_Tools.EvaluateJavascript("if (mPage != null) { mPage.hideSpinner(); }", ul);
+			CydeRio_Tools.EvaluateJavascript("if (mPage != null) { mPage.hideSpinner(); }", mMainWebView);
 			CydeRio_App.INSTANCE.ShowLoadingPanel("Image Upload Error");
 			CydeRio_App.INSTANCE.HideLoadingPanel(1000);
 		}
 
 		private void OnPhotoCancel(){
-			CydeRio_Tools.EvaluateJavascript("if (mPage != null) { mPage.hideSpinner(); }", ul);
+			CydeRio_Tools.EvaluateJavascript("if (mPage != null) { mPage.hideSpinner(); }", mMainWebView);
 		}
 
 		protected virtual void onReportContentPressed(int aContentId){
@@ -752,7 +752,7 @@ namespace BrateLin.Activities
 
 		protected virtual void Share(string aTextToShare, string aName, UserAction aAction){
 
-			uk = aAction;
+			mShareAction = aAction;
 			Intent shareIntent = new Intent();
 			shareIntent.SetAction(Intent.ActionSend);
 			shareIntent.SetType("text/plain");

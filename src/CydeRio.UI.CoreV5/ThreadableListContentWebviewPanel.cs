@@ -51,7 +51,7 @@ namespace CydeRio.UI.CoreV5
 		{
 			base.OnWebviewLoadCompleted();
 
-			if (ul != null)
+			if (mMainWebView != null)
 			{
 				mIsLoaded = true;
 				string typeJson = "[";
@@ -68,7 +68,7 @@ namespace CydeRio.UI.CoreV5
 				{
 					typeJson += "]";
 				}
-				CydeRio_Tools.EvaluateJavascript("if(window.setSort != null){ window.setSort(" + typeJson + "); }", ul);
+				CydeRio_Tools.EvaluateJavascript("if(window.setSort != null){ window.setSort(" + typeJson + "); }", mMainWebView);
 				AsyncWebSetContent();
 			}
 		}
@@ -157,7 +157,7 @@ namespace CydeRio.UI.CoreV5
 		{
 			CydeRio_Tools.RunOnUIThread(() =>
 			{
-				CydeRio_Tools.EvaluateJavascript("if(window.addThreads != null){ window.addThreads(" + aClearFeed.ToString().ToLower() + "," + aJson + "); }", ul);
+				CydeRio_Tools.EvaluateJavascript("if(window.addThreads != null){ window.addThreads(" + aClearFeed.ToString().ToLower() + "," + aJson + "); }", mMainWebView);
 
 			});
 		}
@@ -174,7 +174,7 @@ namespace CydeRio.UI.CoreV5
 		{
 			mContent.NumResponses++;
 			var base64 = aThread.RawData.ToString(Formatting.None);
-			CydeRio_Tools.EvaluateJavascript("if(window.addNewThread != null){ window.addNewThread(" + base64 + "); }", ul);
+			CydeRio_Tools.EvaluateJavascript("if(window.addNewThread != null){ window.addNewThread(" + base64 + "); }", mMainWebView);
 			base.OnCommentAdded(aThread);
 		}
 
@@ -184,7 +184,7 @@ namespace CydeRio.UI.CoreV5
 			{
 				var aThread = bThread;
 				var base64 = aThread.RawData.ToString(Formatting.None);
-				CydeRio_Tools.EvaluateJavascript("if(window.updateThread != null){ window.updateThread(" + base64 + "); }", ul);
+				CydeRio_Tools.EvaluateJavascript("if(window.updateThread != null){ window.updateThread(" + base64 + "); }", mMainWebView);
 			});
 			base.OnCommentUpdated(bThread);
 		}
@@ -194,7 +194,7 @@ namespace CydeRio.UI.CoreV5
 			CydeRio_Tools.RunOnUIThread(() =>
 			{
 				var base64 = aThread.RawData.ToString(Formatting.None);
-				CydeRio_Tools.EvaluateJavascript("if(window.deleteThread != null){ window.deleteThread(" + base64 + "); }", ul);
+				CydeRio_Tools.EvaluateJavascript("if(window.deleteThread != null){ window.deleteThread(" + base64 + "); }", mMainWebView);
 			});
 			base.DeleteComment_OnDeleted(aThread);
 		}
@@ -357,12 +357,12 @@ namespace CydeRio.UI.CoreV5
 							if (favoriteAction != null && favoriteAction.UserCompleted)
 							{
 								favoriteAction.UnComplete(mContent.Id);
-								CydeRio_Tools.EvaluateJavascript("if (window.setFavoriteButtonOn != null) { window.setFavoriteButtonOn(false); }", ul);
+								CydeRio_Tools.EvaluateJavascript("if (window.setFavoriteButtonOn != null) { window.setFavoriteButtonOn(false); }", mMainWebView);
 							}
 							else if (favoriteAction != null)
 							{
 								favoriteAction.Complete(mContent.Id);
-								CydeRio_Tools.EvaluateJavascript("if (window.setFavoriteButtonOn != null) { window.setFavoriteButtonOn(true); }", ul);
+								CydeRio_Tools.EvaluateJavascript("if (window.setFavoriteButtonOn != null) { window.setFavoriteButtonOn(true); }", mMainWebView);
 							}
 						});
 				}
