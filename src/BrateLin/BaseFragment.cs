@@ -122,8 +122,8 @@ namespace BrateLin
             mWebViews.Add(aWebView);
             mClients.Add(lNewVideoEnabledWebChromeClient);
             mWebClients.Add(lClient);
-            ProjectMainActivity.PINSTANCE.onAppPaused -= OnMainAppPused;
-            ProjectMainActivity.PINSTANCE.onAppPaused += OnMainAppPused;
+            ProjectMainActivity.PINSTANCE.onAppPaused -= OnMainAppPaused;
+            ProjectMainActivity.PINSTANCE.onAppPaused += OnMainAppPaused;
         }
 
         protected virtual void ViewStringUrl(string aUrl, NameValueCollection aParams)
@@ -153,10 +153,10 @@ namespace BrateLin
                 //Hide the progress bar if it exists
                 if (this.View.FindViewWithTag(888.ToString()) != null)
                 {
-                    ProgressBar mProgressBar = Utils.CastedViewWithTag<ProgressBar>(this.View, 888);
-                    if (mProgressBar != null)
+                    ProgressBar progressBar = Utils.CastedViewWithTag<ProgressBar>(this.View, 888);
+                    if (progressBar != null)
                     {
-                        mProgressBar.Visibility = ViewStates.Invisible;
+                        progressBar.Visibility = ViewStates.Invisible;
                     }
                 }
 
@@ -259,13 +259,13 @@ namespace BrateLin
             {
                 mRefreshControl.Refresh -= Refresh;
             }
-            ProjectMainActivity.PINSTANCE.onAppPaused -= OnMainAppPused;
+            ProjectMainActivity.PINSTANCE.onAppPaused -= OnMainAppPaused;
             StopWebviews();
 
             base.OnDestroyView();
         }
 
-        public virtual void OnMainAppPused()
+        public virtual void OnMainAppPaused()
         {
             if (mWebViews != null)
             {
