@@ -475,7 +475,7 @@ namespace BrateLin
             Intent sendIntent = new Intent(Android.Content.Intent.ActionSend);
             sendIntent.SetType("text/plain");
             sendIntent.PutExtra(Android.Content.Intent.ExtraSubject, c.Name);
-            sendIntent.PutExtra(Android.Content.Intent.ExtraText, c.SocialDescription + " " + Config.APP_SHARE_LOCATION + 2.ToString() + "/" + c.Id.ToString());
+            sendIntent.PutExtra(Android.Content.Intent.ExtraText, c.SocialDescription + " " + Config.APP_SHARE_LOCATION + (int)PageTypes.CARD + "/" + c.Id.ToString());
             sendIntent.AddFlags(ActivityFlags.ExcludeFromRecents);
             StartActivityForResult(sendIntent, 0);
             
