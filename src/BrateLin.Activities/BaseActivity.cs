@@ -100,7 +100,6 @@ namespace BrateLin.Activities
 				DEFAULTZOOM = Android.Webkit.WebSettings.ZoomDensity.Medium;
 
 			if (mWebViews != null) {
-				mWebViews.IndexOf (aWebView);
 				int indexOf = mWebViews.IndexOf (aWebView);
 				if (indexOf > -1) {
 					mWebViews.Remove (aWebView);
@@ -386,7 +385,7 @@ namespace BrateLin.Activities
 
 		public void adjustFontScale(Android.Content.Res.Configuration configuration) {
 
-			configuration.FontScale = (float)1;
+			configuration.FontScale = 1f;
 			Android.Util.DisplayMetrics metrics = new Android.Util.DisplayMetrics();
 			this.WindowManager.DefaultDisplay.GetMetrics(metrics);
 			metrics.ScaledDensity = configuration.FontScale * metrics.Density;
@@ -583,10 +582,10 @@ namespace BrateLin.Activities
             var options = await AndroidTools.GetBitmapOptionsOfImageAsync(aPath);
             float height = options.OutHeight;
             float width = options.OutWidth;
-            float ready2Fit = height / width;
+            float heightToWidth = height / width;
 
             int maxWidth = 1000;
-            int maxHeight = (int)(maxWidth * ready2Fit);
+            int maxHeight = (int)(maxWidth * heightToWidth);
 
             Bitmap bitmap = await AndroidTools.LoadScaledDownBitmapForDisplayAsync(aPath, options, maxWidth, maxHeight);
             Console.WriteLine("LoadScaledDownBitmapForDisplayAsync done");
