@@ -27,7 +27,7 @@ namespace BrateLin.Activities
         private RelativeLayout mContentView;
         private FrameLayout mCustomViewContainer;
         private WebChromeClient.ICustomViewCallback mCustomViewCallback;
-        FrameLayout.LayoutParams LayoutParameters = new FrameLayout.LayoutParams(FrameLayout.LayoutParams.MatchParent, FrameLayout.LayoutParams.MatchParent);
+        FrameLayout.LayoutParams mMatchParentParams = new FrameLayout.LayoutParams(FrameLayout.LayoutParams.MatchParent, FrameLayout.LayoutParams.MatchParent);
 
         public static VideoEnabledWebChromeClient INSTANCE;
 
@@ -97,11 +97,11 @@ namespace BrateLin.Activities
 
             mCustomViewContainer = new FrameLayout(MainActivity.INSTANCE)
                                             {
-                                                LayoutParameters = LayoutParameters,
+                                                LayoutParameters = mMatchParentParams,
                                                 Tag = "VIDEOPLAYER",
                                             };
             mCustomViewContainer.SetBackgroundResource(Android.Resource.Color.Black);
-            view.LayoutParameters = LayoutParameters;
+            view.LayoutParameters = mMatchParentParams;
             mCustomViewContainer.AddView(view);
             mCustomView = view; 
             mCustomViewCallback = callback;
