@@ -87,7 +87,7 @@ namespace BrateLin.Activities
 
 				System.Console.WriteLine("embed('" + Config.APP_EMBEDLOCATION + "'," + CydeRio_App.INSTANCE.currentUser.Id + ",'***','" + Config.APP_STYLESHEET + "');");
 
-				if ((int) Android.OS.Build.VERSION.SdkInt < 19)
+				if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.Kitkat)
 				{
 					//hack for old android versions
 					aWebView.LoadUrl("javascript:"

@@ -52,7 +52,7 @@ namespace BrateLin
 			
             //only adjust size if were api 20 or earlier, it seems that if we allow this after api 20 
             //then the background of the webview will be white causing a nasty wahite flash
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 base.OnSizeChanged(w, h, oldw, oldh);
                 return;
