@@ -20,8 +20,7 @@ namespace CydeRio.Core
 
         public override string GetStandardHeader()
         {
-            string output = base.GetStandardHeader();
-            return output;
+            return base.GetStandardHeader();
         }
 
         public override string GetStandardJs()
@@ -76,8 +75,7 @@ namespace CydeRio.Core
             List<Commitment> output = new List<Commitment>();
             if (response != null)
             {
-                var parsedJson = response.Children();
-                foreach (JToken item in parsedJson)
+                foreach (JToken item in response.Children())
                 {
                     output.Add(new Commitment(item));
                 }
