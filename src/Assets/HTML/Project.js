@@ -1,6 +1,6 @@
 
 // Project.js: the helpers every page built by Custom_WebHelper shares, and the window.* functions
-// the app evaluates in any page (BaseActivity, CydeRioBaseFragment, CydeRioWebClient).
+// the app evaluates in any page (BaseActivity, BaseFragment, CydeRioWebClient).
 // (The empty first line ends the source-map comment that progressbar.min.js, read just before, ends with.)
 
 // jquery-dateFormat.min.js ends with "jQuery.format = DateFormat.format;": give it an object to write to
