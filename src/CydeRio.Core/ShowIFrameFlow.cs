@@ -20,7 +20,7 @@ namespace CydeRio.Core
 
 		// View
 		//------------------------------
-		protected IIframePanel mViewUserPanel;
+		protected IIframePanel mIFramePanel;
 		
 		public ShowIFrameFlow(OnShowUI_IFramePanel aCreatePanel, OnHideUI_IFramePanel aDestroyPanel,
 			                    string aUrl,
@@ -59,16 +59,16 @@ namespace CydeRio.Core
 		public override void Enter()
 		{
 			CydeRio_Tracker.TrackScreen("View IFrame "+ mUrl);
-			mViewUserPanel = mCreatePanel();
-			mViewUserPanel.SetUrl(mUrl, mOnChangePage, mOnChangeUrl);
-			mViewUserPanel.onClose += Panel_OnClose;
+			mIFramePanel = mCreatePanel();
+			mIFramePanel.SetUrl(mUrl, mOnChangePage, mOnChangeUrl);
+			mIFramePanel.onClose += Panel_OnClose;
 		}
 		
 		public override void Exit()
 		{
-			mDestroyPanel(mViewUserPanel);
+			mDestroyPanel(mIFramePanel);
 			mApp.IFrameWasHidden();
-			mViewUserPanel.onClose -= Panel_OnClose;
+			mIFramePanel.onClose -= Panel_OnClose;
 			
 			mCreatePanel = null;
 			mDestroyPanel = null;
