@@ -14,7 +14,7 @@ namespace CydeRio.Core
         protected OnShowUI_ContentPanel mCreatePanelDelegate;
         protected IContentPanel mPanel;
         protected int mLink;
-        protected Content mContentIterator;
+        protected Content mContent;
         protected List<string> mBuckets;
         protected List<string> mTags;
 
@@ -51,7 +51,7 @@ namespace CydeRio.Core
             if( mCreatePanelDelegate == null )
                 return;
 
-            mPanel = mCreatePanelDelegate( mBuckets, mTags, mContentIterator );
+            mPanel = mCreatePanelDelegate( mBuckets, mTags, mContent );
 
         }
 
@@ -80,7 +80,7 @@ namespace CydeRio.Core
             mServices.GetContent( mLink, 
                 (Content aContent) =>
                 {
-                    mContentIterator = aContent;
+                    mContent = aContent;
 
                     HideLoadingPanel();
 
