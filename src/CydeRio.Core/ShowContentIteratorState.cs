@@ -78,7 +78,7 @@ namespace CydeRio.Core
             
         }
 
-        public virtual void OnChangeSort(SortType a)
+        public virtual void OnChangeSort(SortType aSortType)
         {
             
         }

@@ -68,10 +68,10 @@ namespace CydeRio.Core
                     // NO Sort Type from cache    
                     if(mApplication.lastParams["sort_type"] != null )
                     {
-                        int ist = 0;
-                        Int32.TryParse(mApplication.lastParams["sort_type"], out ist );                        
-                        mSortType = mSorts[ ist ] ;
-                        mPageState.LastSource = ist;
+                        int sortIndex = 0;
+                        Int32.TryParse(mApplication.lastParams["sort_type"], out sortIndex );                        
+                        mSortType = mSorts[ sortIndex ] ;
+                        mPageState.LastSource = sortIndex;
                     }
                     else
                     { 

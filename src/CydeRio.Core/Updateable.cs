@@ -18,7 +18,7 @@ namespace CydeRio.Core
 		{
 			mController.RemoveFlow(this);
 		}
-		public virtual bool RemoveFlowCopies(UpdateableFlow ba)
+		public virtual bool RemoveFlowCopies(UpdateableFlow aFlow)
 		{
 			return false;
 		}
