@@ -180,7 +180,7 @@ namespace CydeRio.Core
         public virtual void StoreListPanel_OnViewHelp()
         {
             CydeRio_Tracker.TrackEvent( "Purchase", "View Help", "Tap" );
-	        mApplication.NavigateToUrl("/" + 2.ToString() + "/" + Config.STORE_RESOURCE_ID.ToString());
+	        mApplication.NavigateToUrl("/" + ((int)PageTypes.CARD).ToString() + "/" + Config.STORE_RESOURCE_ID.ToString());
         }
     }
 }
