@@ -45,9 +45,9 @@ namespace CydeRio.Core
         {
             base.OnCreate(bundle);
             playerValues = new Dictionary<string, string>();
-            SetContentView(2131427373);
+            SetContentView(Resource.Layout.RadioPlayerPanel);
 
-            webView = FindViewById<WebView>(2131231210);
+            webView = FindViewById<WebView>(Resource.Id.radioPlayerWebView);
 
             WebSettings webSettings = webView.Settings;
             webSettings.PluginsEnabled = true;
@@ -70,7 +70,7 @@ namespace CydeRio.Core
             webView.SetWebChromeClient(new RadioWebChromeClient());
             webView.LoadUrl(StationUrl());
 
-            mLinearLayoutClose = FindViewById<LinearLayout>(2131230945);
+            mLinearLayoutClose = FindViewById<LinearLayout>(Resource.Id.radioPlayerHideButton);
             mLinearLayoutClose.Click += OnHideClicked;
 
             StartTimer();
