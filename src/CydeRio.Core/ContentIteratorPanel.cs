@@ -140,7 +140,7 @@ namespace CydeRio.Core
                 
                 if (onViewUrl != null)
                 {
-                    onViewUrl(("/" + 13 + "/" + mContentIterator.Id + "/" + selectedResource.ChildId));
+                    onViewUrl(("/" + (int)PageTypes.ITERATOR_CHILD + "/" + mContentIterator.Id + "/" + selectedResource.ChildId));
                 }
 
             }
