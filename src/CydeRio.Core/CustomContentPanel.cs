@@ -90,7 +90,7 @@ namespace CydeRio.Core
 
 		protected virtual void PrepareControls()
 		{
-			mWebView = View.FindViewById<WebView>(2131231212);
+			mWebView = View.FindViewById<WebView>(Resource.Id.contentPanelWebView);
 		}
 
 		protected override void SetupUI()
