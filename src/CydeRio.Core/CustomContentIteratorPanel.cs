@@ -29,8 +29,8 @@ namespace CydeRio.Core
 
         void OnIteratorQuit(string aSuccess)
         {
-            mContentIterator.LinkedContent.GetActionById(7)?.UnComplete(mContentIterator.LinkedContent.Id);
-            mContentIterator.LinkedContent.GetActionById(4)?.UnComplete(mContentIterator.LinkedContent.Id);
+            mContentIterator.LinkedContent.GetActionById(Custom_App.ACTION_COMPLETEITERATOR)?.UnComplete(mContentIterator.LinkedContent.Id);
+            mContentIterator.LinkedContent.GetActionById(Custom_App.ACTION_STARTITERATOR)?.UnComplete(mContentIterator.LinkedContent.Id);
             CydeRio_Services.INSTANCE.ResetPageStates();
             CydeRio_App.INSTANCE.HideLoadingPanel();
             CydeRio_App.INSTANCE.NavigateToUrl("/" + ((int)CydeRio_Tools.VIEW_MENU).ToString());

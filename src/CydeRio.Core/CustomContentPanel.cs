@@ -97,12 +97,12 @@ namespace CydeRio.Core
 		{
 			UpdateHUDSectionTitle();
 
-			mFavoriteAction = mContent.GetActionById(2);
-			mCompleteAction = mContent.GetActionById(1);
-			mPollingAction = mContent.GetActionById(9);
-			mPraiseReportAction = mContent.GetActionById(13);
-			mPrayAction = mContent.GetActionById(8);
-			mFocus5Action = mContent.GetActionById(12);
+			mFavoriteAction = mContent.GetActionById(Custom_App.ACTION_FAVORITE);
+			mCompleteAction = mContent.GetActionById(Custom_App.ACTION_COMPLETE);
+			mPollingAction = mContent.GetActionById(Custom_App.ACTION_POLL);
+			mPraiseReportAction = mContent.GetActionById(Custom_App.ACTION_PRAISEREPORT);
+			mPrayAction = mContent.GetActionById(Custom_App.ACTION_PRAY);
+			mFocus5Action = mContent.GetActionById(Custom_App.ACTION_FOCUS5);
 
 			if (mCompleteAction != null && mFocus5Action == null)
 			{
@@ -460,9 +460,9 @@ namespace CydeRio.Core
 		protected override void OnIteratorFinished()
 		{
 			CydeRio_Services.INSTANCE.ResetPageStates();
-			if (mContentIterator.LinkedContent.GetActionById(7) != null)
+			if (mContentIterator.LinkedContent.GetActionById(Custom_App.ACTION_COMPLETEITERATOR) != null)
 			{
-				mContentIterator.LinkedContent.GetActionById(7).Complete(mContentIterator.LinkedContent.Id, false);
+				mContentIterator.LinkedContent.GetActionById(Custom_App.ACTION_COMPLETEITERATOR).Complete(mContentIterator.LinkedContent.Id, false);
 			}
 		}
 	}

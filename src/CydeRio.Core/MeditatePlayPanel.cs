@@ -88,7 +88,7 @@ namespace CydeRio.Core
 
 				CydeRio_Tracker.TrackEvent ("Interaction", "Meditation", "Prayed");
 
-				CydeRio_Services.INSTANCE.CompleteAction (8, Convert.ToInt32 (aParams ["content_id"]), (string aStatus) => {
+				CydeRio_Services.INSTANCE.CompleteAction (Custom_App.ACTION_PRAY, Convert.ToInt32 (aParams ["content_id"]), (string aStatus) => {
 				}
 
 				, (string aError) => {
