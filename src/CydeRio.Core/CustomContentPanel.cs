@@ -42,9 +42,9 @@ namespace CydeRio.Core
 			base.OnWebviewLoadCompleted();
 		}
 
-		public void SetThreadableParent(ThreadableListPanel aBro)
+		public void SetThreadableParent(ThreadableListPanel aParent)
 		{
-			mThreadManager = aBro;
+			mThreadManager = aParent;
 		}
 
 		protected virtual void ResetAddCommentBox()
@@ -318,10 +318,10 @@ namespace CydeRio.Core
 
 		}
 
-		protected virtual void OnAddCommitment(CHThread a)
+		protected virtual void OnAddCommitment(CHThread aThread)
 		{
 			CydeRio_App.INSTANCE.ShowLoadingPanel("Adding Commitment");
-			Custom_Services.DINSTANCE.AddCommitment(mContent.Id, a.Description,
+			Custom_Services.DINSTANCE.AddCommitment(mContent.Id, aThread.Description,
 			(JToken response) =>
 			{
 				CydeRio_App.INSTANCE.HideLoadingPanel();
@@ -342,10 +342,10 @@ namespace CydeRio.Core
 			});
 		}
 
-		protected virtual void OnUpdateCommitment(int aId, CHThread a)
+		protected virtual void OnUpdateCommitment(int aId, CHThread aThread)
 		{
 			CydeRio_App.INSTANCE.ShowLoadingPanel("Updating Commitment");
-			Custom_Services.DINSTANCE.UpdateCommitment(aId, a.Description,
+			Custom_Services.DINSTANCE.UpdateCommitment(aId, aThread.Description,
 			(JToken response) =>
 			{
 				CydeRio_App.INSTANCE.HideLoadingPanel();
@@ -372,7 +372,7 @@ namespace CydeRio.Core
 		{
         CydeRio_App.INSTANCE.ShowLoadingPanel("One Moment");
         Custom_Services.DINSTANCE.ChangeCommitmentStatus(aId, 3,
-        (Commitment aGroup) =>
+        (Commitment aCommitment) =>
         {
             CydeRio_App.INSTANCE.ChangeLoadingPanel("Deleted!");
             CydeRio_App.INSTANCE.HideLoadingPanel(250);
@@ -391,7 +391,7 @@ namespace CydeRio.Core
 			//set it to 2.. complete.
 			CydeRio_App.INSTANCE.ShowLoadingPanel("One Moment");
 			Custom_Services.DINSTANCE.ChangeCommitmentStatus(aId, 2,
-			(Commitment aGroup) =>
+			(Commitment aCommitment) =>
 			{
 				CydeRio_App.INSTANCE.ChangeLoadingPanel("Completed!");
 				CydeRio_App.INSTANCE.HideLoadingPanel(250);
