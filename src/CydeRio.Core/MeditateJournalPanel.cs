@@ -82,9 +82,9 @@ namespace CydeRio.Core
 
 			} else if (aAction == "meditate_get_duration") {
 
-				string mTitle = "How many minutes would you like to meditate for?";
+				string title = "How many minutes would you like to meditate for?";
 
-				string mText = "Choose a Time (maximum 60)";
+				string text = "Choose a Time (maximum 60)";
 
 				AlertDialog.Builder alert = new AlertDialog.Builder (this);
 
@@ -112,9 +112,9 @@ namespace CydeRio.Core
 
 				alert.SetView (input);
 
-				alert.SetTitle (mTitle);
+				alert.SetTitle (title);
 
-				alert.SetMessage (mText);
+				alert.SetMessage (text);
 
 				alert.SetNegativeButton ("Cancel", (zsender, args) => {
 				});
@@ -221,39 +221,39 @@ namespace CydeRio.Core
 		protected void DeleteJournal (JObject journal)
 		{
 
-			AlertDialog.Builder alert1 = new AlertDialog.Builder (this);
-			alert1.SetTitle ("Delete Journal");
-			alert1.SetMessage ("Are you sure?");
+			AlertDialog.Builder deleteAlert = new AlertDialog.Builder (this);
+			deleteAlert.SetTitle ("Delete Journal");
+			deleteAlert.SetMessage ("Are you sure?");
 
-			alert1.SetNegativeButton ("Cancel", (zsender, args) => {
+			deleteAlert.SetNegativeButton ("Cancel", (zsender, args) => {
 			});
-			alert1.SetPositiveButton ("Yes", (a, b) => {
+			deleteAlert.SetPositiveButton ("Yes", (a, b) => {
 
 				PerformDeleteJournal (journal);
 			});
 
-			alert1.Create ().Show ();
+			deleteAlert.Create ().Show ();
 		}
 
 
 		protected void EditJournal (JObject journal)
 		{
 
-			AlertDialog.Builder alert1 = new AlertDialog.Builder (this);
-			alert1.SetTitle ("Edit or Delete Journal?");
-			alert1.SetMessage ("");
+			AlertDialog.Builder editAlert = new AlertDialog.Builder (this);
+			editAlert.SetTitle ("Edit or Delete Journal?");
+			editAlert.SetMessage ("");
 
-			alert1.SetNeutralButton ("Delete", (zsender, args) => {
+			editAlert.SetNeutralButton ("Delete", (zsender, args) => {
 
 				DeleteJournal (journal);
 
 			});
-			alert1.SetNegativeButton ("Cancel", (zsender, args) => {
+			editAlert.SetNegativeButton ("Cancel", (zsender, args) => {
 
 				CancelJournal ();
 
 			});
-			alert1.SetPositiveButton ("Edit", (a, b) => {
+			editAlert.SetPositiveButton ("Edit", (a, b) => {
 
 				mEditing = journal;
 
@@ -271,7 +271,7 @@ namespace CydeRio.Core
 
 			});
 
-			alert1.Create ().Show ();
+			editAlert.Create ().Show ();
 		}
 
 

@@ -101,16 +101,16 @@ namespace CydeRio.Core
 			} else if (aAction == "close_meditation") {
 
 
-				long mTimeSpent = 0;
+				long timeSpent = 0;
 
 				if (aParams ["time_elapsed"] != null) {
 					if (aParams ["time_elapsed"] != "NaN") {
-						mTimeSpent = Int64.Parse (aParams ["time_elapsed"]);
+						timeSpent = Int64.Parse (aParams ["time_elapsed"]);
 					}
 				}
 
 
-				CydeRio_Tracker.TrackEvent ("Interaction", "Meditation", "Close", mTimeSpent);
+				CydeRio_Tracker.TrackEvent ("Interaction", "Meditation", "Close", timeSpent);
 
 				if (OnPanelClosing != null) {
 					OnPanelClosing ();
@@ -141,21 +141,21 @@ namespace CydeRio.Core
 				ProjectMainActivity.PINSTANCE.HidePanel (FindViewById (Resource.Id.bodyOverlay));
 
 
-				AlertDialog.Builder alert1 = new AlertDialog.Builder (this);
-				alert1.SetTitle (titlestr);
-				alert1.SetMessage (messagestr);
+				AlertDialog.Builder startOverAlert = new AlertDialog.Builder (this);
+				startOverAlert.SetTitle (titlestr);
+				startOverAlert.SetMessage (messagestr);
 
-				alert1.SetPositiveButton ("Yes", (a, b) => {
+				startOverAlert.SetPositiveButton ("Yes", (a, b) => {
 					if (OnRestart != null) { 
 						OnRestart ();
 						
 					}
 				});
-				alert1.SetNegativeButton ("No", (a, b) => {
+				startOverAlert.SetNegativeButton ("No", (a, b) => {
 
 					return;
 				});
-				alert1.Create ().Show ();
+				startOverAlert.Create ().Show ();
 
 				return;
 
@@ -176,9 +176,9 @@ namespace CydeRio.Core
 
 
 
-		protected void MeditationResultFunction(JToken jToke){
+		protected void MeditationResultFunction(JToken aResponse){
 
-			Console.WriteLine ("MEDITATION TRACK API: " + jToke.ToString ());
+			Console.WriteLine ("MEDITATION TRACK API: " + aResponse.ToString ());
 			CydeRio_App.INSTANCE.currentUser.RawData ["last_meditate_date"] = DateTime.UtcNow.ToString ("u").TrimEnd ('Z');
 		}
 
