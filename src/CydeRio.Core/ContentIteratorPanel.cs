@@ -104,13 +104,13 @@ namespace CydeRio.Core
                 mSettingsButton.Click += OnViewSettings;
 
 
-                float mProg = (float)mContentIterator.Position / (float)mContentIterator.Total;
+                float progress = (float)mContentIterator.Position / (float)mContentIterator.Total;
 
                 mProgressBar.PivotX = 0;
                 mProgressBar.ScaleX = 0;
 
                 ObjectAnimator anim1 = ObjectAnimator.
-                OfFloat(mProgressBar, "scaleX", 0f, mProg);
+                OfFloat(mProgressBar, "scaleX", 0f, progress);
                 anim1.SetDuration(500);
                 anim1.Start();
 

@@ -75,16 +75,16 @@ namespace CydeRio.Core
 		{
 			if (aAction == "meditate_get_duration") {
 
-				string mTitle = "How many minutes would you like to meditate for?";
+				string title = "How many minutes would you like to meditate for?";
 
 				int type = Convert.ToInt16 (aParams ["type"]);
 				if (type == 2 || type == 3) {
 					
-					mTitle = "How many minutes would you like to pray for?";
+					title = "How many minutes would you like to pray for?";
 				}
 
 
-				string mText = "Choose a Time (maxiumum 60)";
+				string text = "Choose a Time (maxiumum 60)";
 
 				AlertDialog.Builder alert = new AlertDialog.Builder (this);
 
@@ -112,9 +112,9 @@ namespace CydeRio.Core
 
 				alert.SetView (input);
 
-				alert.SetTitle (mTitle);
+				alert.SetTitle (title);
 
-				alert.SetMessage (mText);
+				alert.SetMessage (text);
 
 				alert.SetNegativeButton ("Cancel", (zsender, args) => {
 				});
@@ -165,15 +165,15 @@ namespace CydeRio.Core
 
 		protected virtual void showMeditationHelp ()
 		{
-			string mTitle = "Prayer & Meditation";
+			string title = "Prayer & Meditation";
 
-			string mText = "Take a moment in your day to meditate on scripture, journal your thoughts and pray for others.";
+			string text = "Take a moment in your day to meditate on scripture, journal your thoughts and pray for others.";
 
 			AlertDialog.Builder alert = new AlertDialog.Builder (this);
 
-			alert.SetTitle (mTitle);
+			alert.SetTitle (title);
 
-			alert.SetMessage (mText);
+			alert.SetMessage (text);
 
 			alert.SetPositiveButton ("Ok", (zsender, args) => {
 			});
