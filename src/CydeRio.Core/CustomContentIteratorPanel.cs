@@ -33,7 +33,7 @@ namespace CydeRio.Core
             mContentIterator.LinkedContent.GetActionById(Custom_App.ACTION_STARTITERATOR)?.UnComplete(mContentIterator.LinkedContent.Id);
             CydeRio_Services.INSTANCE.ResetPageStates();
             CydeRio_App.INSTANCE.HideLoadingPanel();
-            CydeRio_App.INSTANCE.NavigateToUrl("/" + ((int)CydeRio_Tools.VIEW_MENU).ToString());
+            CydeRio_App.INSTANCE.NavigateToUrl("/" + CydeRio_Tools.VIEW_MENU.ToString());
         }
 
         void OnIteratorQuit_Fail(string aReason)

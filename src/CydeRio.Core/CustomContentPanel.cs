@@ -256,7 +256,7 @@ namespace CydeRio.Core
 						}
 						break;
 					case "ContinueIterator":
-						CydeRio_App.INSTANCE.NavigateToUrl("/" + ((int)CydeRio_Tools.VIEW_ITERATOR).ToString() + "/" + int.Parse((String)mContent.RawData["iterator_id"]).ToString());
+						CydeRio_App.INSTANCE.NavigateToUrl("/" + CydeRio_Tools.VIEW_ITERATOR.ToString() + "/" + int.Parse((String)mContent.RawData["iterator_id"]).ToString());
 						break;
 					case "StartIterator":
 						CreateIterator();
