@@ -42,9 +42,9 @@ namespace CydeRio.Core
 			base.OnWebviewLoadCompleted();
 		}
 
-		public void SetThreadableParent(ThreadableListPanel aBro)
+		public void SetThreadableParent(ThreadableListPanel aParent)
 		{
-			mThreadManager = aBro;
+			mThreadManager = aParent;
 		}
 
 		protected virtual void ResetAddCommentBox()
@@ -90,19 +90,19 @@ namespace CydeRio.Core
 
 		protected virtual void PrepareControls()
 		{
-			mWebView = View.FindViewById<WebView>(2131231212);
+			mWebView = View.FindViewById<WebView>(Resource.Id.contentPanelWebView);
 		}
 
 		protected override void SetupUI()
 		{
 			UpdateHUDSectionTitle();
 
-			mFavoriteAction = mContent.GetActionById(2);
-			mCompleteAction = mContent.GetActionById(1);
-			mPollingAction = mContent.GetActionById(9);
-			mPraiseReportAction = mContent.GetActionById(13);
-			mPrayAction = mContent.GetActionById(8);
-			mFocus5Action = mContent.GetActionById(12);
+			mFavoriteAction = mContent.GetActionById(Custom_App.ACTION_FAVORITE);
+			mCompleteAction = mContent.GetActionById(Custom_App.ACTION_COMPLETE);
+			mPollingAction = mContent.GetActionById(Custom_App.ACTION_POLL);
+			mPraiseReportAction = mContent.GetActionById(Custom_App.ACTION_PRAISEREPORT);
+			mPrayAction = mContent.GetActionById(Custom_App.ACTION_PRAY);
+			mFocus5Action = mContent.GetActionById(Custom_App.ACTION_FOCUS5);
 
 			if (mCompleteAction != null && mFocus5Action == null)
 			{
@@ -256,7 +256,7 @@ namespace CydeRio.Core
 						}
 						break;
 					case "ContinueIterator":
-						CydeRio_App.INSTANCE.NavigateToUrl("/" + ((int)CydeRio_Tools.VIEW_ITERATOR).ToString() + "/" + int.Parse((String)mContent.RawData["iterator_id"]).ToString());
+						CydeRio_App.INSTANCE.NavigateToUrl("/" + CydeRio_Tools.VIEW_ITERATOR.ToString() + "/" + int.Parse((String)mContent.RawData["iterator_id"]).ToString());
 						break;
 					case "StartIterator":
 						CreateIterator();
@@ -318,10 +318,10 @@ namespace CydeRio.Core
 
 		}
 
-		protected virtual void OnAddCommitment(CHThread a)
+		protected virtual void OnAddCommitment(CHThread aThread)
 		{
 			CydeRio_App.INSTANCE.ShowLoadingPanel("Adding Commitment");
-			Custom_Services.DINSTANCE.AddCommitment(mContent.Id, a.Description,
+			Custom_Services.DINSTANCE.AddCommitment(mContent.Id, aThread.Description,
 			(JToken response) =>
 			{
 				CydeRio_App.INSTANCE.HideLoadingPanel();
@@ -342,10 +342,10 @@ namespace CydeRio.Core
 			});
 		}
 
-		protected virtual void OnUpdateCommitment(int aId, CHThread a)
+		protected virtual void OnUpdateCommitment(int aId, CHThread aThread)
 		{
 			CydeRio_App.INSTANCE.ShowLoadingPanel("Updating Commitment");
-			Custom_Services.DINSTANCE.UpdateCommitment(aId, a.Description,
+			Custom_Services.DINSTANCE.UpdateCommitment(aId, aThread.Description,
 			(JToken response) =>
 			{
 				CydeRio_App.INSTANCE.HideLoadingPanel();
@@ -372,7 +372,7 @@ namespace CydeRio.Core
 		{
         CydeRio_App.INSTANCE.ShowLoadingPanel("One Moment");
         Custom_Services.DINSTANCE.ChangeCommitmentStatus(aId, 3,
-        (Commitment aGroup) =>
+        (Commitment aCommitment) =>
         {
             CydeRio_App.INSTANCE.ChangeLoadingPanel("Deleted!");
             CydeRio_App.INSTANCE.HideLoadingPanel(250);
@@ -391,7 +391,7 @@ namespace CydeRio.Core
 			//set it to 2.. complete.
 			CydeRio_App.INSTANCE.ShowLoadingPanel("One Moment");
 			Custom_Services.DINSTANCE.ChangeCommitmentStatus(aId, 2,
-			(Commitment aGroup) =>
+			(Commitment aCommitment) =>
 			{
 				CydeRio_App.INSTANCE.ChangeLoadingPanel("Completed!");
 				CydeRio_App.INSTANCE.HideLoadingPanel(250);
@@ -460,9 +460,9 @@ namespace CydeRio.Core
 		protected override void OnIteratorFinished()
 		{
 			CydeRio_Services.INSTANCE.ResetPageStates();
-			if (mContentIterator.LinkedContent.GetActionById(7) != null)
+			if (mContentIterator.LinkedContent.GetActionById(Custom_App.ACTION_COMPLETEITERATOR) != null)
 			{
-				mContentIterator.LinkedContent.GetActionById(7).Complete(mContentIterator.LinkedContent.Id, false);
+				mContentIterator.LinkedContent.GetActionById(Custom_App.ACTION_COMPLETEITERATOR).Complete(mContentIterator.LinkedContent.Id, false);
 			}
 		}
 	}
