@@ -8,7 +8,7 @@ namespace CydeRio.Core
 	{
 		
 		// Callback
-		public event OnUserInput_SelecUsertAction onStatusChange;
+		public event OnUserInput_SelectUserAction onStatusChange;
 		
 		// Data
 		//------------------------------

@@ -8,7 +8,7 @@ namespace CydeRio.Core {
         [JsonIgnore]
         protected JToken mRawData;
 
-        public event OnUserInput_SelecIteratorAction onStatusChange;
+        public event OnUserInput_SelectIteratorAction onStatusChange;
         public int Id { get; set; }
         public int OwnerId { get; set; }
         public int ContentId { get; set; }

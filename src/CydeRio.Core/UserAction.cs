@@ -28,7 +28,7 @@ namespace CydeRio.Core
         public bool UserCompleted { get; set; }
         protected JToken mRawData;
 
-        public event OnUserInput_SelecUsertAction onStatusChange;
+        public event OnUserInput_SelectUserAction onStatusChange;
 
         public UserAction()
         {
