@@ -24,7 +24,7 @@ namespace CydeRio.Core
         event OnUserInput_SelectString onViewUrl;
         event OnUserInput_Empty onLoadMore;
         event OnUserInput_SelectSortType onChangeSort;
-        void SetContentIterator(ContentIterator aContent);
+        void SetContentIterator(ContentIterator aIterator);
     }
 
     public interface IContentListPanel
@@ -34,7 +34,7 @@ namespace CydeRio.Core
         event OnUserInput_SelectSortType onChangeSort;
         void SetContent(List<Content> aContent);
         void PageReset();
-        void SetSortOptions(List<SortType> aContent);
+        void SetSortOptions(List<SortType> aSortTypes);
         void AddToContent(List<Content> aContent);
         void ScrollToRefresh();
     }
@@ -173,7 +173,7 @@ namespace CydeRio.Core
         event OnUserInput_SelectStoreItem onGoToItem;
         event OnUserInput_SelectStoreItem onRequestItem;
         event OnUserInput_Empty onCancel;
-        void SetStoreItem(StoreItem aStoreItems);
+        void SetStoreItem(StoreItem aStoreItem);
         void SetUserItem(User aUser);
         void DownloadComplete(string aPath, string aFileName, byte[] aBytes);
     }
@@ -185,7 +185,7 @@ namespace CydeRio.Core
 
     public interface IThreadableChild
     {
-        void SetThreadableParent(CydeRio.UI.CoreV5.ThreadableListPanel aBro);
+        void SetThreadableParent(CydeRio.UI.CoreV5.ThreadableListPanel aParent);
     }
 
     public interface IUpdateUserPanel

@@ -18,10 +18,10 @@ namespace CydeRio.Core {
         public delegate void OnError(string aError);
         public delegate void OnSuccess(string aStatus);
         public delegate void OnRawReturn(JToken aReturn);
-        public delegate void OnTags(List<Tag> aTag);
+        public delegate void OnTags(List<Tag> aTags);
         public delegate void OnTag(Tag aTag);
         public delegate void OnContent(Content aContent);
-        public delegate void OnStoreItems(List<StoreItem> aStoreItem);
+        public delegate void OnStoreItems(List<StoreItem> aStoreItems);
         public delegate void OnStoreItem(StoreItem aStoreItem);
         public delegate void OnAd(Ad aAd);
         public delegate void OnUsers(List<User> aUsers);
@@ -30,13 +30,13 @@ namespace CydeRio.Core {
         public delegate void OnActivity(List<UserActivity> aUserActivity);
         public delegate void OnListOfUsers(List<User> aList);
         public delegate void OnNotifications(List<Notification> aNotification);
-        public delegate void OnInt(int aContent);
+        public delegate void OnInt(int aInt);
         public delegate void OnCount(int aCount);
         public delegate void OnIterator(ContentIterator aIterator);
-        public delegate void OnBadge(Badge aContent);
-        public delegate void OnBadgeList(List<Badge> aContent);
+        public delegate void OnBadge(Badge aBadge);
+        public delegate void OnBadgeList(List<Badge> aBadges);
         public delegate void OnThreads(List<CHThread> aThreads);
-        public delegate void OnThread(CHThread aThreads);
+        public delegate void OnThread(CHThread aThread);
 
         public delegate void OnUserList(UserList aList);
         public delegate void OnUserLists(List<UserList> aList);
