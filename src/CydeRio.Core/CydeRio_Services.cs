@@ -722,11 +722,11 @@ namespace CydeRio.Core {
             parameters.Add("content_id", aContentId.ToString());
             parameters.Add("privacy", aPrivacy??"");
 
-            foreach (KeyValuePair<string, PageState> lns in mPageStates) {
-                if (lns.Value.DataSet != null) {
-                    for (int i = 0; i < lns.Value.DataSet.Count; i++) {
-                        if (lns.Value.DataSet[i] is Content) {
-                            Content lCont = (Content)lns.Value.DataSet[i];
+            foreach (KeyValuePair<string, PageState> lPageState in mPageStates) {
+                if (lPageState.Value.DataSet != null) {
+                    for (int i = 0; i < lPageState.Value.DataSet.Count; i++) {
+                        if (lPageState.Value.DataSet[i] is Content) {
+                            Content lCont = (Content)lPageState.Value.DataSet[i];
                             if (lCont.Id == aContentId) {
                                 lCont.Privacy = aPrivacy;
                                 lCont.RawData["content_private"] = new JValue(aPrivacy);
@@ -756,11 +756,11 @@ namespace CydeRio.Core {
 
             //let the current page set handle the change properly (not the best way do do this but works for a quick hack)
 
-            foreach (KeyValuePair<string, PageState> lns in mPageStates) {
-                if (lns.Value.DataSet != null) {
-                    for (int i = 0; i < lns.Value.DataSet.Count; i++) {
-                        if (lns.Value.DataSet[i] is Content) {
-                            Content lCont = (Content)lns.Value.DataSet[i];
+            foreach (KeyValuePair<string, PageState> lPageState in mPageStates) {
+                if (lPageState.Value.DataSet != null) {
+                    for (int i = 0; i < lPageState.Value.DataSet.Count; i++) {
+                        if (lPageState.Value.DataSet[i] is Content) {
+                            Content lCont = (Content)lPageState.Value.DataSet[i];
                             if (lCont.Id == aContentId) {
                                 for (int lj = 0; lj < lCont.Actions.Count; lj++) {
                                     if (lCont.Actions[lj].Id == aActionId) {
@@ -796,11 +796,11 @@ namespace CydeRio.Core {
             parameters.Add("action_id", aActionId.ToString());
 
             //let the current page set handle the change properly (not the best way do do this but works for a quick hack)
-            foreach (KeyValuePair<string, PageState> lns in mPageStates) {
-                if (lns.Value.DataSet != null) {
-                    for (int i = 0; i < lns.Value.DataSet.Count; i++) {
-                        if (lns.Value.DataSet[i] is Content) {
-                            Content lCont = (Content)lns.Value.DataSet[i];
+            foreach (KeyValuePair<string, PageState> lPageState in mPageStates) {
+                if (lPageState.Value.DataSet != null) {
+                    for (int i = 0; i < lPageState.Value.DataSet.Count; i++) {
+                        if (lPageState.Value.DataSet[i] is Content) {
+                            Content lCont = (Content)lPageState.Value.DataSet[i];
                             if (lCont.Id == aContentId) {
                                 for (int lj = 0; lj < lCont.Actions.Count; lj++) {
                                     if (lCont.Actions[lj].Id == aActionId) {
@@ -2033,11 +2033,11 @@ namespace CydeRio.Core {
                 if ((string)response["success"] == "true") {
                     CHThread lThread = new CHThread(response["thread"]);
 
-                    foreach (KeyValuePair<string, PageState> lns in mPageStates) {
-                        if (lns.Value.DataSet != null) {
-                            for (int i = 0; i < lns.Value.DataSet.Count; i++) {
-                                if (lns.Value.DataSet[i] is Content) {
-                                    Content lCont = (Content)lns.Value.DataSet[i];
+                    foreach (KeyValuePair<string, PageState> lPageState in mPageStates) {
+                        if (lPageState.Value.DataSet != null) {
+                            for (int i = 0; i < lPageState.Value.DataSet.Count; i++) {
+                                if (lPageState.Value.DataSet[i] is Content) {
+                                    Content lCont = (Content)lPageState.Value.DataSet[i];
                                     if (lCont.Id == lThread.Link) {
                                         lCont.NumResponses++;
                                         lCont.Commented = true;
@@ -2066,11 +2066,11 @@ namespace CydeRio.Core {
                 if ((string)response["success"] == "true") {
                     CHThread lThread = new CHThread(response["thread"]);
 
-                    foreach (KeyValuePair<string, PageState> lns in mPageStates) {
-                        if (lns.Value.DataSet != null) {
-                            for (int i = 0; i < lns.Value.DataSet.Count; i++) {
-                                if (lns.Value.DataSet[i] is Content) {
-                                    Content lCont = (Content)lns.Value.DataSet[i];
+                    foreach (KeyValuePair<string, PageState> lPageState in mPageStates) {
+                        if (lPageState.Value.DataSet != null) {
+                            for (int i = 0; i < lPageState.Value.DataSet.Count; i++) {
+                                if (lPageState.Value.DataSet[i] is Content) {
+                                    Content lCont = (Content)lPageState.Value.DataSet[i];
                                     if (lCont.Id == lThread.Link) {
                                         lCont.NumResponses++;
                                         lCont.Commented = true;
@@ -2101,11 +2101,11 @@ namespace CydeRio.Core {
                 if ((string)response["success"] == "true") {
                     CHThread lThread = new CHThread(response["thread"]);
 
-                    foreach (KeyValuePair<string, PageState> lns in mPageStates) {
-                        if (lns.Value.DataSet != null) {
-                            for (int i = 0; i < lns.Value.DataSet.Count; i++) {
-                                if (lns.Value.DataSet[i] is Content) {
-                                    Content lCont = (Content)lns.Value.DataSet[i];
+                    foreach (KeyValuePair<string, PageState> lPageState in mPageStates) {
+                        if (lPageState.Value.DataSet != null) {
+                            for (int i = 0; i < lPageState.Value.DataSet.Count; i++) {
+                                if (lPageState.Value.DataSet[i] is Content) {
+                                    Content lCont = (Content)lPageState.Value.DataSet[i];
                                     if (lCont.Id == lThread.Link) {
                                         lCont.NumResponses++;
                                         lCont.Commented = true;
