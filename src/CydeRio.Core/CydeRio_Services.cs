@@ -70,8 +70,7 @@ namespace CydeRio.Core {
         {
             if (!mPageStates.ContainsKey(aId))
             {
-                PageState lState = new PageState(aId, aLastId, aLastPage, aLastSource, aScroll, aDataSet);
-                mPageStates[aId] = lState;
+                mPageStates[aId] = new PageState(aId, aLastId, aLastPage, aLastSource, aScroll, aDataSet);
             }
             else
             {
@@ -86,8 +85,7 @@ namespace CydeRio.Core {
 
         public virtual void ResetPageState(string aId)
         {
-            PageState lState = GetPageState(aId);
-            lState.Reset();
+            GetPageState(aId).Reset();
         }
 
         public virtual void DeleteAllPageStates(string aId)
@@ -175,8 +173,7 @@ namespace CydeRio.Core {
             parameters.Add("load_user_id", aUserId.ToString());
             mApi.Request(CydeRio_Api.API_USER_GETBASIC, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
-                    User lUser = CreateUser(response["user"]);
-                    aOnComplete(lUser);
+                    aOnComplete(CreateUser(response["user"]));
                 } else {
                     aOnError((string)response["message"]);
                 }
@@ -188,8 +185,7 @@ namespace CydeRio.Core {
             parameters.Add("load_user_id", aUserId.ToString());
             mApi.Request(CydeRio_Api.API_USER_GET, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
-                    User lUser = CreateUser(response["user"]);
-                    aOnComplete(lUser);
+                    aOnComplete(CreateUser(response["user"]));
                 } else {
                     aOnError((string)response["message"]);
                 }
@@ -224,8 +220,7 @@ namespace CydeRio.Core {
 
             request.AddFile("photo", aUserImage, "photo.jpg", "image/jpeg");
 
-            var client = new RestClient(Config.APP_API_LOCATION);
-            client.ExecuteAsync(request, response => {
+            new RestClient(Config.APP_API_LOCATION).ExecuteAsync(request, response => {
 
                 aUserImage = null;
                 System.GC.Collect();
@@ -264,8 +259,7 @@ namespace CydeRio.Core {
             request.AddParameter("app", Config.APP_ID);
             request.AddFile("photo", aUserImage, "photo.jpg", "image/jpeg");
 
-            var client = new RestClient(Config.APP_API_LOCATION);
-            client.ExecuteAsync(request, response => {
+            new RestClient(Config.APP_API_LOCATION).ExecuteAsync(request, response => {
 
                 Console.WriteLine("UPLOAD COMPLETE:::" + response.Content);
 
@@ -530,8 +524,7 @@ namespace CydeRio.Core {
             parameters.Add("user_zip", aZipCode);           
 
             if (aDimensions != null && aDimensions.Count > 0) {
-                string jsonString = Newtonsoft.Json.JsonConvert.SerializeObject(aDimensions);
-                parameters.Add("dimensions", jsonString);
+                parameters.Add("dimensions", Newtonsoft.Json.JsonConvert.SerializeObject(aDimensions));
             }
             mApi.Request(CydeRio_Api.API_USER_CREATEACCOUNT, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
@@ -600,8 +593,7 @@ namespace CydeRio.Core {
                 parameters.Add("user_password", GetMd5Hash(aPassword));
             }
             if (aDimensions != null && aDimensions.Count > 0) {
-                string jsonString = Newtonsoft.Json.JsonConvert.SerializeObject(aDimensions);
-                parameters.Add("dimensions", jsonString);
+                parameters.Add("dimensions", Newtonsoft.Json.JsonConvert.SerializeObject(aDimensions));
             }
             mApi.Request(CydeRio_Api.API_USER_UPDATEACCOUNT, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
@@ -621,8 +613,7 @@ namespace CydeRio.Core {
             mApi.Request(CydeRio_Api.API_AD_GET, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
                     if (response["ad"]!= null && response["ad"].HasValues) { 
-                        Ad lAd = new Ad(response["ad"]);
-                        aOnComplete(lAd);
+                        aOnComplete(new Ad(response["ad"]));
                     } else {
                         aOnComplete(null);
                     }
@@ -637,8 +628,7 @@ namespace CydeRio.Core {
             parameters.Add("store_id", aItem.ToString());
             mApi.Request(CydeRio_Api.API_STORE_GET, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
-                    StoreItem lItem = new StoreItem(response["item"]);
-                    aOnComplete(lItem);
+                    aOnComplete(new StoreItem(response["item"]));
                 } else {
                     aOnError((string)response["message"]);
                 }
@@ -838,8 +828,7 @@ namespace CydeRio.Core {
             parameters.Add("iterator_id", aIteratorId.ToString());
             mApi.Request(CydeRio_Api.API_ITERATOR_GET, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
-                    ContentIterator lContIterator = new ContentIterator(response["iterator"]);
-                    aOnComplete(lContIterator);
+                    aOnComplete(new ContentIterator(response["iterator"]));
                 } else {
                     aOnError((string)response["message"]);
                 }
@@ -866,8 +855,7 @@ namespace CydeRio.Core {
             parameters.Add("state", aState.ToString());
             mApi.Request(CydeRio_Api.API_ITERATOR_CREATE, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
-                    ContentIterator lContIterator = new ContentIterator(response["iterator"]);
-                    aOnComplete(lContIterator);
+                    aOnComplete(new ContentIterator(response["iterator"]));
                 } else {
                     aOnError((string)response["message"]);
                 }
@@ -894,8 +882,7 @@ namespace CydeRio.Core {
             parameters.Add("iterator_type", aIteratorType.ToString());
             mApi.Request(CydeRio_Api.API_ITERATOR_GETLATEST, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
-                    ContentIterator lContIterator = new ContentIterator(response["iterator"]);
-                    aOnComplete(lContIterator);
+                    aOnComplete(new ContentIterator(response["iterator"]));
                 } else {
                     aOnError((string)response["message"]);
                 }
@@ -913,8 +900,7 @@ namespace CydeRio.Core {
                 {
                     if (response["iterator"] != null && response["iterator"].HasValues)
                     {
-                        ContentIterator lContIterator = new ContentIterator(response["iterator"]);
-                        aOnComplete(lContIterator);
+                        aOnComplete(new ContentIterator(response["iterator"]));
                     }
                     else 
                     {
@@ -932,8 +918,7 @@ namespace CydeRio.Core {
             parameters.Add("iterator_id", aIteratorId.ToString());
             mApi.Request(CydeRio_Api.API_ITERATOR_INCREMENT, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
-                    ContentIterator lContIterator = new ContentIterator(response["iterator"]);
-                    aOnComplete(lContIterator);
+                    aOnComplete(new ContentIterator(response["iterator"]));
                 } else {
                     aOnError((string)response["message"]);
                 }
@@ -946,8 +931,7 @@ namespace CydeRio.Core {
             parameters.Add("auto_complete", aAutoComplete.ToString().ToLower());
             mApi.Request(CydeRio_Api.API_ITERATOR_INCREMENT, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
-                    ContentIterator lContIterator = new ContentIterator(response["iterator"]);
-                    aOnComplete(lContIterator);
+                    aOnComplete(new ContentIterator(response["iterator"]));
                 } else {
                     aOnError((string)response["message"]);
                 }
@@ -960,8 +944,7 @@ namespace CydeRio.Core {
             parameters.Add("iterator_position", aIteratorPostion.ToString());
             mApi.Request(CydeRio_Api.API_ITERATOR_SETPOSITION, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
-                    ContentIterator lContIterator = new ContentIterator(response["iterator"]);
-                    aOnComplete(lContIterator);
+                    aOnComplete(new ContentIterator(response["iterator"]));
                 } else {
                     aOnError((string)response["message"]);
                 }
@@ -1029,8 +1012,7 @@ namespace CydeRio.Core {
             parameters.Add("iterator_state", aIteratorState.ToString());
             mApi.Request(CydeRio_Api.API_ITERATOR_CHANGESTATE, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
-                    ContentIterator lContIterator = new ContentIterator(response["iterator"]);
-                    aOnComplete(lContIterator);
+                    aOnComplete(new ContentIterator(response["iterator"]));
                 } else {
                     aOnError((string)response["message"]);
                 }
@@ -1063,8 +1045,7 @@ namespace CydeRio.Core {
             parameters.Add("badge_id", aBadgeId.ToString());
             mApi.Request(CydeRio_Api.API_BADGE_GET, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
-                    Badge lBadge = new Badge(response["badge"]);
-                    aOnComplete(lBadge);
+                    aOnComplete(new Badge(response["badge"]));
                 } else {
                     aOnError((string)response["message"]);
                 }
@@ -1076,8 +1057,7 @@ namespace CydeRio.Core {
             parameters.Add("badge_id", aBadgeId.ToString());
             mApi.Request(CydeRio_Api.API_BADGE_REWARD, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
-                    Badge lBadge = new Badge(response["badge"]);
-                    aOnComplete(lBadge);
+                    aOnComplete(new Badge(response["badge"]));
                 } else {
                     aOnError((string)response["message"]);
                 }
@@ -1147,8 +1127,7 @@ namespace CydeRio.Core {
             parameters.Add("content_icon", aNewIcon??"");
             mApi.Request(CydeRio_Api.API_CONTENT_UPDATE, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
-                    Content lContent = new Content(response["content"]);
-                    aOnComplete(lContent);
+                    aOnComplete(new Content(response["content"]));
                 } else {
                     aOnError((string)response["message"]);
                 }
@@ -1163,8 +1142,7 @@ namespace CydeRio.Core {
 
             mApi.Request(CydeRio_Api.API_CONTENT_GET, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
-                    Content lContent = new Content(response["content"]);
-                    aOnComplete(lContent);
+                    aOnComplete(new Content(response["content"]));
                 } else {
                     aOnError((string)response["message"]);
                 }
@@ -1182,8 +1160,7 @@ namespace CydeRio.Core {
             
             mApi.Request(CydeRio_Api.API_CONTENT_GETBYSLUG, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
-                    Content lContent = new Content(response["content"]);
-                    aOnComplete(lContent);
+                    aOnComplete(new Content(response["content"]));
                 } else {
                     aOnError((string)response["message"]);
                 }
@@ -1702,8 +1679,7 @@ namespace CydeRio.Core {
 
             mApi.Request(CydeRio_Api.API_USERLIST_CHANGENAME, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
-                    UserList lList = new UserList(response["list"]);
-                    aOnComplete(lList);
+                    aOnComplete(new UserList(response["list"]));
                 } else {
                     aOnError((string)response["message"]);
                 }
@@ -1718,8 +1694,7 @@ namespace CydeRio.Core {
 
             mApi.Request(CydeRio_Api.API_USERLIST_ADDUSER, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
-                    UserList lList = new UserList(response["list"]);
-                    aOnComplete(lList);
+                    aOnComplete(new UserList(response["list"]));
                 } else {
                     aOnError((string)response["message"]);
                 }
@@ -1737,8 +1712,7 @@ namespace CydeRio.Core {
             
             mApi.Request(CydeRio_Api.API_USERLIST_CREATE, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
-                    UserList lList = new UserList(response["list"]);
-                    aOnComplete(lList);
+                    aOnComplete(new UserList(response["list"]));
                 } else {
                     aOnError((string)response["message"]);
                 }
@@ -2019,8 +1993,7 @@ namespace CydeRio.Core {
             parameters.Add("thread_description", aDescription);
             mApi.Request(CydeRio_Api.API_THREAD_UPDATE, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
-                    CHThread lThread = new CHThread(response["thread"]);
-                    aOnComplete(lThread);
+                    aOnComplete(new CHThread(response["thread"]));
                 } else {
                     aOnError((string)response["message"]);
                 }
@@ -2187,8 +2160,7 @@ namespace CydeRio.Core {
             parameters.Add("tag_id", aTagId);
             mApi.Request(CydeRio_Api.API_TAG_GET, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true") {
-                    Tag lTag = new Tag(response["tag"]);
-                    aOnComplete(lTag);
+                    aOnComplete(new Tag(response["tag"]));
                 } else {
                     aOnError((string)response["message"]);
                 }
