@@ -178,9 +178,9 @@ namespace CydeRio.Core
                     break;
                 case BUCKET_QUESTIONS:
                     sortTypes.Add(new SortType("Newest", SortType.SOURCE_CONTENT.NONE));
-                    sortTypes.Add(new SortType("Recommended", SortType.SOURCE_CONTENT.BYACTION_UNCOMPLETE, 1));
+                    sortTypes.Add(new SortType("Recommended", SortType.SOURCE_CONTENT.BYACTION_UNCOMPLETE, ACTION_COMPLETE));
                     sortTypes.Add(new SortType("Commented On", SortType.SOURCE_CONTENT.THREADED));
-                    sortTypes.Add(new SortType("Favorites", SortType.SOURCE_CONTENT.BYACTION_COMPLETE, 2));
+                    sortTypes.Add(new SortType("Favorites", SortType.SOURCE_CONTENT.BYACTION_COMPLETE, ACTION_FAVORITE));
 
                     for (int i = 0; i < Config.TAGS.Count; i++)
                     {
@@ -194,7 +194,7 @@ namespace CydeRio.Core
                 case BUCKET_700CI:
                     sortTypes.Add(new SortType("Newest", SortType.SOURCE_CONTENT.NONE));
                     sortTypes.Add(new SortType("Commented On", SortType.SOURCE_CONTENT.THREADED));
-                    sortTypes.Add(new SortType("My Favorites", SortType.SOURCE_CONTENT.BYACTION_COMPLETE, 2));
+                    sortTypes.Add(new SortType("My Favorites", SortType.SOURCE_CONTENT.BYACTION_COMPLETE, ACTION_FAVORITE));
 
                     string watchTags = Lang.WATCH_TAG_NAMES;
 
@@ -213,7 +213,7 @@ namespace CydeRio.Core
                 case BUCKET_RESOURCES:
                     sortTypes.Add(new SortType("Newest", SortType.SOURCE_CONTENT.NONE));
                     sortTypes.Add(new SortType("Commented On", SortType.SOURCE_CONTENT.THREADED));
-                    sortTypes.Add(new SortType("My Favorites", SortType.SOURCE_CONTENT.BYACTION_COMPLETE, 2));
+                    sortTypes.Add(new SortType("My Favorites", SortType.SOURCE_CONTENT.BYACTION_COMPLETE, ACTION_FAVORITE));
 
                     for (int i = 0; i < Config.TAGS.Count; i++)
                     {
@@ -226,7 +226,7 @@ namespace CydeRio.Core
                 case BUCKET_SHAREWALL:
                     sortTypes.Add(new SortType("Newest", SortType.SOURCE_CONTENT.NONE));
                     sortTypes.Add(new SortType("Commented On", SortType.SOURCE_CONTENT.THREADED));
-                    sortTypes.Add(new SortType("Shares I've Prayed For", SortType.SOURCE_CONTENT.BYACTION_COMPLETE, 8));
+                    sortTypes.Add(new SortType("Shares I've Prayed For", SortType.SOURCE_CONTENT.BYACTION_COMPLETE, ACTION_PRAY));
                     sortTypes.Add(new SortType("My Shares", SortType.SOURCE_CONTENT.AUTHOR));
 
                     for (int i = 0; i < Config.TAGS.Count; i++)
