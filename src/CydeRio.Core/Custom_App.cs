@@ -202,8 +202,7 @@ namespace CydeRio.Core
                     {
                         if (watchTags.Length > 0)
                         {
-                            var array = JArray.Parse(watchTags).Children();
-                            foreach (string element in array)
+                            foreach (string element in JArray.Parse(watchTags).Children())
                                 sortTypes.Add(new SortType(element, SortType.SOURCE_CONTENT.BYTAG, Custom_App.BUCKET_700CI, element));
                         }
                     }
