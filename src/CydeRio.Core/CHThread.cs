@@ -233,8 +233,7 @@ namespace CydeRio.Core
             string json = "[";
             for (int i = 0; i < Children.Count; i++)
             {
-                CHThread thread = Children[i];
-                json += thread.ToJsonString();
+                json += Children[i].ToJsonString();
                 if (i < Children.Count - 1)
                 {
                     json += ",";
