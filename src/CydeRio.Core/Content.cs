@@ -379,8 +379,7 @@ namespace CydeRio.Core
         }
 
         public string TagsToString () {
-            string toReturn = string.Join(",", (TagsToStringList().ToArray()));
-            return toReturn;
+            return string.Join(",", (TagsToStringList().ToArray()));
         }
         public string TagsToStringWithSpacing()
         {
@@ -542,11 +541,11 @@ namespace CydeRio.Core
             return null;
         }
 
-        public bool ContainsTagType(int aId)
+        public bool ContainsTagType(int aType)
         {
             for (int i = 0; i < Tags.Count; i++)
             {
-                if (Tags[i].Type == aId)
+                if (Tags[i].Type == aType)
                 {
                     return true;
                 }
@@ -554,11 +553,11 @@ namespace CydeRio.Core
             return false;
         }
 
-        public Tag GetFirstTagOfType(int aId)
+        public Tag GetFirstTagOfType(int aType)
         {
             for (int i = 0; i < Tags.Count; i++)
             {
-                if (Tags[i].Type == aId)
+                if (Tags[i].Type == aType)
                 {
                     return Tags[i];
                 }
