@@ -144,7 +144,7 @@ namespace CydeRio.Core {
 
         // Protected Methods
     
-        protected void Complete_Complete(ContentIterator aString)
+        protected void Complete_Complete(ContentIterator aIterator)
         {
             CydeRio_App.INSTANCE.ChangeLoadingPanel(Lang.LOADING_SUCCESS);
             CydeRio_App.INSTANCE.HideLoadingPanel(1000);
