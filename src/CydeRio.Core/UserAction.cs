@@ -117,14 +117,14 @@ namespace CydeRio.Core
                 {
                     CydeRio_App.INSTANCE.ShowLoadingPanel(Lang.COMPLETING);
                 }
-                CydeRio_Services.INSTANCE.CompleteAction(Id, aContentId, (String aBro) =>
+                CydeRio_Services.INSTANCE.CompleteAction(Id, aContentId, (String aStatus) =>
                 {
 
-                    Complete_Complete(aBro, aShowLoading);
+                    Complete_Complete(aStatus, aShowLoading);
                 },
-                (String aBro) =>
+                (String aError) =>
                 {
-                    Complete_Error(aBro, aShowLoading);
+                    Complete_Error(aError, aShowLoading);
                 });
             }
             else
@@ -154,15 +154,15 @@ namespace CydeRio.Core
                 {
                     CydeRio_App.INSTANCE.ShowLoadingPanel(Lang.COMPLETING);
                 }
-                CydeRio_Services.INSTANCE.UnCompleteAction(Id, aContentId, (String aBro) =>
+                CydeRio_Services.INSTANCE.UnCompleteAction(Id, aContentId, (String aStatus) =>
                 {
 
-                    UnComplete_Complete(aBro, aShowLoading);
+                    UnComplete_Complete(aStatus, aShowLoading);
                 },
-                (String aBro) =>
+                (String aError) =>
                 {
 
-                    UnComplete_Error(aBro, aShowLoading);
+                    UnComplete_Error(aError, aShowLoading);
 
                 });
             }
