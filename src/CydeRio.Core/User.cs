@@ -124,13 +124,13 @@ namespace CydeRio.Core
                 lToken["user_dateofbirth"] = RawData["user_dateofbirth"];
             }
 
-            JArray lTempArr = JArray.Parse("[]");
+            JArray lPreferredTags = JArray.Parse("[]");
             foreach(Tag tag in PreferredTags)
             {
-                lTempArr.Add(tag.ToJson());
+                lPreferredTags.Add(tag.ToJson());
             }
 
-            lToken["preferred_tags"] = lTempArr;
+            lToken["preferred_tags"] = lPreferredTags;
             lToken["app_data"] = AppData;
             lToken["user_facebookid"] = FBId;
             lToken["user_facebooktoken"] = FBToken;
@@ -370,8 +370,7 @@ namespace CydeRio.Core
             PreferredTags = new List<Tag>();
             if (aData != null)
             {
-                System.Collections.Generic.IEnumerable<JToken> lTags = aData.Children();
-                foreach (JToken lToken in lTags)
+                foreach (JToken lToken in aData.Children())
                 {
                     PreferredTags.Add(new Tag(lToken));
                 }
@@ -545,9 +544,9 @@ namespace CydeRio.Core
         {
             if (onFollowingRemoved != null)
             {
-                User aUser = new User();
-                aUser.Id = userId;
-                onFollowingRemoved(aUser);
+                User lUser = new User();
+                lUser.Id = userId;
+                onFollowingRemoved(lUser);
             }
         }
 
@@ -569,11 +568,11 @@ namespace CydeRio.Core
             System.Collections.Generic.IEnumerable<JToken> lTempTokens = aUserData["activities"].Children();
             int lType = 0;
 
-            int lTempPoints = Points;
+            int lOldPoints = Points;
             Points = Convert.ToInt32((string)aUserData["user"]["user_points"]);
             NextLevelPoints = Convert.ToInt32((string)aUserData["user"]["next_level_points"]);
 
-            int lTempCoins = Coins;
+            int lOldCoins = Coins;
             Coins = Convert.ToInt32((string)aUserData["user"]["user_coins"]);
 
             if(aUserData["new_rank"] != null)
@@ -583,16 +582,16 @@ namespace CydeRio.Core
                 onNewRank?.Invoke(this, lRank);
             }
 
-            if (lPointsReward != 0 || lTempPoints != Points)
+            if (lPointsReward != 0 || lOldPoints != Points)
             {
                 onPointsAward?.Invoke(this, lPointsReward, lType);
             }
 
-            if (lCoinsReward != 0 || lTempCoins != Coins)
+            if (lCoinsReward != 0 || lOldCoins != Coins)
             {
                 if(lCoinsReward == 0)
                 {
-                    lCoinsReward = Coins - lTempCoins;
+                    lCoinsReward = Coins - lOldCoins;
                 }
                 if(lCoinsReward > 0)
                 {
