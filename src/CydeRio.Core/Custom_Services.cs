@@ -58,12 +58,12 @@ namespace CydeRio.Core
             mApi.Request(Config.APP_API_ROOT + SPECIAL_API_LOCATION + API_CHANGECOMMITMENTSTATUS, parameters, delegate (JToken response) {
                 if ((string)response["success"] == "true")
                 {
-                    Commitment com = null;
+                    Commitment commitment = null;
                     if (response["commitment"] != null)
                     {
-                        com = new Commitment(response["commitment"]);
+                        commitment = new Commitment(response["commitment"]);
                     }
-                    aOnComplete(com);
+                    aOnComplete(commitment);
                 }
                 else
                 {
