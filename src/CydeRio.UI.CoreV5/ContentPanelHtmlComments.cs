@@ -177,7 +177,7 @@ namespace CydeRio.UI.CoreV5
 			CydeRio_Services.INSTANCE.ResetPageStates();
 			if (mContent.ChildId == mContentIterator.Position)
 			{
-				mContentIterator.onStatusChange += new OnUserInput_SelectIteratorAction(OnIteratorChanged);
+				mContentIterator.onStatusChange += OnIteratorChanged;
 				mContentIterator.Increment();
 				if (mContentIterator.Position == mContentIterator.Total - 1)
 				{//Turn off alarms!!!
