@@ -8,7 +8,7 @@ namespace CydeRio.Core {
         [JsonIgnore]
         protected JToken mRawData;
 
-        public event OnUserInput_SelecIteratorAction onStatusChange;
+        public event OnUserInput_SelectIteratorAction onStatusChange;
         public int Id { get; set; }
         public int OwnerId { get; set; }
         public int ContentId { get; set; }
@@ -144,7 +144,7 @@ namespace CydeRio.Core {
 
         // Protected Methods
     
-        protected void Complete_Complete(ContentIterator aString)
+        protected void Complete_Complete(ContentIterator aIterator)
         {
             CydeRio_App.INSTANCE.ChangeLoadingPanel(Lang.LOADING_SUCCESS);
             CydeRio_App.INSTANCE.HideLoadingPanel(1000);
