@@ -27,7 +27,7 @@ namespace BrateLin
 			string notification_type = intent.GetStringExtra ("notification_type");
 
 			// handle recurring
-			if ((int)Android.OS.Build.VERSION.SdkInt >= 19) {
+			if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Kitkat) {
 				Console.WriteLine ("DAT DANK: " + intent.GetLongExtra ("interval", -1).ToString ());
 				if (intent.GetLongExtra ("interval", -1) != -1) {
 					string lMessage = intent.GetStringExtra ("notification_message");
@@ -92,7 +92,7 @@ namespace BrateLin
 
 			while (aTimeInTheFuture < currentSE.Time) {
 				Console.WriteLine ("ADDING A DAY");
-				aTimeInTheFuture += 86400000;
+				aTimeInTheFuture += Android.App.AlarmManager.IntervalDay;
 			}
 
 
@@ -108,7 +108,7 @@ namespace BrateLin
 
 			Android.App.PendingIntent pendingIntent = Android.App.PendingIntent.GetBroadcast (aContext, aRequestCode, alarmIntent, Android.App.PendingIntentFlags.CancelCurrent);
 			alarm.Cancel (pendingIntent);
-			if ((int)Android.OS.Build.VERSION.SdkInt >= 19) {
+			if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Kitkat) {
 
 				alarm.SetExact (Android.App.AlarmType.RtcWakeup, aTimeInTheFuture, pendingIntent);
 			}
@@ -127,7 +127,7 @@ namespace BrateLin
 
 			while (aTimeInTheFuture < currentSE.Time) {
 				Console.WriteLine("Adding A Day!");
-				aTimeInTheFuture += 86400000;
+				aTimeInTheFuture += Android.App.AlarmManager.IntervalDay;
 			}
 			Android.App.AlarmManager alarm = (Android.App.AlarmManager)ac.GetSystemService (Android.Content.Context.AlarmService);
 			Android.Content.Intent alarmIntent = new Android.Content.Intent (ac, typeof(AlarmReceiver));
@@ -143,7 +143,7 @@ namespace BrateLin
 
 			Android.App.PendingIntent pendingIntent = Android.App.PendingIntent.GetBroadcast (ac, aRequestCode, alarmIntent, Android.App.PendingIntentFlags.CancelCurrent);
 			alarm.Cancel (pendingIntent);
-			if ((int)Android.OS.Build.VERSION.SdkInt >= 19) {
+			if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Kitkat) {
 
 				alarm.SetExact (Android.App.AlarmType.RtcWakeup, aTimeInTheFuture, pendingIntent);
 			}

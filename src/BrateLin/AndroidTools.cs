@@ -41,11 +41,11 @@ namespace BrateLin
 		}
 		public static T CastedViewWithTag<T>(this Activity vc, int aTag)
 		{
-			return (T)Convert.ChangeType(vc.FindViewById(16908290).FindViewWithTag(aTag.ToString()), typeof(T));
+			return (T)Convert.ChangeType(vc.FindViewById(Android.Resource.Id.Content).FindViewWithTag(aTag.ToString()), typeof(T));
 		}
 		public static T CastedViewWithTag<T>(this Android.Support.V4.App.FragmentActivity vc, int aTag)
 		{
-			return (T)Convert.ChangeType(vc.FindViewById(16908290).FindViewWithTag(aTag.ToString()), typeof(T));
+			return (T)Convert.ChangeType(vc.FindViewById(Android.Resource.Id.Content).FindViewWithTag(aTag.ToString()), typeof(T));
 		}
 		public static T CastedViewWithTag<T>(this View vc, int aTag)
 		{

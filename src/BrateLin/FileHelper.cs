@@ -93,7 +93,7 @@ namespace BrateLin
 
                 Android.Net.Uri uri = null;
 
-                if ((int)global::Android.OS.Build.VERSION.SdkInt >= 24)
+                if (global::Android.OS.Build.VERSION.SdkInt >= global::Android.OS.BuildVersionCodes.N)
                 {
                     uri = FileProvider.GetUriForFile(MainActivity.INSTANCE, "com.cyderio.first5.fileprovider", file);
                 }
@@ -133,7 +133,7 @@ namespace BrateLin
 
 				Android.Net.Uri uri = null;
 
-				if ((int)global::Android.OS.Build.VERSION.SdkInt >= 24)
+				if (global::Android.OS.Build.VERSION.SdkInt >= global::Android.OS.BuildVersionCodes.N)
 				{
 					uri = FileProvider.GetUriForFile(MainActivity.INSTANCE, "com.cyderio.first5.fileprovider", file);
 				}
@@ -174,7 +174,7 @@ namespace BrateLin
 
 				Android.Net.Uri uri = null;
 
-				if ((int)global::Android.OS.Build.VERSION.SdkInt >= 24)
+				if (global::Android.OS.Build.VERSION.SdkInt >= global::Android.OS.BuildVersionCodes.N)
 				{
 					uri = FileProvider.GetUriForFile(MainActivity.INSTANCE, "com.cyderio.first5.fileprovider", file);
 				}
