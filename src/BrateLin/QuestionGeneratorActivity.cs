@@ -55,7 +55,7 @@ namespace BrateLin
 
 
 			// Register this as a listener with the underlying service.
-			sensorManager = GetSystemService ("sensor") as SensorManager;
+			sensorManager = GetSystemService (Context.SensorService) as SensorManager;
 			Sensor sensor = sensorManager.GetDefaultSensor (SensorType.Accelerometer);
 			sensorManager.RegisterListener (this, sensor, SensorDelay.Game);
 
@@ -168,7 +168,7 @@ namespace BrateLin
 
 			linearLayoutTapToLoad.Enabled = true;
 
-			UserAction action = aContent.GetActionById (1);
+			UserAction action = aContent.GetActionById (Custom_App.ACTION_COMPLETE);
 			if (CydeRio_App.INSTANCE.currentUser.IsLoggedIn () && action != null) {
 
 				if (!action.UserCompleted) {
