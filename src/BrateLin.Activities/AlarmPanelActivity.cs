@@ -127,9 +127,9 @@ namespace BrateLin.Activities
             if (toggleButtonEnabled.Checked || mContentIterator == null) {
                 Console.WriteLine("Setting Alarm: " + mCalendar.Get(CalendarField.Hour) + ":" + mCalendar.Get(CalendarField.Minute));    
                 
-                String url = "/" + 1.ToString();
+                String url = "/" + (int)PageTypes.FEATURED;
                 if (mContentIterator != null) {
-                    url = "/" + 11.ToString() + "/" + mContentIterator.Id;
+                    url = "/" + (int)PageTypes.ROADMAP + "/" + mContentIterator.Id;
                 }
                 
                 mAlarmReceiver.SetRepeatingAlarm(mCalendar.TimeInMillis, AlarmManager.IntervalDay, "myZALVALIN", editTextMessage.Text, url, 0, 1, "alarm");

@@ -245,13 +245,13 @@ namespace BrateLin
                     CydeRio_App.INSTANCE.NavigateToUrl(Config.APP_OPENURL);
                     break;
                 case 1:
-                    CydeRio_App.INSTANCE.NavigateToUrl("/" + 3 + "/Resources");
+                    CydeRio_App.INSTANCE.NavigateToUrl("/" + (int)PageTypes.LIST + "/Resources");
                     break;
                 case 2:
-                    CydeRio_App.INSTANCE.NavigateToUrl("/" + 3 + "/Tracks");
+                    CydeRio_App.INSTANCE.NavigateToUrl("/" + (int)PageTypes.LIST + "/Tracks");
                     break;
                 case 3:
-                    CydeRio_App.INSTANCE.NavigateToUrl("/" + 3 + "/ShareWall");
+                    CydeRio_App.INSTANCE.NavigateToUrl("/" + (int)PageTypes.LIST + "/ShareWall");
                     break;
                 case 4:
                     CydeRio_App.INSTANCE.NavigateToUrl("/" + (int)PageTypes.MEDITATE + "/Meditate");

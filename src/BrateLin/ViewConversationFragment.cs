@@ -36,7 +36,7 @@ namespace BrateLin
 
             View.FindViewById<LinearLayout>(Resource.Id.simplecell_cellContainer).Click += (sender, e) =>
             {
-                CydeRio_App.INSTANCE.NavigateToUrl("/" + 2 + "/" + aContent.Id);
+                CydeRio_App.INSTANCE.NavigateToUrl("/" + (int)PageTypes.CARD + "/" + aContent.Id);
             };
 
            
