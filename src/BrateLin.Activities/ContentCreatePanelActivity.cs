@@ -64,7 +64,7 @@ namespace BrateLin.Activities
             mSelectedTags = new List<Tag>();
             foreach (Tag lSourceTag in Config.TAGS)
             {
-                if (lSourceTag.Type == 4)
+                if (lSourceTag.Type == Custom_App.TAGTYPE_PRAYERCATEGORY)
                 {
                     Tag lTag = new Tag(lSourceTag.RawData);
                     lTag.Preferred = false;
@@ -201,9 +201,9 @@ namespace BrateLin.Activities
             {
                 CydeRio_App.INSTANCE.ShowLoadingPanel(Lang.LOADING_POSTHURDLE);
                 
-                List<string> lActions = new List<string> { 1.ToString(), 11.ToString(), 10.ToString() };
+                List<string> lActions = new List<string> { Custom_App.ACTION_COMPLETE.ToString(), Custom_App.ACTION_ADDSHARE.ToString(), Custom_App.ACTION_DISCUSS.ToString() };
                 if (mToggleButtonPrayer.Checked) {
-                    lActions.Add(8.ToString());
+                    lActions.Add(Custom_App.ACTION_PRAY.ToString());
                 }
                 
                 Dictionary<string, string> lParams = new Dictionary<string, string>()
@@ -233,12 +233,12 @@ namespace BrateLin.Activities
                     {
                         
                         var content = new Content(response["content"]);
-                        var courtesyAction = content.GetActionById(11);
+                        var courtesyAction = content.GetActionById(Custom_App.ACTION_ADDSHARE);
                         if (courtesyAction != null) courtesyAction.Complete(content.Id, false);
                         
                         CydeRio_App.INSTANCE.ChangeLoadingPanel(Lang.LOADING_SUCCESS);
                         CydeRio_App.INSTANCE.HideLoadingPanel();                                                
-                        CydeRio_App.INSTANCE.NavigateToUrl("/" + 2.ToString() + "/" + content.Id.ToString());
+                        CydeRio_App.INSTANCE.NavigateToUrl("/" + (int)PageTypes.CARD + "/" + content.Id.ToString());
                             
                     } else
                     {

@@ -308,7 +308,7 @@ namespace BrateLin.Activities
 				c = mWeeklyContent [i];
 				if (c.Buckets [0].Name == "DailyDevotional" || c.Buckets [0].Name == "ZALVALINDailyDevotional") {
 					string bHeader = c.Buckets [0].Display;
-					UserAction userAction = c.GetActionById (1);
+					UserAction userAction = c.GetActionById (Custom_App.ACTION_COMPLETE);
 					string targetUrl = "/" + PageTypes.CARD.ToString () + "/" + c.Id.ToString ();
 					ActionButtonCell cell = new ActionButtonCell (LayoutInflater, bHeader, c.Name, null, GetIconFromContent (c), targetUrl, Color.Rgb (33, 189, 250), userAction != null, userAction != null && userAction.UserCompleted);
 					mThisWeekContainer.AddView (cell.CellView, AndroidTools.GetContainerOfHeight (50));
@@ -405,7 +405,7 @@ namespace BrateLin.Activities
 		protected int GetIconFromContent(Content c){
 			if (c == null)
 				return Resource.Drawable.e_featured_medal_blank;
-			UserAction action = c.GetActionById (1);
+			UserAction action = c.GetActionById (Custom_App.ACTION_COMPLETE);
 			if (action != null && action.UserCompleted)
 				return Resource.Drawable.e_featured_medal_10;
 			else {

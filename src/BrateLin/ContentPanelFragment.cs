@@ -78,14 +78,14 @@ namespace BrateLin
 		{
 			base.SetupUI ();
 
-			if (!mContent.ContainsActionId (2)) {
+			if (!mContent.ContainsActionId (Custom_App.ACTION_FAVORITE)) {
 				mImageViewFavorite.Visibility = ViewStates.Gone;
 			} else {
 				mImageViewFavorite.Visibility = ViewStates.Visible;
 			}
 
 
-			if (!mContent.ContainsActionId (5)) {
+			if (!mContent.ContainsActionId (Custom_App.ACTION_SHARE)) {
 				mImageViewFacebookShare.Visibility = ViewStates.Gone;
 			}
 			else
@@ -130,16 +130,16 @@ namespace BrateLin
 
 		private void FacebookShareClick(object sender, EventArgs e){
 			if (mContent.Buckets [0].Name.Equals ("DailyDevotional")) {
-				Share (mContent.StringOption2, mContent.Name, mContent.GetActionById (5));
+				Share (mContent.StringOption2, mContent.Name, mContent.GetActionById (Custom_App.ACTION_SHARE));
 			} else {
-				Share (mContent, mContent.GetActionById (5));
+				Share (mContent, mContent.GetActionById (Custom_App.ACTION_SHARE));
 			}
 
 		}
 			
 		// toggle for hearting items
 		protected void OnFavoriteClicked(object sender, EventArgs e){
-			UserAction lLikeAction = mContent.GetActionById (2);
+			UserAction lLikeAction = mContent.GetActionById (Custom_App.ACTION_FAVORITE);
 
 			if (lLikeAction.UserCompleted) {
 				mImageViewFavorite.SetImageResource (Resource.Drawable.details_unfavorite);

@@ -19,9 +19,9 @@ namespace BrateLin
 
 		protected override void OnCommentAdded (CHThread b)
 		{
-			if (mContent.ContainsActionId (10)) {
+			if (mContent.ContainsActionId (Custom_App.ACTION_DISCUSS)) {
 
-				UserAction action = mContent.GetActionById (10);
+				UserAction action = mContent.GetActionById (Custom_App.ACTION_DISCUSS);
 				if (!action.UserCompleted && CydeRio_App.INSTANCE.currentUser.IsLoggedIn ()) {
 					action.Complete (mContent.Id, false);
 				}
