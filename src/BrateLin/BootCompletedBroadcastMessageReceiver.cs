@@ -48,10 +48,10 @@ namespace BrateLin
 					var text = (string)userData ["main_alarm_text"];
 					if ((string)userData ["main_alarm_repeat"] == "on") {
 						//SET REPEATING ALARM
-						mAlarmReceiver.SetRepeatingAlarm (milli_time, AlarmManager.IntervalDay, "myZALVALIN", text, Config.APP_OPENURL, 0, 0, "f5", context);
+						mAlarmReceiver.SetRepeatingAlarm (milli_time, AlarmManager.IntervalDay, "myZALVALIN", text, Config.APP_OPENURL, 0, 0, AlarmReceiver.TYPE_MAINALARM, context);
 					} else {
 						//SET NON REPEATING ALARM
-						mAlarmReceiver.SetAlarm (milli_time, "myZalvalin", text, Config.APP_OPENURL, 0, 0, "f5", context);
+						mAlarmReceiver.SetAlarm (milli_time, "myZalvalin", text, Config.APP_OPENURL, 0, 0, AlarmReceiver.TYPE_MAINALARM, context);
 					}
 				}
 			}
