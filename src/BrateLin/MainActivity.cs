@@ -449,9 +449,8 @@ namespace BrateLin
             var adjustment = this.Resources.DisplayMetrics.Density;
             var height = metrics.HeightPixels;
             var width = metrics.WidthPixels;
-            int mencu_wide = (int)((float)width * .78f);
 
-            return mencu_wide;
+            return (int)(width * .78f);
         }
         public RelativeLayout addThreadsContainer
         {
@@ -1412,8 +1411,6 @@ namespace BrateLin
 
         protected override void OnPause ()
         {
-            PushNotificationsManager p = mPushManager;
-
 			this.unregisterReceivers();
 
             if (onAppPaused != null)
