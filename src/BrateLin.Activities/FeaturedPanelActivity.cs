@@ -498,7 +498,7 @@ namespace BrateLin.Activities
 					if(mAdImageView != null){
 						Console.WriteLine("~~~~~~ ImageView:" + mAdImageView.Width + "x" + mAdImageView.Height + " Container:" + mAdContainer.Width + "x" + mAdContainer.Height);
 						int w = mAdImageView.Width;
-						int newHeight = Convert.ToInt16(Math.Floor((float)(w * 0.23f)));
+						int newHeight = Convert.ToInt16(Math.Floor(w * 0.23f));
 						
 							mAdImageView.LayoutParameters.Height = newHeight;
 							mAdImageView.LayoutParameters.Width = w;

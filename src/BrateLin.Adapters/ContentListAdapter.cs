@@ -93,7 +93,7 @@ namespace BrateLin.Adapters
             if (ResourceSelected != null)
             {
                 int id = -1;
-                if (int.TryParse(((object)((View)sender).Tag)?.ToString() ?? "", out id))
+                if (int.TryParse(((View)sender).Tag?.ToString() ?? "", out id))
                 {
                     Console.WriteLine("YO!");
                     var contentIndex = int.Parse(((View)sender).Tag.ToString());

@@ -34,14 +34,12 @@ namespace BrateLin
 
             if (aContent.ChildId == ContentIteratorPanel.ITERATOR.Position)
             {
-                int lHeight = AndroidTools.PixelsToDp(187);
-                aCell.LayoutParameters.Height = lHeight;
+                aCell.LayoutParameters.Height = AndroidTools.PixelsToDp(187);
             }
             else if (aContent.ChildId > ContentIteratorPanel.ITERATOR.Position)
             {
                 aCell.FindViewById<TextView>(Resource.Id.rowbase_opps_Tv).Alpha = 0.5f;
-                int lHeight = AndroidTools.PixelsToDp(65);
-                aCell.LayoutParameters.Height = lHeight;
+                aCell.LayoutParameters.Height = AndroidTools.PixelsToDp(65);
             }
         }
 

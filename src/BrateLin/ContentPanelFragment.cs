@@ -69,7 +69,7 @@ namespace BrateLin
 
 		public void SetScrollPosition(float aScrollPosition) {
 			if (mResourceImageView != null) {
-				mResourceImageView.TranslationY = (float)(aScrollPosition * .35f);
+				mResourceImageView.TranslationY = aScrollPosition * .35f;
 
 			}
 		}

@@ -131,7 +131,7 @@ namespace BrateLin
 
 			TextView theTVNumLikes =  lViewHolder.textViewNumLikes;
 
-			View textViewDelete = (View)lViewHolder.textViewDelete;
+			View textViewDelete = lViewHolder.textViewDelete;
 			TextView textViewEdit = lViewHolder.textViewEdit;
 
 
