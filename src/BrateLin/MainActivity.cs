@@ -95,7 +95,7 @@ namespace BrateLin
         protected HudActivity mHud;
         private PushwooshServiceExtension mMessageReceiver;
         private PushwooshRegistrationListener mRegisterReceiver;
-        protected BadgePanel mBagePanelActivity;
+        protected BadgePanel mBadgePanelActivity;
         protected bool mBroadcastPush = true;
 
         public Dictionary<View, Activity> RunningActivities;
@@ -237,13 +237,13 @@ namespace BrateLin
             string intentExtra = null;
             if (intentExtra != null && intentExtra.Length > 0)
                 {
-                    JObject temp = JObject.Parse(intentExtra);
-                    if (temp["u"] != null)
+                    JObject lPayload = JObject.Parse(intentExtra);
+                    if (lPayload["u"] != null)
                     {
-                        JObject temp2 = JObject.Parse((string)temp["u"]);
-                        if (temp2["url"] != null)
+                        JObject lCustomData = JObject.Parse((string)lPayload["u"]);
+                        if (lCustomData["url"] != null)
                         {
-                            Config.APP_CUSTOMURL = (string)temp2["url"];
+                            Config.APP_CUSTOMURL = (string)lCustomData["url"];
                             return;
                         }
 
@@ -465,15 +465,15 @@ namespace BrateLin
 
         public virtual void OnNotificationsChanged(User aUser)
         {
-            TextView aText = FindViewById<TextView>(Resource.Id.textViewAlertNumber);
-            aText.Text = aUser.Notifications.ToString() ?? "";
+            TextView lAlertNumber = FindViewById<TextView>(Resource.Id.textViewAlertNumber);
+            lAlertNumber.Text = aUser.Notifications.ToString() ?? "";
             if (aUser.Notifications == 0)
             {
-                aText.SetBackgroundResource(Resource.Drawable.red_circle);
+                lAlertNumber.SetBackgroundResource(Resource.Drawable.red_circle);
             }
             else
             {
-                aText.SetBackgroundResource(Resource.Drawable.red_circle_noti);
+                lAlertNumber.SetBackgroundResource(Resource.Drawable.red_circle_noti);
             }
         }
 
@@ -576,7 +576,7 @@ namespace BrateLin
         {
             return null;
         }
-        public virtual IContentListPanel CreateAndShowContentListPanel(List<string> aBuckets, List<string> aTags, string mCacheKey)
+        public virtual IContentListPanel CreateAndShowContentListPanel(List<string> aBuckets, List<string> aTags, string aCacheKey)
         {
             return null;
         }
@@ -701,13 +701,13 @@ namespace BrateLin
 
         public virtual void LoadAndShowBadge(int aBadge)
         {
-            mBagePanelActivity = CreateAndShowBadgeViewPanel(aBadge);
+            mBadgePanelActivity = CreateAndShowBadgeViewPanel(aBadge);
         }
 
         public virtual BadgePanel CreateAndShowBadgeViewPanel(int aBadge)
         {
-            if (mBagePanelActivity != null)
-                return mBagePanelActivity;
+            if (mBadgePanelActivity != null)
+                return mBadgePanelActivity;
 
             string key = "BadgePanel";
             View BadgePanel = GetViewFromIntent(key, typeof(CydeRio.UI.CoreV5.BadgePanel));
@@ -716,7 +716,7 @@ namespace BrateLin
             BadgePanelActivity.SetContentView(Resource.Layout.BadgePanel);
             BadgePanelActivity.SetBadgeId(aBadge);
             BadgePanelActivity.onClose += OnBadgeViewPanelClosed;
-            mBagePanelActivity = BadgePanelActivity;
+            mBadgePanelActivity = BadgePanelActivity;
 
             this.RunOnUiThread(() =>
             {
@@ -728,8 +728,8 @@ namespace BrateLin
 
         protected void OnBadgeViewPanelClosed()
         {
-            mBagePanelActivity.onClose -= OnBadgeViewPanelClosed;
-            mBagePanelActivity = null;
+            mBadgePanelActivity.onClose -= OnBadgeViewPanelClosed;
+            mBadgePanelActivity = null;
         }
             
         protected virtual IIframePanel CreateAndShowIFramePanel()
@@ -868,11 +868,11 @@ namespace BrateLin
             });
         }
 
-        protected virtual void HideHelpPanel(IHelpPanel aLoginPanel)
+        protected virtual void HideHelpPanel(IHelpPanel aHelpPanel)
         {
             this.RunOnUiThread(() =>
             {
-                HidePanel(((Activity)aLoginPanel).FindViewById<View>(Resource.Id.upperView));
+                HidePanel(((Activity)aHelpPanel).FindViewById<View>(Resource.Id.upperView));
             });
         }
 
@@ -1321,14 +1321,14 @@ namespace BrateLin
             string aTitle = (string)popupObject["title"];
             if (popupObject["u"] != null)
             {
-                JObject bstPopupObject = JObject.Parse((string)popupObject["u"]);
-                if (bstPopupObject["url"] != null)
+                JObject lCustomData = JObject.Parse((string)popupObject["u"]);
+                if (lCustomData["url"] != null)
                 {
                     ISharedPreferencesEditor editor = PreferenceManager.GetDefaultSharedPreferences(this).Edit();
-                    editor.PutString("url", (string)bstPopupObject["url"]);
+                    editor.PutString("url", (string)lCustomData["url"]);
                     editor.Apply();
-                    string final = (string)bstPopupObject["url"];
-                    Config.APP_CUSTOMURL = (string)bstPopupObject["url"];
+                    string final = (string)lCustomData["url"];
+                    Config.APP_CUSTOMURL = (string)lCustomData["url"];
                     AlertDialog.Builder alert = new AlertDialog.Builder(this);
                     alert.SetTitle("View Notification?");
                     alert.SetMessage(message);
@@ -1508,10 +1508,10 @@ namespace BrateLin
                 string aUrl = "";
                 if (message.CustomData != null && message.CustomData.Length > 0)
                 {
-                    JObject temp2 = JObject.Parse(message.CustomData);
-                    if (temp2 != null && temp2["url"] != null)
+                    JObject lCustomData = JObject.Parse(message.CustomData);
+                    if (lCustomData != null && lCustomData["url"] != null)
                     {
-                        aUrl = temp2["url"].ToString();
+                        aUrl = lCustomData["url"].ToString();
                     }
                 }
 
@@ -1580,10 +1580,10 @@ namespace BrateLin
                 string aUrl = "";
                 if (message.CustomData != null && message.CustomData.Length > 0)
                 {
-                    JObject temp2 = JObject.Parse(message.CustomData);
-                    if (temp2 != null && temp2["url"] != null)
+                    JObject lCustomData = JObject.Parse(message.CustomData);
+                    if (lCustomData != null && lCustomData["url"] != null)
                     {
-                        aUrl = temp2["url"].ToString();
+                        aUrl = lCustomData["url"].ToString();
                     }
                 }
 
