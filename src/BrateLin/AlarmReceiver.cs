@@ -7,7 +7,7 @@ namespace BrateLin
 	[Android.Content.BroadcastReceiver(Enabled = true)]
 	public class AlarmReceiver : Android.Content.BroadcastReceiver
 	{
-		protected ProjectMainActivity THEACTIVITY;
+		protected ProjectMainActivity mActivity;
 		public const string TYPE_MAINALARM = "f5";
 		public static bool IS_APP_LAUNCHED = false;
 		public static Android.Media.MediaPlayer mMediaPlayer;
@@ -17,8 +17,8 @@ namespace BrateLin
 			
 		}
 
-		public void SetContext(ProjectMainActivity a){
-			THEACTIVITY = a;
+		public void SetContext(ProjectMainActivity aActivity){
+			mActivity = aActivity;
 		}
 
 		public override void OnReceive (Android.Content.Context context, Android.Content.Intent intent)
@@ -81,9 +81,9 @@ namespace BrateLin
 		}
 
 		public void CancelAlarm(int aRequestCode){
-			Android.Content.Intent intent = new Android.Content.Intent (THEACTIVITY, typeof(AlarmReceiver));
-			Android.App.PendingIntent lAlarmIntent = Android.App.PendingIntent.GetBroadcast (THEACTIVITY, aRequestCode, intent, 0);
-			Android.App.AlarmManager alarm = (Android.App.AlarmManager)THEACTIVITY.GetSystemService (Context.AlarmService);
+			Android.Content.Intent intent = new Android.Content.Intent (mActivity, typeof(AlarmReceiver));
+			Android.App.PendingIntent lAlarmIntent = Android.App.PendingIntent.GetBroadcast (mActivity, aRequestCode, intent, 0);
+			Android.App.AlarmManager alarm = (Android.App.AlarmManager)mActivity.GetSystemService (Context.AlarmService);
 			alarm.Cancel (lAlarmIntent);
 		}
 
@@ -119,18 +119,18 @@ namespace BrateLin
 		}
 
 		public void SetRepeatingAlarm(long aTimeInTheFuture, long aIntervalMillis, string aTitle, string aMessage, string aUrl, int aSound, int aRequestCode, string aType) {
-			SetRepeatingAlarm (aTimeInTheFuture, aIntervalMillis, aTitle, aMessage, aUrl, aSound, aRequestCode, aType, THEACTIVITY.BaseContext);
+			SetRepeatingAlarm (aTimeInTheFuture, aIntervalMillis, aTitle, aMessage, aUrl, aSound, aRequestCode, aType, mActivity.BaseContext);
 		}
 
-		public void SetRepeatingAlarm(long aTimeInTheFuture, long aIntervalMillis, string aTitle, string aMessage, string aUrl, int aSound, int aRequestCode, string aType, Context ac) {
+		public void SetRepeatingAlarm(long aTimeInTheFuture, long aIntervalMillis, string aTitle, string aMessage, string aUrl, int aSound, int aRequestCode, string aType, Context aContext) {
 			Java.Util.Date currentSE = new Java.Util.Date ();
 
 			while (aTimeInTheFuture < currentSE.Time) {
 				Console.WriteLine("Adding A Day!");
 				aTimeInTheFuture += Android.App.AlarmManager.IntervalDay;
 			}
-			Android.App.AlarmManager alarm = (Android.App.AlarmManager)ac.GetSystemService (Android.Content.Context.AlarmService);
-			Android.Content.Intent alarmIntent = new Android.Content.Intent (ac, typeof(AlarmReceiver));
+			Android.App.AlarmManager alarm = (Android.App.AlarmManager)aContext.GetSystemService (Android.Content.Context.AlarmService);
+			Android.Content.Intent alarmIntent = new Android.Content.Intent (aContext, typeof(AlarmReceiver));
 			Console.WriteLine ("SetRepeatingAlarm With Url: " + aUrl);
 			alarmIntent.PutExtra ("notification_title", aTitle);
 			alarmIntent.PutExtra ("notification_message", aMessage);
@@ -141,7 +141,7 @@ namespace BrateLin
 			alarmIntent.PutExtra ("interval", aIntervalMillis);
 			alarmIntent.PutExtra ("request", aRequestCode);
 
-			Android.App.PendingIntent pendingIntent = Android.App.PendingIntent.GetBroadcast (ac, aRequestCode, alarmIntent, Android.App.PendingIntentFlags.CancelCurrent);
+			Android.App.PendingIntent pendingIntent = Android.App.PendingIntent.GetBroadcast (aContext, aRequestCode, alarmIntent, Android.App.PendingIntentFlags.CancelCurrent);
 			alarm.Cancel (pendingIntent);
 			if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Kitkat) {
 
