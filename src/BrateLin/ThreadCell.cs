@@ -39,9 +39,9 @@ namespace BrateLin
 		}
 			
 		// have your inner adapter implement this abstract method 
-		public override void DrawCell (View aCell, CHThread mThread)
+		public override void DrawCell (View aCell, CHThread aThread)
 		{
-			CHThread lThread = mThread;
+			CHThread lThread = aThread;
 
 			bool isChild = false;
 			bool isMine = false;
@@ -51,7 +51,7 @@ namespace BrateLin
 			bool showPrevious = false;
 
 
-			bool isLastClassic = mThread.IsLast;
+			bool isLastClassic = aThread.IsLast;
 
 			ThreadViewHolder lViewHolder = aCell.Tag as ThreadViewHolder;
 			if (lViewHolder == null) {
@@ -71,20 +71,20 @@ namespace BrateLin
 
 				aCell.Tag = lViewHolder;
 			}
-			lViewHolder.thread = mThread;
+			lViewHolder.thread = aThread;
 				
 			// parent (holds child discussions)
 
-			if (mThread.Parent != 0) {
+			if (aThread.Parent != 0) {
                 showReply = false;
 				isChild = true;
 			}
 
-			if (mThread.Author.Id == CydeRio_App.INSTANCE.currentUser.Id) {
+			if (aThread.Author.Id == CydeRio_App.INSTANCE.currentUser.Id) {
 				isMine = true;
 			}
 
-			if (mThread.NumChildren > mThread.Children.Count) {
+			if (aThread.NumChildren > aThread.Children.Count) {
 				showPrevious = true;
 				showReply = false;
 			}
@@ -100,7 +100,7 @@ namespace BrateLin
 
 			}
 
-			if (mThread.Author.Id == -1 || mThread.Author.Id == 0) {
+			if (aThread.Author.Id == -1 || aThread.Author.Id == 0) {
 				showPrevious = false;
 			}
 			
@@ -110,14 +110,14 @@ namespace BrateLin
 			TextView theUserNameTextView = lViewHolder.textViewUserName;
 			ImageView ImageViewUser = lViewHolder.imageViewUser;
 
-			string lDescription = mThread.Description.Replace("\n", "<br>");
+			string lDescription = aThread.Description.Replace("\n", "<br>");
 
 			string lBody = HttpUtility.HtmlEncode(HttpUtility.HtmlDecode(lDescription)).Replace("&lt;br&gt;", "<br>");
 
-			string lString =  "<font color=#3c3c3c>"+lBody+ " </font><font color=#969696>"+mThread.DateAgo+"</font>";
+			string lString =  "<font color=#3c3c3c>"+lBody+ " </font><font color=#969696>"+aThread.DateAgo+"</font>";
 
 			theCommentTextView.TextFormatted = Android.Text.Html.FromHtml (lString);
-			theUserNameTextView.Text = mThread.Author.Firstname ;
+			theUserNameTextView.Text = aThread.Author.Firstname ;
 
 			Picasso.With (MainActivity.INSTANCE.BaseContext).Load(ProjectMainActivity.GetImageUrl(lThread.Author.Icon)).Fit().CenterInside().Into (ImageViewUser);
 
@@ -154,7 +154,7 @@ namespace BrateLin
 			textViewEdit.Click -= OnEdit;
 			textViewEdit.Click += OnEdit;
 
-			if (mThread.Author.Id == -1 || mThread.Author.Id == 0) {
+			if (aThread.Author.Id == -1 || aThread.Author.Id == 0) {
 				theLLHonored.Enabled = false;
 				if (theLLHonored.Visibility != ViewStates.Invisible) {
 					theLLHonored.Visibility = ViewStates.Invisible;
@@ -165,7 +165,7 @@ namespace BrateLin
 					theLLHonored.Visibility = ViewStates.Visible;
 				}
 			}
-			SetLiked (theLLHonored, mThread);
+			SetLiked (theLLHonored, aThread);
 
 			if (isMine) {
 				if (theAuthoring.Visibility != ViewStates.Visible) {
@@ -192,7 +192,7 @@ namespace BrateLin
 					}
 					theLLButton.Click += OnReply;
 				} else {
-					theTVButtonText.Text = (mThread.NumChildren - mThread.Children.Count).ToString () + " Previous Replies";
+					theTVButtonText.Text = (aThread.NumChildren - aThread.Children.Count).ToString () + " Previous Replies";
 					theLLButton.Click += OnViewPreviousThreads;
 				}
 			} else {
