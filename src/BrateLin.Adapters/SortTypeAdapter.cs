@@ -14,11 +14,11 @@ namespace BrateLin.Adapters
         protected List<SortType> mItems;
         protected Android.Graphics.Color mColor;
 
-        public SortTypeAdapter(Activity context, List<SortType> aKitCatsMeow)
+        public SortTypeAdapter(Activity context, List<SortType> aSortTypes)
 		: base()
 		{
 			mActivity = context;
-			mItems = aKitCatsMeow;
+			mItems = aSortTypes;
             mColor = ThemeConfig.SpinnerTextColor;
 		}
         public void SetTextColor(Android.Graphics.Color aColor)

@@ -12,11 +12,11 @@ namespace BrateLin.Adapters
  	{
         protected Activity mActivity;
         protected List<SortType> mSortTypes;
-		public SpinnerAdapter(Activity context, List<SortType> aKitCatsMeow)
+		public SpinnerAdapter(Activity context, List<SortType> aSortTypes)
 		: base()
 		{
 			mActivity = context;
-			mSortTypes = aKitCatsMeow;
+			mSortTypes = aSortTypes;
 		}
 
 		public override View GetView(int position, View convertView, ViewGroup parent) 

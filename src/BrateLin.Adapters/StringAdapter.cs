@@ -15,11 +15,11 @@ namespace BrateLin.Adapters
         protected Activity mActivity;
         protected List<string> mItems;
         protected Color mColor;
-        public StringAdapter(Activity context, List<string> aKitCatsMeow)
+        public StringAdapter(Activity context, List<string> aItems)
         : base()
         {
             mActivity = context;
-            mItems = aKitCatsMeow;
+            mItems = aItems;
             mColor = ThemeConfig.SpinnerTextColor;
         }
         public void SetTextColor(Color aColor)
