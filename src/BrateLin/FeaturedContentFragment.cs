@@ -54,10 +54,10 @@ namespace BrateLin
             mView.FindViewById<TextView>(Resource.Id.featuredcontentfragment_description).Text = mContent.SocialDescription;
         }
 
-        public void SetContent(Content aResource, OnUserInput_SelectContent aUserResource)
+        public void SetContent(Content aResource, OnUserInput_SelectContent aOnSelectContent)
         {
             mContent = aResource;
-            mOnSelectContent = aUserResource;
+            mOnSelectContent = aOnSelectContent;
 
             if (mView != null)
             {

@@ -137,9 +137,9 @@ namespace BrateLin
 
 		}
 
-		public void SetContent(Content aResource, OnUserInput_SelectContent aUserResource){
+		public void SetContent(Content aResource, OnUserInput_SelectContent aOnSelectContent){
 			mContent = aResource;
-			mOnSelectContent = aUserResource;
+			mOnSelectContent = aOnSelectContent;
 
 			if (mView != null) {
 				SetupUI ();
