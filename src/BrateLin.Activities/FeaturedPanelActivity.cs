@@ -317,20 +317,20 @@ namespace BrateLin.Activities
 					if (i == 1) { // dud
 						bool meditatedToday = false;
 						if (CydeRio_App.INSTANCE.currentUser.IsLoggedIn ()) {
-							DateTime lastdude = new DateTime ();
+							DateTime lastMeditateDate = new DateTime ();
 							DateTime today = DateTime.UtcNow.Date;
-							DateTime.TryParseExact ((string)CydeRio_App.INSTANCE.currentUser.RawData ["last_meditate_date"], new string[] { "yyyy-MM-dd HH:mm:ss" }, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out lastdude);
-							lastdude = lastdude.Date;
-							Console.WriteLine("LAST MEDITATE DATE: " +lastdude.ToShortDateString());
-							if (lastdude == today) {
+							DateTime.TryParseExact ((string)CydeRio_App.INSTANCE.currentUser.RawData ["last_meditate_date"], new string[] { "yyyy-MM-dd HH:mm:ss" }, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out lastMeditateDate);
+							lastMeditateDate = lastMeditateDate.Date;
+							Console.WriteLine("LAST MEDITATE DATE: " +lastMeditateDate.ToShortDateString());
+							if (lastMeditateDate == today) {
 								Console.WriteLine ("MEDITATED TODAY BITCHES");
 								meditatedToday = true;
 							}
 						}
-						string dudTargetUrl = "/" + PageTypes.MEDITATE.ToString () + "/Meditate";
+						string meditateTargetUrl = "/" + PageTypes.MEDITATE.ToString () + "/Meditate";
 					
-						ActionButtonCell dudCell = new ActionButtonCell (LayoutInflater, Lang.MEDITATE_FEATURED_BUTTON_TITLE, Lang.MEDITATE_FEATURED_BUTTON_SUBTITLE, null, GetIconFromContent (c), dudTargetUrl, Color.Rgb (33, 189, 250), true, meditatedToday);
-						mThisWeekContainer.AddView (dudCell.CellView, AndroidTools.GetContainerOfHeight (50));
+						ActionButtonCell meditateCell = new ActionButtonCell (LayoutInflater, Lang.MEDITATE_FEATURED_BUTTON_TITLE, Lang.MEDITATE_FEATURED_BUTTON_SUBTITLE, null, GetIconFromContent (c), meditateTargetUrl, Color.Rgb (33, 189, 250), true, meditatedToday);
+						mThisWeekContainer.AddView (meditateCell.CellView, AndroidTools.GetContainerOfHeight (50));
 					}
 
 
