@@ -91,10 +91,10 @@ namespace BrateLin
         public const int TEXTVIEWD = 42;
         public const int TEXTVIEWE = 52;
 
-        public BottomNavigationCell(View aView, ProjectMainActivity a) : base()
+        public BottomNavigationCell(View aView, ProjectMainActivity aActivity) : base()
         {
             mView = aView;
-            mActivity = a;
+            mActivity = aActivity;
 
             mActivity.RunOnUiThread(() =>
             {

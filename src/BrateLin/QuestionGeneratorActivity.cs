@@ -139,15 +139,15 @@ namespace BrateLin
 			CydeRio_Tracker.TrackEvent ("Shake", "Shake", "");
 			linearLayoutTapToLoad.Enabled = false;
 			if(aShouldAnimateOut) {
-				ObjectAnimator mediaPlayerViewAnim = ObjectAnimator.OfPropertyValuesHolder(webView,
+				ObjectAnimator webViewAnim = ObjectAnimator.OfPropertyValuesHolder(webView,
 					PropertyValuesHolder.OfFloat("alpha", 0f),
 					PropertyValuesHolder.OfFloat("scaleX", 0.95f),
 					PropertyValuesHolder.OfFloat("scaleY", 0.95f));
-				mediaPlayerViewAnim.SetDuration(250);
-				mediaPlayerViewAnim.AnimationEnd += (object sender, EventArgs e) => {
+				webViewAnim.SetDuration(250);
+				webViewAnim.AnimationEnd += (object sender, EventArgs e) => {
 					Custom_Services.DINSTANCE.GetRandomContent ("Family", OnQuestionLoaded, OnQuestionFailed);
 				};
-				mediaPlayerViewAnim.Start ();
+				webViewAnim.Start ();
 			} else {
 				Custom_Services.DINSTANCE.GetRandomContent ("Family", OnQuestionLoaded, OnQuestionFailed);
 			}
@@ -155,7 +155,7 @@ namespace BrateLin
 
 		}
 
-		void OnQuestionFailed(string a) {
+		void OnQuestionFailed(string aError) {
 			linearLayoutTapToLoad.Enabled = true;
 
 			string HTMLContent = "<div style='height:90%; overflow:hidden;'  class='ui_verticalcenteredtext'><span class='familyquestion'>What are you most thankful for in life? What is something you take for granted?</span></div>";

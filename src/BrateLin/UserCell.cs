@@ -31,12 +31,12 @@ namespace BrateLin
 
 			Picasso.With (MainActivity.INSTANCE.BaseContext).Load (ProjectMainActivity.GetImageUrl (aUser.Icon)).Fit ().CenterInside ().Into (aCell.FindViewById<ImageView> (Resource.Id.ThreadImageView));
 
-			string lField = "";
+			string lLastInitial = "";
 
 			if (aUser.Lastname.Length > 0) {
-				lField = aUser.Lastname.Substring (0, 1);
+				lLastInitial = aUser.Lastname.Substring (0, 1);
 			} 
-			aCell.FindViewById<TextView> (Resource.Id.cellexplore_TextView_Title).Text = aUser.Firstname + " " + lField + ".";
+			aCell.FindViewById<TextView> (Resource.Id.cellexplore_TextView_Title).Text = aUser.Firstname + " " + lLastInitial + ".";
 			aCell.FindViewById<TextView> (Resource.Id.cellexplore_TextView_Points).Text = ((String)aUser.RawData ["score"]) + " pts";
 			aCell.FindViewById<TextView> (Resource.Id.cellexplore_TextView_Rank).Text = CydeRio_App.AddOrdinal(aUser.Position);
 
