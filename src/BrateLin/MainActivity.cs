@@ -1505,13 +1505,13 @@ namespace BrateLin
         {
             protected override bool OnMessageReceived(PushMessage message)
             {
-                string aUrl = "";
+                string lUrl = "";
                 if (message.CustomData != null && message.CustomData.Length > 0)
                 {
                     JObject lCustomData = JObject.Parse(message.CustomData);
                     if (lCustomData != null && lCustomData["url"] != null)
                     {
-                        aUrl = lCustomData["url"].ToString();
+                        lUrl = lCustomData["url"].ToString();
                     }
                 }
 
@@ -1519,7 +1519,7 @@ namespace BrateLin
                 {
                     new Android.OS.Handler(this.ApplicationContext.MainLooper).Post(() =>
                     {
-                        if (message.Header != null && aUrl != "")
+                        if (message.Header != null && lUrl != "")
                         {
                             
                             AlertDialog.Builder alert = new AlertDialog.Builder(MainActivity.INSTANCE);
@@ -1529,7 +1529,7 @@ namespace BrateLin
                             alert.SetPositiveButton("Yes", (zsender, args) =>
                             {
 
-                                CydeRio_App.INSTANCE.NavigateToUrl(aUrl);
+                                CydeRio_App.INSTANCE.NavigateToUrl(lUrl);
                                 Config.APP_CUSTOMURL = null;
                             });
                             alert.SetNegativeButton("Not Now", (zsender, args) =>
@@ -1554,9 +1554,9 @@ namespace BrateLin
                 }
                 else
                 {
-                    if (aUrl != "")
+                    if (lUrl != "")
                     {
-                        Config.APP_CUSTOMURL = aUrl;
+                        Config.APP_CUSTOMURL = lUrl;
                     }
 
                     return false;
@@ -1577,19 +1577,19 @@ namespace BrateLin
 
                 System.Console.WriteLine("PushwooshServiceExtension HandlePush: " + message.ToJson());
 
-                string aUrl = "";
+                string lUrl = "";
                 if (message.CustomData != null && message.CustomData.Length > 0)
                 {
                     JObject lCustomData = JObject.Parse(message.CustomData);
                     if (lCustomData != null && lCustomData["url"] != null)
                     {
-                        aUrl = lCustomData["url"].ToString();
+                        lUrl = lCustomData["url"].ToString();
                     }
                 }
 
-                if (aUrl != null && aUrl != "")
+                if (lUrl != null && lUrl != "")
                 {
-                    Config.APP_CUSTOMURL = aUrl;
+                    Config.APP_CUSTOMURL = lUrl;
                 }
 
 
