@@ -193,7 +193,7 @@ namespace BrateLin
             {
                 // any other bucket: the generic panel (title, description with #tags, an image)
                 CydeRio.UI.CoreV5.ContentCreatePanel lPanel = ShowPage<CydeRio.UI.CoreV5.ContentCreatePanel>();
-                lPanel.SetOptions(new List<string> { "1", "11", "10" }, 11, 2, null, aBuckets, aTags);
+                lPanel.SetOptions(new List<string> { Custom_App.ACTION_COMPLETE.ToString(), Custom_App.ACTION_ADDSHARE.ToString(), Custom_App.ACTION_DISCUSS.ToString() }, Custom_App.ACTION_ADDSHARE, 2, null, aBuckets, aTags);
                 lPanel.SetContentView(Resource.Layout.ContentCreatePanel);
                 return lPanel;
             }
