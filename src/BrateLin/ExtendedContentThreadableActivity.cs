@@ -17,7 +17,7 @@ namespace BrateLin
 	public class ExtendedContentThreadableActivity : ThreadableListPanel
 	{
 
-		protected override void OnCommentAdded (CHThread b)
+		protected override void OnCommentAdded (CHThread aThread)
 		{
 			if (mContent.ContainsActionId (Custom_App.ACTION_DISCUSS)) {
 
@@ -27,7 +27,7 @@ namespace BrateLin
 				}
 			}
 
-			base.OnCommentAdded (b);
+			base.OnCommentAdded (aThread);
 		}
 	}
 }
