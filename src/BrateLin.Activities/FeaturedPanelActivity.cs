@@ -308,7 +308,7 @@ namespace BrateLin.Activities
 				c = mWeeklyContent [i];
 				if (c.Buckets [0].Name == "DailyDevotional" || c.Buckets [0].Name == "ZALVALINDailyDevotional") {
 					string bHeader = c.Buckets [0].Display;
-					UserAction userAction = c.GetActionById (1);
+					UserAction userAction = c.GetActionById (Custom_App.ACTION_COMPLETE);
 					string targetUrl = "/" + PageTypes.CARD.ToString () + "/" + c.Id.ToString ();
 					ActionButtonCell cell = new ActionButtonCell (LayoutInflater, bHeader, c.Name, null, GetIconFromContent (c), targetUrl, Color.Rgb (33, 189, 250), userAction != null, userAction != null && userAction.UserCompleted);
 					mThisWeekContainer.AddView (cell.CellView, AndroidTools.GetContainerOfHeight (50));
@@ -317,20 +317,20 @@ namespace BrateLin.Activities
 					if (i == 1) { // dud
 						bool meditatedToday = false;
 						if (CydeRio_App.INSTANCE.currentUser.IsLoggedIn ()) {
-							DateTime lastdude = new DateTime ();
+							DateTime lastMeditateDate = new DateTime ();
 							DateTime today = DateTime.UtcNow.Date;
-							DateTime.TryParseExact ((string)CydeRio_App.INSTANCE.currentUser.RawData ["last_meditate_date"], new string[] { "yyyy-MM-dd HH:mm:ss" }, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out lastdude);
-							lastdude = lastdude.Date;
-							Console.WriteLine("LAST MEDITATE DATE: " +lastdude.ToShortDateString());
-							if (lastdude == today) {
+							DateTime.TryParseExact ((string)CydeRio_App.INSTANCE.currentUser.RawData ["last_meditate_date"], new string[] { "yyyy-MM-dd HH:mm:ss" }, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out lastMeditateDate);
+							lastMeditateDate = lastMeditateDate.Date;
+							Console.WriteLine("LAST MEDITATE DATE: " +lastMeditateDate.ToShortDateString());
+							if (lastMeditateDate == today) {
 								Console.WriteLine ("MEDITATED TODAY BITCHES");
 								meditatedToday = true;
 							}
 						}
-						string dudTargetUrl = "/" + PageTypes.MEDITATE.ToString () + "/Meditate";
+						string meditateTargetUrl = "/" + PageTypes.MEDITATE.ToString () + "/Meditate";
 					
-						ActionButtonCell dudCell = new ActionButtonCell (LayoutInflater, Lang.MEDITATE_FEATURED_BUTTON_TITLE, Lang.MEDITATE_FEATURED_BUTTON_SUBTITLE, null, GetIconFromContent (c), dudTargetUrl, Color.Rgb (33, 189, 250), true, meditatedToday);
-						mThisWeekContainer.AddView (dudCell.CellView, AndroidTools.GetContainerOfHeight (50));
+						ActionButtonCell meditateCell = new ActionButtonCell (LayoutInflater, Lang.MEDITATE_FEATURED_BUTTON_TITLE, Lang.MEDITATE_FEATURED_BUTTON_SUBTITLE, null, GetIconFromContent (c), meditateTargetUrl, Color.Rgb (33, 189, 250), true, meditatedToday);
+						mThisWeekContainer.AddView (meditateCell.CellView, AndroidTools.GetContainerOfHeight (50));
 					}
 
 
@@ -405,7 +405,7 @@ namespace BrateLin.Activities
 		protected int GetIconFromContent(Content c){
 			if (c == null)
 				return Resource.Drawable.e_featured_medal_blank;
-			UserAction action = c.GetActionById (1);
+			UserAction action = c.GetActionById (Custom_App.ACTION_COMPLETE);
 			if (action != null && action.UserCompleted)
 				return Resource.Drawable.e_featured_medal_10;
 			else {
@@ -498,7 +498,7 @@ namespace BrateLin.Activities
 					if(mAdImageView != null){
 						Console.WriteLine("~~~~~~ ImageView:" + mAdImageView.Width + "x" + mAdImageView.Height + " Container:" + mAdContainer.Width + "x" + mAdContainer.Height);
 						int w = mAdImageView.Width;
-						int newHeight = Convert.ToInt16(Math.Floor((float)(w * 0.23f)));
+						int newHeight = Convert.ToInt16(Math.Floor(w * 0.23f));
 						
 							mAdImageView.LayoutParameters.Height = newHeight;
 							mAdImageView.LayoutParameters.Width = w;

@@ -91,10 +91,10 @@ namespace BrateLin
         public const int TEXTVIEWD = 42;
         public const int TEXTVIEWE = 52;
 
-        public BottomNavigationCell(View aView, ProjectMainActivity a) : base()
+        public BottomNavigationCell(View aView, ProjectMainActivity aActivity) : base()
         {
             mView = aView;
-            mActivity = a;
+            mActivity = aActivity;
 
             mActivity.RunOnUiThread(() =>
             {
@@ -245,13 +245,13 @@ namespace BrateLin
                     CydeRio_App.INSTANCE.NavigateToUrl(Config.APP_OPENURL);
                     break;
                 case 1:
-                    CydeRio_App.INSTANCE.NavigateToUrl("/" + 3 + "/Resources");
+                    CydeRio_App.INSTANCE.NavigateToUrl("/" + (int)PageTypes.LIST + "/Resources");
                     break;
                 case 2:
-                    CydeRio_App.INSTANCE.NavigateToUrl("/" + 3 + "/Tracks");
+                    CydeRio_App.INSTANCE.NavigateToUrl("/" + (int)PageTypes.LIST + "/Tracks");
                     break;
                 case 3:
-                    CydeRio_App.INSTANCE.NavigateToUrl("/" + 3 + "/ShareWall");
+                    CydeRio_App.INSTANCE.NavigateToUrl("/" + (int)PageTypes.LIST + "/ShareWall");
                     break;
                 case 4:
                     CydeRio_App.INSTANCE.NavigateToUrl("/" + (int)PageTypes.MEDITATE + "/Meditate");

@@ -17,17 +17,17 @@ namespace BrateLin
 	public class ExtendedContentThreadableActivity : ThreadableListPanel
 	{
 
-		protected override void OnCommentAdded (CHThread b)
+		protected override void OnCommentAdded (CHThread aThread)
 		{
-			if (mContent.ContainsActionId (10)) {
+			if (mContent.ContainsActionId (Custom_App.ACTION_DISCUSS)) {
 
-				UserAction action = mContent.GetActionById (10);
+				UserAction action = mContent.GetActionById (Custom_App.ACTION_DISCUSS);
 				if (!action.UserCompleted && CydeRio_App.INSTANCE.currentUser.IsLoggedIn ()) {
 					action.Complete (mContent.Id, false);
 				}
 			}
 
-			base.OnCommentAdded (b);
+			base.OnCommentAdded (aThread);
 		}
 	}
 }

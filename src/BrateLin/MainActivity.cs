@@ -95,7 +95,7 @@ namespace BrateLin
         protected HudActivity mHud;
         private PushwooshServiceExtension mMessageReceiver;
         private PushwooshRegistrationListener mRegisterReceiver;
-        protected BadgePanel mBagePanelActivity;
+        protected BadgePanel mBadgePanelActivity;
         protected bool mBroadcastPush = true;
 
         public Dictionary<View, Activity> RunningActivities;
@@ -237,13 +237,13 @@ namespace BrateLin
             string intentExtra = null;
             if (intentExtra != null && intentExtra.Length > 0)
                 {
-                    JObject temp = JObject.Parse(intentExtra);
-                    if (temp["u"] != null)
+                    JObject lPayload = JObject.Parse(intentExtra);
+                    if (lPayload["u"] != null)
                     {
-                        JObject temp2 = JObject.Parse((string)temp["u"]);
-                        if (temp2["url"] != null)
+                        JObject lCustomData = JObject.Parse((string)lPayload["u"]);
+                        if (lCustomData["url"] != null)
                         {
-                            Config.APP_CUSTOMURL = (string)temp2["url"];
+                            Config.APP_CUSTOMURL = (string)lCustomData["url"];
                             return;
                         }
 
@@ -449,9 +449,8 @@ namespace BrateLin
             var adjustment = this.Resources.DisplayMetrics.Density;
             var height = metrics.HeightPixels;
             var width = metrics.WidthPixels;
-            int mencu_wide = (int)((float)width * .78f);
 
-            return mencu_wide;
+            return (int)(width * .78f);
         }
         public RelativeLayout addThreadsContainer
         {
@@ -466,15 +465,15 @@ namespace BrateLin
 
         public virtual void OnNotificationsChanged(User aUser)
         {
-            TextView aText = FindViewById<TextView>(Resource.Id.textViewAlertNumber);
-            aText.Text = aUser.Notifications.ToString() ?? "";
+            TextView lAlertNumber = FindViewById<TextView>(Resource.Id.textViewAlertNumber);
+            lAlertNumber.Text = aUser.Notifications.ToString() ?? "";
             if (aUser.Notifications == 0)
             {
-                aText.SetBackgroundResource(Resource.Drawable.red_circle);
+                lAlertNumber.SetBackgroundResource(Resource.Drawable.red_circle);
             }
             else
             {
-                aText.SetBackgroundResource(Resource.Drawable.red_circle_noti);
+                lAlertNumber.SetBackgroundResource(Resource.Drawable.red_circle_noti);
             }
         }
 
@@ -577,7 +576,7 @@ namespace BrateLin
         {
             return null;
         }
-        public virtual IContentListPanel CreateAndShowContentListPanel(List<string> aBuckets, List<string> aTags, string mCacheKey)
+        public virtual IContentListPanel CreateAndShowContentListPanel(List<string> aBuckets, List<string> aTags, string aCacheKey)
         {
             return null;
         }
@@ -702,13 +701,13 @@ namespace BrateLin
 
         public virtual void LoadAndShowBadge(int aBadge)
         {
-            mBagePanelActivity = CreateAndShowBadgeViewPanel(aBadge);
+            mBadgePanelActivity = CreateAndShowBadgeViewPanel(aBadge);
         }
 
         public virtual BadgePanel CreateAndShowBadgeViewPanel(int aBadge)
         {
-            if (mBagePanelActivity != null)
-                return mBagePanelActivity;
+            if (mBadgePanelActivity != null)
+                return mBadgePanelActivity;
 
             string key = "BadgePanel";
             View BadgePanel = GetViewFromIntent(key, typeof(CydeRio.UI.CoreV5.BadgePanel));
@@ -717,7 +716,7 @@ namespace BrateLin
             BadgePanelActivity.SetContentView(Resource.Layout.BadgePanel);
             BadgePanelActivity.SetBadgeId(aBadge);
             BadgePanelActivity.onClose += OnBadgeViewPanelClosed;
-            mBagePanelActivity = BadgePanelActivity;
+            mBadgePanelActivity = BadgePanelActivity;
 
             this.RunOnUiThread(() =>
             {
@@ -729,8 +728,8 @@ namespace BrateLin
 
         protected void OnBadgeViewPanelClosed()
         {
-            mBagePanelActivity.onClose -= OnBadgeViewPanelClosed;
-            mBagePanelActivity = null;
+            mBadgePanelActivity.onClose -= OnBadgeViewPanelClosed;
+            mBadgePanelActivity = null;
         }
             
         protected virtual IIframePanel CreateAndShowIFramePanel()
@@ -869,11 +868,11 @@ namespace BrateLin
             });
         }
 
-        protected virtual void HideHelpPanel(IHelpPanel aLoginPanel)
+        protected virtual void HideHelpPanel(IHelpPanel aHelpPanel)
         {
             this.RunOnUiThread(() =>
             {
-                HidePanel(((Activity)aLoginPanel).FindViewById<View>(Resource.Id.upperView));
+                HidePanel(((Activity)aHelpPanel).FindViewById<View>(Resource.Id.upperView));
             });
         }
 
@@ -1322,14 +1321,14 @@ namespace BrateLin
             string aTitle = (string)popupObject["title"];
             if (popupObject["u"] != null)
             {
-                JObject bstPopupObject = JObject.Parse((string)popupObject["u"]);
-                if (bstPopupObject["url"] != null)
+                JObject lCustomData = JObject.Parse((string)popupObject["u"]);
+                if (lCustomData["url"] != null)
                 {
                     ISharedPreferencesEditor editor = PreferenceManager.GetDefaultSharedPreferences(this).Edit();
-                    editor.PutString("url", (string)bstPopupObject["url"]);
+                    editor.PutString("url", (string)lCustomData["url"]);
                     editor.Apply();
-                    string final = (string)bstPopupObject["url"];
-                    Config.APP_CUSTOMURL = (string)bstPopupObject["url"];
+                    string final = (string)lCustomData["url"];
+                    Config.APP_CUSTOMURL = (string)lCustomData["url"];
                     AlertDialog.Builder alert = new AlertDialog.Builder(this);
                     alert.SetTitle("View Notification?");
                     alert.SetMessage(message);
@@ -1412,8 +1411,6 @@ namespace BrateLin
 
         protected override void OnPause ()
         {
-            PushNotificationsManager p = mPushManager;
-
 			this.unregisterReceivers();
 
             if (onAppPaused != null)
@@ -1508,13 +1505,13 @@ namespace BrateLin
         {
             protected override bool OnMessageReceived(PushMessage message)
             {
-                string aUrl = "";
+                string lUrl = "";
                 if (message.CustomData != null && message.CustomData.Length > 0)
                 {
-                    JObject temp2 = JObject.Parse(message.CustomData);
-                    if (temp2 != null && temp2["url"] != null)
+                    JObject lCustomData = JObject.Parse(message.CustomData);
+                    if (lCustomData != null && lCustomData["url"] != null)
                     {
-                        aUrl = temp2["url"].ToString();
+                        lUrl = lCustomData["url"].ToString();
                     }
                 }
 
@@ -1522,7 +1519,7 @@ namespace BrateLin
                 {
                     new Android.OS.Handler(this.ApplicationContext.MainLooper).Post(() =>
                     {
-                        if (message.Header != null && aUrl != "")
+                        if (message.Header != null && lUrl != "")
                         {
                             
                             AlertDialog.Builder alert = new AlertDialog.Builder(MainActivity.INSTANCE);
@@ -1532,7 +1529,7 @@ namespace BrateLin
                             alert.SetPositiveButton("Yes", (zsender, args) =>
                             {
 
-                                CydeRio_App.INSTANCE.NavigateToUrl(aUrl);
+                                CydeRio_App.INSTANCE.NavigateToUrl(lUrl);
                                 Config.APP_CUSTOMURL = null;
                             });
                             alert.SetNegativeButton("Not Now", (zsender, args) =>
@@ -1557,9 +1554,9 @@ namespace BrateLin
                 }
                 else
                 {
-                    if (aUrl != "")
+                    if (lUrl != "")
                     {
-                        Config.APP_CUSTOMURL = aUrl;
+                        Config.APP_CUSTOMURL = lUrl;
                     }
 
                     return false;
@@ -1580,19 +1577,19 @@ namespace BrateLin
 
                 System.Console.WriteLine("PushwooshServiceExtension HandlePush: " + message.ToJson());
 
-                string aUrl = "";
+                string lUrl = "";
                 if (message.CustomData != null && message.CustomData.Length > 0)
                 {
-                    JObject temp2 = JObject.Parse(message.CustomData);
-                    if (temp2 != null && temp2["url"] != null)
+                    JObject lCustomData = JObject.Parse(message.CustomData);
+                    if (lCustomData != null && lCustomData["url"] != null)
                     {
-                        aUrl = temp2["url"].ToString();
+                        lUrl = lCustomData["url"].ToString();
                     }
                 }
 
-                if (aUrl != null && aUrl != "")
+                if (lUrl != null && lUrl != "")
                 {
-                    Config.APP_CUSTOMURL = aUrl;
+                    Config.APP_CUSTOMURL = lUrl;
                 }
 
 
