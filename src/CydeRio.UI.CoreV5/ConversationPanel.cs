@@ -88,7 +88,7 @@ namespace CydeRio.UI.CoreV5
         {
         }
 
-        public void SetScrollPosition(float aPosizsh)
+        public void SetScrollPosition(float aScrollPosition)
         {
 
         }
