@@ -35,7 +35,7 @@ namespace CydeRio.UI.CoreV5
         protected bool mShowCommentsCount;
         
         protected ThreadCell mBaseCell;
-        protected int mInflataGear;
+        protected int mHeaderLayoutId;
         protected int mFragmentId;
 
         protected View mSortCommentsView;
@@ -105,11 +105,11 @@ namespace CydeRio.UI.CoreV5
             }
         }
 
-        public void SetOptions(bool aShowComments, bool aShowAddCommentsBox, int aParentThreadId, int aInflateableThing, int aFragmentId, int aFilter, bool aShowCount)
+        public void SetOptions(bool aShowComments, bool aShowAddCommentsBox, int aParentThreadId, int aHeaderLayoutId, int aFragmentId, int aFilter, bool aShowCount)
         {
             SetOptions(0, aParentThreadId, aFilter, aShowComments);
             mFragmentId = aFragmentId;
-			mInflataGear = aInflateableThing;
+			mHeaderLayoutId = aHeaderLayoutId;
             mShowComments = aShowComments;
             mShowAddCommentsBox = aShowAddCommentsBox;
             mParentThreadId = aParentThreadId;
@@ -202,18 +202,18 @@ namespace CydeRio.UI.CoreV5
 		{
             base.SetupUI();
 
-            View commentsListHeader = LayoutInflater.Inflate(mInflataGear, mListView, false);
+            View commentsListHeader = LayoutInflater.Inflate(mHeaderLayoutId, mListView, false);
             mListView.AddHeaderView(commentsListHeader);
 
             mContentPanel = (IContentPanel)FragmentManager.FindFragmentById(mFragmentId);
 
-            mListView.onScrolled += ((float aFloat)=>
+            mListView.onScrolled += ((float aScrollPosition)=>
             {
                 if (mContentPanel is IScrollViewListener)
                 {
                     RunOnUiThread(() =>
                     {
-                        ((IScrollViewListener)mContentPanel).SetScrollPosition(aFloat);
+                        ((IScrollViewListener)mContentPanel).SetScrollPosition(aScrollPosition);
                     });
                 }
             });
@@ -346,11 +346,11 @@ namespace CydeRio.UI.CoreV5
         public event OnUserInput_Empty onAddComment;
 		public event OnUserInput_SelectSortType onChangeSortType;
 
-        protected virtual void OnOptionSelected(SortType aInt)
+        protected virtual void OnOptionSelected(SortType aSortType)
         {
             if(onChangeSortType != null)
             {
-                onChangeSortType(aInt);
+                onChangeSortType(aSortType);
             }
         }
 
