@@ -84,8 +84,8 @@ namespace CydeRio.UI.CoreV5
 			mView = aInflatedView;
 			mBasePanel = aBasePanel;
 
-			mEditTextView = ((View)mView).CastedViewWithTag<CydeRioEditText> (COMMENTTEXTVIEW);
-			mWebView = ((View)mView).CastedViewWithTag<SwipeableWebView> (999);
+			mEditTextView = mView.CastedViewWithTag<CydeRioEditText> (COMMENTTEXTVIEW);
+			mWebView = mView.CastedViewWithTag<SwipeableWebView> (999);
 
 			mEditTextView.onKeyboardDismiss += () => {
 				AndroidTextBack();
@@ -93,16 +93,16 @@ namespace CydeRio.UI.CoreV5
 
 			mEditTextView.AddTextChangedListener(new TaggingTextListener(this, mEditTextView));
 
-			mAddImageButton = ((View)mView).CastedViewWithTag<ImageView> (ADDPHOTOBUTTON);
-			mLoadedImage = ((View)mView).CastedViewWithTag<ImageView> (PHOTOOVERLAYIMAGEVIEW);
+			mAddImageButton = mView.CastedViewWithTag<ImageView> (ADDPHOTOBUTTON);
+			mLoadedImage = mView.CastedViewWithTag<ImageView> (PHOTOOVERLAYIMAGEVIEW);
 
-			mAddCommentButton = ((View)mView).CastedViewWithTag<Button> (ADDCOMMENTBUTTON);
+			mAddCommentButton = mView.CastedViewWithTag<Button> (ADDCOMMENTBUTTON);
 			mAddCommentButton.Click += OnAddCommentClicked;
 
 			if (mAddImageButton != null) mAddImageButton.Click += OnAddImageClicked;
 			if (mLoadedImage != null) mLoadedImage.Click += OnEditImageClicked;
 
-			mCharacterLimit = ((View)mView).CastedViewWithTag<TextView> (CHARACTERLIMIT);
+			mCharacterLimit = mView.CastedViewWithTag<TextView> (CHARACTERLIMIT);
 			if (Config.MAX_COMMENT_LENGTH_ENABLED)
 			{
 				if (mCharacterLimit != null)
@@ -129,9 +129,9 @@ namespace CydeRio.UI.CoreV5
 			if (aMessage.Contains("button_action"))
 			{
 				string action = aCollection["action"];
-				string frag_id = aCollection["id"];
+				string id = aCollection["id"];
 
-				ButtonActionReceived (action, frag_id, aCollection);
+				ButtonActionReceived (action, id, aCollection);
 			}
 
 			base.EmbeddableMessageReceived(aMessage, aCollection);
@@ -151,10 +151,10 @@ namespace CydeRio.UI.CoreV5
 						imm.ShowSoftInput(mEditTextView, ShowFlags.Implicit);
 					}
 
-					int aId2 = Convert.ToInt32(aCollection["user_id"]);
+					int userId = Convert.ToInt32(aCollection["user_id"]);
 					string name = aCollection["user_name"];
 
-					AddTag(aId2, name);
+					AddTag(userId, name);
 					break;
 			}
 		}
@@ -178,10 +178,10 @@ namespace CydeRio.UI.CoreV5
 				   });
 				builder.SetNegativeButton("Cancel", (zsender, args) => {
 
-					if(((Activity)ProjectMainActivity.PINSTANCE).CurrentFocus != mEditTextView)
+					if(ProjectMainActivity.PINSTANCE.CurrentFocus != mEditTextView)
 					{
-						((View)mEditTextView).Post(new Action(()=>{
-							((View)mEditTextView).RequestFocus();
+						mEditTextView.Post(new Action(()=>{
+							mEditTextView.RequestFocus();
 						}));
 					}
 				});
@@ -229,13 +229,13 @@ namespace CydeRio.UI.CoreV5
 
 			mEditTextView.TextFormatted = s;
 
-			SpannableString spanString2 = new SpannableString(mEditTextView.TextFormatted);
+			SpannableString spanString = new SpannableString(mEditTextView.TextFormatted);
 
-			Java.Lang.Object [] spans = spanString2.GetSpans (0, mEditTextView.Text.Length, Java.Lang.Class.FromType (typeof(MyClickableSpan)));
+			Java.Lang.Object [] spans = spanString.GetSpans (0, mEditTextView.Text.Length, Java.Lang.Class.FromType (typeof(MyClickableSpan)));
 			foreach (MyClickableSpan span in spans)
 			{
-				int spanStart = spanString2.GetSpanStart (span);
-				int spanEnd = spanString2.GetSpanEnd (span);
+				int spanStart = spanString.GetSpanStart (span);
+				int spanEnd = spanString.GetSpanEnd (span);
 				int spanedUserId = span.UserId;
 				System.Console.WriteLine ("tagged " + spanedUserId + " from " + spanStart + " to " + spanEnd);
 			}
@@ -259,29 +259,29 @@ namespace CydeRio.UI.CoreV5
 		{
 			if (aStart <= mTaggingStart)
 			{
-				int aIndexOfAhhsign = change.LastIndexOf("@");
-				if (aIndexOfAhhsign < 0)
+				int indexOfAtSign = change.LastIndexOf("@");
+				if (indexOfAtSign < 0)
 				{
 					HideUserTagList ();
 					return;
 				}
 
-				mTaggingStart = aStart + aIndexOfAhhsign;
+				mTaggingStart = aStart + indexOfAtSign;
 			}
 
-			string searchg = "";
+			string searchText = "";
 			if (mTaggingStart + 1 < textView.Text.Length)
 			{
-				searchg = textView.Text.Substring (mTaggingStart + 1);
+				searchText = textView.Text.Substring (mTaggingStart + 1);
 			}
 
-			if (searchg.IndexOf ("  ") > -1)
+			if (searchText.IndexOf ("  ") > -1)
 			{
 				HideUserTagList ();
 				return;
 			}
 
-			string searching = searchg;
+			string searching = searchText;
 			searching.Trim ();
 
             if(searching.Split (new string[]{ " " },  StringSplitOptions.RemoveEmptyEntries).Length > 3)
@@ -290,7 +290,7 @@ namespace CydeRio.UI.CoreV5
                 return;
             }
 
-			string escaped = searchg.Replace ("\\", "\\\\").Replace ("'", "\\'");
+			string escaped = searchText.Replace ("\\", "\\\\").Replace ("'", "\\'");
 
 			CydeRio.Core.CydeRio_Tools.EvaluateJavascript 		("window.updateList('" + escaped + "');", mWebView);
 		}
@@ -601,7 +601,7 @@ namespace CydeRio.UI.CoreV5
 
 		public virtual void Hide()
 		{
-			View v = ((Activity)ProjectMainActivity.PINSTANCE).CurrentFocus;
+			View v = ProjectMainActivity.PINSTANCE.CurrentFocus;
 
 			if (v != null) v.ClearFocus();
 
@@ -625,7 +625,7 @@ namespace CydeRio.UI.CoreV5
 
 		public void Destroy()
 		{
-			View v = ((Activity)ProjectMainActivity.PINSTANCE).CurrentFocus;
+			View v = ProjectMainActivity.PINSTANCE.CurrentFocus;
 			if (v is CydeRioEditText)
 			{
 				if (v != null)
@@ -704,9 +704,7 @@ namespace CydeRio.UI.CoreV5
 				mCommentToAdd = new CHThread ();
 			}
 
-			string añese = HTMLForEntry();
-
-			mCommentToAdd.Description = añese;
+			mCommentToAdd.Description = HTMLForEntry();
 
 			if (mCommentToAdd.Description == "")
 			{
