@@ -114,9 +114,9 @@ namespace CydeRio.UI.CoreV5
             }
 		}
 
-		public virtual void ShowAddCommentBox(CydeRio.Core.CHThread aThead, string aReason, OnUserInput_SelectCHThread aOnComplete)
+		public virtual void ShowAddCommentBox(CydeRio.Core.CHThread aThread, string aReason, OnUserInput_SelectCHThread aOnComplete)
 		{
-            mAddThreadPanel.Show(aThead, aReason, aOnComplete);
+            mAddThreadPanel.Show(aThread, aReason, aOnComplete);
             mAddThreadPanel.onCancelledAddThread += OnCancelledAddNewThread;
 		}
 
@@ -312,8 +312,8 @@ namespace CydeRio.UI.CoreV5
 			
 		}
 
-		protected virtual void OnCommentUpdated (CydeRio.Core.CHThread bThread) {
-			OnCommentCleanup (bThread);
+		protected virtual void OnCommentUpdated (CydeRio.Core.CHThread aThread) {
+			OnCommentCleanup (aThread);
 			HideAddCommentBox ();
 
 		}
