@@ -173,28 +173,27 @@ namespace CydeRio.UI.CoreV5
 		protected override void OnCommentAdded(CHThread aThread)
 		{
 			mContent.NumResponses++;
-			var base64 = aThread.RawData.ToString(Formatting.None);
-			CydeRio_Tools.EvaluateJavascript("if(window.addNewThread != null){ window.addNewThread(" + base64 + "); }", mMainWebView);
+			var json = aThread.RawData.ToString(Formatting.None);
+			CydeRio_Tools.EvaluateJavascript("if(window.addNewThread != null){ window.addNewThread(" + json + "); }", mMainWebView);
 			base.OnCommentAdded(aThread);
 		}
 
-		protected override void OnCommentUpdated(CHThread bThread)
+		protected override void OnCommentUpdated(CHThread aThread)
 		{
 			CydeRio_Tools.RunOnUIThread(() =>
 			{
-				var aThread = bThread;
-				var base64 = aThread.RawData.ToString(Formatting.None);
-				CydeRio_Tools.EvaluateJavascript("if(window.updateThread != null){ window.updateThread(" + base64 + "); }", mMainWebView);
+				var json = aThread.RawData.ToString(Formatting.None);
+				CydeRio_Tools.EvaluateJavascript("if(window.updateThread != null){ window.updateThread(" + json + "); }", mMainWebView);
 			});
-			base.OnCommentUpdated(bThread);
+			base.OnCommentUpdated(aThread);
 		}
 
 		protected override void DeleteComment_OnDeleted(CHThread aThread)
 		{
 			CydeRio_Tools.RunOnUIThread(() =>
 			{
-				var base64 = aThread.RawData.ToString(Formatting.None);
-				CydeRio_Tools.EvaluateJavascript("if(window.deleteThread != null){ window.deleteThread(" + base64 + "); }", mMainWebView);
+				var json = aThread.RawData.ToString(Formatting.None);
+				CydeRio_Tools.EvaluateJavascript("if(window.deleteThread != null){ window.deleteThread(" + json + "); }", mMainWebView);
 			});
 			base.DeleteComment_OnDeleted(aThread);
 		}
@@ -335,7 +334,7 @@ namespace CydeRio.UI.CoreV5
 			else if (aMessage.IndexOf("://share") > -1)
 			{
 				//respond with a share request
-				UserAction shareAction = mContent.GetActionById(5);
+				UserAction shareAction = mContent.GetActionById(Custom_App.ACTION_SHARE);
 				string url = Config.APP_SHARE_LOCATION + "2/" + mContent.Id.ToString();
 				string title = mContent.SocialDescription;
 				if (shareAction != null)
@@ -351,7 +350,7 @@ namespace CydeRio.UI.CoreV5
 			{
 				if (CydeRio_App.INSTANCE.currentUser.IsLoggedIn())
 				{
-					UserAction favoriteAction = mContent.GetActionById(2);
+					UserAction favoriteAction = mContent.GetActionById(Custom_App.ACTION_FAVORITE);
 					CydeRio_Tools.RunOnUIThread(() =>
 						{
 							if (favoriteAction != null && favoriteAction.UserCompleted)
