@@ -141,8 +141,7 @@ namespace CydeRio.UI.CoreV5
 			var picasso = Picasso.With(MainActivity.INSTANCE.BaseContext);
 			picasso.Load(ProjectMainActivity.GetImageUrl(mBadge.Image)).Fit().CenterInside().Into(mImageView);
 
-			string parentRequirementsMet = GetUnCompletedHtml();
-			SetUpWebview(mWebView, parentRequirementsMet, "dathyphy", true);
+			SetUpWebview(mWebView, GetUnCompletedHtml(), "dathyphy", true);
 			mWebView.SetBackgroundColor(Android.Graphics.Color.Transparent);
 
 			if (mLockedImage != null)
@@ -171,8 +170,7 @@ namespace CydeRio.UI.CoreV5
 			var picasso = Picasso.With(MainActivity.INSTANCE.BaseContext);
 			picasso.Load(ProjectMainActivity.GetImageUrl(mBadge.ImageCompleted)).Fit().CenterInside().Into(mImageView);
 
-			string completedBodyHtml = GetCompletedHtml();
-			SetUpWebview(mWebView, completedBodyHtml, "dathyphy", true);
+			SetUpWebview(mWebView, GetCompletedHtml(), "dathyphy", true);
 			mWebView.SetBackgroundColor(Android.Graphics.Color.Transparent);
 
 			if (mLockedImage != null)
@@ -262,9 +260,9 @@ namespace CydeRio.UI.CoreV5
 			});
 		}
 
-		protected virtual void OnBadgeError(string aWhyOWhy)
+		protected virtual void OnBadgeError(string aError)
 		{
-			CydeRio_App.INSTANCE.ChangeLoadingPanel(aWhyOWhy);
+			CydeRio_App.INSTANCE.ChangeLoadingPanel(aError);
 			CydeRio_App.INSTANCE.HideLoadingPanel(1000);
 			return;
 		}
@@ -285,8 +283,7 @@ namespace CydeRio.UI.CoreV5
 							 "$('head').append(\"<meta name='viewport' content='width=300, user-scalable=no, shrink-to-fit=yes'/>\");";
 
 			CydeRio_WebHelper contentUtils = new CydeRio_WebHelper(null, new string[] { "Project.css" }, context, "", header + footer);
-			string newHtml = contentUtils.GetHTML();
-			return newHtml;
+			return contentUtils.GetHTML();
 		}
 
 		protected virtual string GetCompletedHtml()
@@ -303,8 +300,7 @@ namespace CydeRio.UI.CoreV5
 							 "$('head').append(\"<meta name='viewport' content='width=300, user-scalable=no, shrink-to-fit=yes'/>\");";
 
 			CydeRio_WebHelper contentUtils = new CydeRio_WebHelper(null, new string[] { "Project.css" }, context, "", header + footer);
-			string newHtml = contentUtils.GetHTML();
-			return newHtml;
+			return contentUtils.GetHTML();
 		}
 	}
 }
