@@ -45,7 +45,7 @@ namespace CydeRio.UI.CoreV5
 
 		protected int mLastHeight;
 
-		protected virtual void ResizeToWebHeight(float aFloatie)
+		protected virtual void ResizeToWebHeight(float aHeight)
 		{
 
 		}
@@ -79,7 +79,7 @@ namespace CydeRio.UI.CoreV5
 				mTextView.Visibility = ViewStates.Gone;
 			
 			//custom pullable list view
-			mRefreshControl = Utils.CastedViewWithTag<Android.Support.V4.Widget.SwipeRefreshLayout>(this, 85);
+			mRefreshControl = Utils.CastedViewWithTag<Android.Support.V4.Widget.SwipeRefreshLayout>(this, SWIPEREFRESH);
 
 			//Allow us to hear click through to the refresh action
 			if (mRefreshControl != null)
