@@ -92,8 +92,8 @@ namespace CydeRio.UI.CoreV5
 			{
 				if (e.KeyCode == Keycode.Enter) 
 				{
-					InputMethodManager inputManager2 = (InputMethodManager)this.GetSystemService (Context.InputMethodService);
-					inputManager2.HideSoftInputFromWindow (((EditText)sender).ApplicationWindowToken, HideSoftInputFlags.NotAlways);
+					InputMethodManager inputManager = (InputMethodManager)this.GetSystemService (Context.InputMethodService);
+					inputManager.HideSoftInputFromWindow (((EditText)sender).ApplicationWindowToken, HideSoftInputFlags.NotAlways);
 				}
 				else
 				{

@@ -123,8 +123,8 @@ namespace CydeRio.UI.CoreV5
 			{
 				if (e.KeyCode == Keycode.Enter) 
 				{
-					InputMethodManager inputManager2 = (InputMethodManager)this.GetSystemService (Context.InputMethodService);
-					inputManager2.HideSoftInputFromWindow (((EditText)sender).ApplicationWindowToken, HideSoftInputFlags.NotAlways);
+					InputMethodManager inputManager = (InputMethodManager)this.GetSystemService (Context.InputMethodService);
+					inputManager.HideSoftInputFromWindow (((EditText)sender).ApplicationWindowToken, HideSoftInputFlags.NotAlways);
 				}
 				else
 				{
@@ -148,7 +148,7 @@ namespace CydeRio.UI.CoreV5
 
 			Square.Picasso.Picasso.With (MainActivity.INSTANCE.BaseContext)
 				.Load (ProjectMainActivity.GetImageUrl (mUser.Icon))
-				.Transform (new RoundedCornersTransformation (UPDATEINFORMATIONBUTTON))
+				.Transform (new RoundedCornersTransformation (30))
 				.Resize (iconSize, iconSize)
 				.CenterCrop ()
 				.Into (mImageViewUser);
@@ -216,10 +216,10 @@ namespace CydeRio.UI.CoreV5
 			}
 		}
 
-		public void UploadBitmap(Bitmap b)
+		public void UploadBitmap(Bitmap aBitmap)
 		{
 			const int maxSize = 800;
-			Bitmap resized = AndroidTools.GetResizedBitmap (b, maxSize, maxSize);
+			Bitmap resized = AndroidTools.GetResizedBitmap (aBitmap, maxSize, maxSize);
 
 			MemoryStream bitmapStream = new MemoryStream();
 			resized.Compress (Bitmap.CompressFormat.Jpeg, 60, bitmapStream);
@@ -262,7 +262,7 @@ namespace CydeRio.UI.CoreV5
 
 			Square.Picasso.Picasso.With (MainActivity.INSTANCE.BaseContext)
 				.Load (ProjectMainActivity.GetImageUrl (mUser.Icon))
-				.Transform (new RoundedCornersTransformation (UPDATEINFORMATIONBUTTON))
+				.Transform (new RoundedCornersTransformation (30))
 				.Resize (iconSize, iconSize)
 				.CenterCrop ()
 				.Into (mImageViewUser);
