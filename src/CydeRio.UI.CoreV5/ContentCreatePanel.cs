@@ -164,7 +164,7 @@ namespace CydeRio.UI.CoreV5
 
             Android.Graphics.Bitmap bm = AndroidTools.GetResizedBitmap(mAttachImageBitmap, 800, 800);
             MemoryStream ms = new MemoryStream();
-            bm.Compress(Android.Graphics.Bitmap.CompressFormat.Jpeg, TITLETEXT, ms);
+            bm.Compress(Android.Graphics.Bitmap.CompressFormat.Jpeg, 80, ms);
             mBitmapData = ms.ToArray();
         }
 
@@ -280,15 +280,15 @@ namespace CydeRio.UI.CoreV5
 
         protected Newtonsoft.Json.Linq.JArray ParseTags(string aDescription)
         {
-            Newtonsoft.Json.Linq.JArray j = new Newtonsoft.Json.Linq.JArray();
+            Newtonsoft.Json.Linq.JArray lTags = new Newtonsoft.Json.Linq.JArray();
 
-            var jo = new Newtonsoft.Json.Linq.JObject();
+            var lContentTag = new Newtonsoft.Json.Linq.JObject();
 
             if (mContentTag != null)
             {
-                jo.Add("tag_name", mContentTag.Name);
-                jo.Add("tag_type", mContentTag.Type);
-                j.Add(jo);
+                lContentTag.Add("tag_name", mContentTag.Name);
+                lContentTag.Add("tag_type", mContentTag.Type);
+                lTags.Add(lContentTag);
             }
 
             Regex lRegex = new Regex(@"(?<=#)\w+");
@@ -297,14 +297,14 @@ namespace CydeRio.UI.CoreV5
             {
                 foreach (System.Text.RegularExpressions.Match match in lMatchCollection)
                 {
-                    Newtonsoft.Json.Linq.JObject j2 = new Newtonsoft.Json.Linq.JObject();
-                    j2.Add("tag_name", match.ToString());
-                    j2.Add("tag_type", mContentTagType);
-                    j.Add(j2);
+                    Newtonsoft.Json.Linq.JObject lHashTag = new Newtonsoft.Json.Linq.JObject();
+                    lHashTag.Add("tag_name", match.ToString());
+                    lHashTag.Add("tag_type", mContentTagType);
+                    lTags.Add(lHashTag);
                 }
             }
 
-            return j;
+            return lTags;
         }
 
         protected string GenerateSocialDescription(string aDescription)
@@ -357,8 +357,7 @@ namespace CydeRio.UI.CoreV5
             lDict.Add("content_author", CydeRio_App.INSTANCE.currentUser.Id.ToString());
 
             // parse tags
-            var j = ParseTags(lOriginalDescription);
-            lDict.Add("tags_by_type", j.ToString(Formatting.None));
+            lDict.Add("tags_by_type", ParseTags(lOriginalDescription).ToString(Formatting.None));
 
             if (aLargeImage != null)
             {
