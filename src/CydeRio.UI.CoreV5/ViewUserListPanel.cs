@@ -186,7 +186,7 @@ namespace CydeRio.UI.CoreV5
 		{
 			mCanLoadMore = false;
 			CydeRio_App.INSTANCE.ShowLoadingPanel("Loading");
-			Custom_Services.DINSTANCE.LoadUsersByPreferredTags(mCurrentTag.Id, 0, mPageId, SEARCHHEADERCONTAINER, LoadUsers_OnComplete, LoadUsers_OnError);
+			Custom_Services.DINSTANCE.LoadUsersByPreferredTags(mCurrentTag.Id, 0, mPageId, 50, LoadUsers_OnComplete, LoadUsers_OnError);
 		}
         
 		protected virtual void LoadUsers_OnComplete(List<User> aList)
