@@ -174,11 +174,11 @@ namespace CydeRio.UI.CoreV5
 		{
 			if(mTags != null)
 			{
-				CydeRio_App.INSTANCE.NavigateToUrl("/" + 7.ToString() + "/" + mBuckets[0] + "/" + String.Join(",", mTags));
+				CydeRio_App.INSTANCE.NavigateToUrl("/" + (int)MenuElements.ENMenuElement.POST_NEW + "/" + mBuckets[0] + "/" + String.Join(",", mTags));
 			}
 			else
 			{
-				CydeRio_App.INSTANCE.NavigateToUrl("/" + 7.ToString() + "/" + mBuckets[0]);
+				CydeRio_App.INSTANCE.NavigateToUrl("/" + (int)MenuElements.ENMenuElement.POST_NEW + "/" + mBuckets[0]);
 			}
 		}
 
@@ -206,7 +206,7 @@ namespace CydeRio.UI.CoreV5
 				return;
 			}
 
-			ViewStringUrl("/" + 2.ToString() + "/" + aContent.Id.ToString() + "/" + aContent.BucketsToString(), null);
+			ViewStringUrl("/" + (int)MenuElements.ENMenuElement.VIEW_CONTENT + "/" + aContent.Id.ToString() + "/" + aContent.BucketsToString(), null);
 		}
 
 		protected override void ViewStringUrl(String aString, NameValueCollection aParams)

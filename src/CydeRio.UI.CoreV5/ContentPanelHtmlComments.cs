@@ -118,7 +118,7 @@ namespace CydeRio.UI.CoreV5
 
 			if (CydeRio_App.INSTANCE.currentUser.IsLoggedIn())
 			{
-				CydeRio_Services.INSTANCE.CompleteAction(5, mSharingContentId, (string aStatus) =>
+				CydeRio_Services.INSTANCE.CompleteAction(Custom_App.ACTION_SHARE, mSharingContentId, (string aStatus) =>
 				{
 
 				}, (string aError) =>
@@ -162,7 +162,7 @@ namespace CydeRio.UI.CoreV5
 		{
 			CydeRio_App.INSTANCE.ChangeLoadingPanel("Success!");
 			CydeRio_App.INSTANCE.HideLoadingPanel(1000);
-			CydeRio_App.INSTANCE.NavigateToUrl("/" + 11.ToString() + "/" + aIterator.Id.ToString());
+			CydeRio_App.INSTANCE.NavigateToUrl("/" + (int)CydeRio_UI.Interface_ID.CONTENT_ITERATOR + "/" + aIterator.Id.ToString());
 
 		}
 

@@ -131,7 +131,7 @@ namespace CydeRio.UI.CoreV5
 			mSharingContentId = Convert.ToInt32(aId);
 
 			if (CydeRio_App.INSTANCE.currentUser.IsLoggedIn())
-				CydeRio_Services.INSTANCE.CompleteAction(5, mSharingContentId, delegate(string aStatus)
+				CydeRio_Services.INSTANCE.CompleteAction(Custom_App.ACTION_SHARE, mSharingContentId, delegate(string aStatus)
 				{
 				}, delegate(string aError)
 				{
