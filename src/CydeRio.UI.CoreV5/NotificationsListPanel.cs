@@ -141,9 +141,9 @@ namespace CydeRio.UI.CoreV5
                 {
                     throw new Exception("You need to call SetOptions and pass in a base cell now!");
                 }
-                NotificationListAdapter theadapter = new NotificationListAdapter(this, aNotification, mBaseCell);
-                theadapter.NotificationSelected += OnNotificationSelected;
-                mListViewNotifications.Adapter = theadapter;
+                NotificationListAdapter adapter = new NotificationListAdapter(this, aNotification, mBaseCell);
+                adapter.NotificationSelected += OnNotificationSelected;
+                mListViewNotifications.Adapter = adapter;
             });
         }
 
