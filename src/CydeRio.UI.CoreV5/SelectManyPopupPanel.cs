@@ -95,8 +95,8 @@ namespace CydeRio.UI.CoreV5
             }
             public override View GetView(int position, View convertView, ViewGroup parent)
             {
-                string n = mPanel.mNames[position];
-                bool o = mPanel.mOptions[position];
+                string name = mPanel.mNames[position];
+                bool selected = mPanel.mOptions[position];
 
                 View view = convertView;
                 if (view == null)
@@ -105,21 +105,21 @@ namespace CydeRio.UI.CoreV5
                 }
 
                 view.Tag = position;
-                LinearLayout addDragButton = view.FindViewById<LinearLayout>(Resource.Id.list_row_selectmany_container);
+                LinearLayout rowContainer = view.FindViewById<LinearLayout>(Resource.Id.list_row_selectmany_container);
 
-                addDragButton.Tag = position;
-                addDragButton.Click -= resourceSelected;
-                addDragButton.Click += resourceSelected;
+                rowContainer.Tag = position;
+                rowContainer.Click -= resourceSelected;
+                rowContainer.Click += resourceSelected;
 
-                addDragButton.FindViewById<TextView>(Resource.Id.list_row_selectmany_textview).Text = n;
+                rowContainer.FindViewById<TextView>(Resource.Id.list_row_selectmany_textview).Text = name;
 
-                if (o)
+                if (selected)
                 {
-                    addDragButton.FindViewById<ImageView>(Resource.Id.list_row_selectmany_imageview_checked).Visibility = Android.Views.ViewStates.Visible;
+                    rowContainer.FindViewById<ImageView>(Resource.Id.list_row_selectmany_imageview_checked).Visibility = Android.Views.ViewStates.Visible;
                 }
                 else
                 {
-                    addDragButton.FindViewById<ImageView>(Resource.Id.list_row_selectmany_imageview_checked).Visibility = Android.Views.ViewStates.Invisible;
+                    rowContainer.FindViewById<ImageView>(Resource.Id.list_row_selectmany_imageview_checked).Visibility = Android.Views.ViewStates.Invisible;
                 }
 
                 return view;
@@ -127,13 +127,13 @@ namespace CydeRio.UI.CoreV5
 
             void resourceSelected(object sender, EventArgs e)
             {
-                int postion = -1;
+                int position = -1;
 
-                if (int.TryParse(((View)sender).Tag?.ToString() ?? "", out postion))
+                if (int.TryParse(((View)sender).Tag?.ToString() ?? "", out position))
                 {
-                    mPanel.mOptions[postion] = !mPanel.mOptions[postion];
+                    mPanel.mOptions[position] = !mPanel.mOptions[position];
 
-                    if (mPanel.mOptions[postion])
+                    if (mPanel.mOptions[position])
                     {
                         ((LinearLayout)sender).FindViewById<ImageView>(Resource.Id.list_row_selectmany_imageview_checked).Visibility = Android.Views.ViewStates.Visible;
                     }
