@@ -83,7 +83,7 @@ namespace CydeRio.UI.CoreV5
             
             int sideDimension = AndroidTools.PixelsToDp(140);
             
-            Picasso.With(BaseContext).Load(ProjectMainActivity.GetImageUrl(mUser.Avatar)).Transform(new RoundedCornersTransformation(0)).Resize((int)sideDimension, (int)sideDimension).CenterCrop().Into(mImageViewUser);
+            Picasso.With(BaseContext).Load(ProjectMainActivity.GetImageUrl(mUser.Avatar)).Transform(new RoundedCornersTransformation(0)).Resize(sideDimension, sideDimension).CenterCrop().Into(mImageViewUser);
         }
 
         public virtual bool OnBackPressedInPopup()
