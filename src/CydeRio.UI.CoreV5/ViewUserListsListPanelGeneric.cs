@@ -180,16 +180,16 @@ namespace CydeRio.UI.CoreV5
 			}
 		}
 
-		protected virtual void ConvertContent(List<UserList> aUsers, bool aClearFeed)
+		protected virtual void ConvertContent(List<UserList> aUserLists, bool aClearFeed)
 		{
 			//at this point we have enough data loaded to set the content
 			string json;
-			if (aUsers.Count > 0)
+			if (aUserLists.Count > 0)
 			{
 				json = "[";
-				for (int i = 0; i < aUsers.Count; i++)
+				for (int i = 0; i < aUserLists.Count; i++)
 				{
-					json += aUsers[i].RawData.ToString(Formatting.None);
+					json += aUserLists[i].RawData.ToString(Formatting.None);
 					json += ",";
 				}
 				json = json.Remove(json.Length - 1);
@@ -244,7 +244,7 @@ namespace CydeRio.UI.CoreV5
 
 		}
 
-		protected virtual void ViewList(UserList aUser)
+		protected virtual void ViewList(UserList aUserList)
 		{
 			
 		}
