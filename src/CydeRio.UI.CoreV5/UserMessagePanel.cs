@@ -79,11 +79,11 @@ namespace CydeRio.UI.CoreV5
              AndroidTools.SetDrawableBackgroundColor (mProgressBar.Background, aColor);
         }
 
-        protected void ScaleThatBar(float a, float b)
+        protected void ScaleThatBar(float aFrom, float aTo)
         {
             mProgressBar.PivotX = 0;
-            mProgressBar.ScaleX = a;
-            ObjectAnimator lObjectAnimator = ObjectAnimator.OfFloat(mProgressBar, "scaleX", a, b);
+            mProgressBar.ScaleX = aFrom;
+            ObjectAnimator lObjectAnimator = ObjectAnimator.OfFloat(mProgressBar, "scaleX", aFrom, aTo);
             lObjectAnimator.SetDuration(500);
             lObjectAnimator.Start();
         }
