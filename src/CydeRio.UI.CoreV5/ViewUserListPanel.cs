@@ -255,7 +255,7 @@ namespace CydeRio.UI.CoreV5
                    
         }
 
-        protected virtual void ResizeToWebHeight(float a)
+        protected virtual void ResizeToWebHeight(float aHeight)
         {
 
         }
