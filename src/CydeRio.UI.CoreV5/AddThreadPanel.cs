@@ -646,7 +646,7 @@ namespace CydeRio.UI.CoreV5
 
 			System.Array.Sort (spans, (a, b) => s.GetSpanStart (a).CompareTo (s.GetSpanStart (b)));
 
-			string text = ((Java.Lang.Object)s).ToString();
+			string text = s.ToString();
 			System.Text.StringBuilder html = new System.Text.StringBuilder ();
 			int position = 0;
 
