@@ -31,15 +31,15 @@ namespace BrateLin
 
         public CydeRioEditText(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
         {
-            CustomStuff();
+            Initialize();
         }
         public CydeRioEditText(Context context, IAttributeSet attrs) : base(context, attrs)
         {
-            CustomStuff();
+            Initialize();
         }
         public CydeRioEditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
         {
-            CustomStuff();
+            Initialize();
         }
         protected CydeRioEditText(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
         {
@@ -47,11 +47,11 @@ namespace BrateLin
         }
         public CydeRioEditText(Context context) : base(context)
         {
-            CustomStuff();
+            Initialize();
         }
 
 
-        private void CustomStuff()
+        private void Initialize()
         {
             IsDestroying = false;
 
