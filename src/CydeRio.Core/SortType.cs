@@ -133,9 +133,9 @@ namespace CydeRio.Core
 			NumPerPage = 50;
 		}
 
-		public SortType AddMutator(string aMutie)
+		public SortType AddMutator(string aMutator)
 		{
-			Mutator = aMutie;
+			Mutator = aMutator;
 
 			return this;
 		}
