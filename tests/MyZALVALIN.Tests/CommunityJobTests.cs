@@ -253,7 +253,7 @@ public class CommunityJobTests : AppTest
 		Phone.Tap("#ContentPanelImage_Favorite");
 		See("src=@details_favorite");
 		Assert.True(SpinWait.SpinUntil(() => Card(10).GetActionById(2).UserCompleted, 10000));
-		Phone.Back();
+		Phone.Tap("@20"); // the Resources tab: a Back here at times goes to a closed login popup the hub has not yet removed
 		See("Newest");
 		Phone.TapItem("@75", "My Favorites");
 		See("Family Prayer Guide");
