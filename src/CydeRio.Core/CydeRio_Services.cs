@@ -712,11 +712,11 @@ namespace CydeRio.Core {
             parameters.Add("content_id", aContentId.ToString());
             parameters.Add("privacy", aPrivacy??"");
 
-            foreach (KeyValuePair<string, PageState> lPageState in mPageStates) {
-                if (lPageState.Value.DataSet != null) {
-                    for (int i = 0; i < lPageState.Value.DataSet.Count; i++) {
-                        if (lPageState.Value.DataSet[i] is Content) {
-                            Content lCont = (Content)lPageState.Value.DataSet[i];
+            foreach (KeyValuePair<string, PageState> lPageStateEntry in mPageStates) {
+                if (lPageStateEntry.Value.DataSet != null) {
+                    for (int i = 0; i < lPageStateEntry.Value.DataSet.Count; i++) {
+                        if (lPageStateEntry.Value.DataSet[i] is Content) {
+                            Content lCont = (Content)lPageStateEntry.Value.DataSet[i];
                             if (lCont.Id == aContentId) {
                                 lCont.Privacy = aPrivacy;
                                 lCont.RawData["content_private"] = new JValue(aPrivacy);
@@ -746,11 +746,11 @@ namespace CydeRio.Core {
 
             //let the current page set handle the change properly (not the best way do do this but works for a quick hack)
 
-            foreach (KeyValuePair<string, PageState> lPageState in mPageStates) {
-                if (lPageState.Value.DataSet != null) {
-                    for (int i = 0; i < lPageState.Value.DataSet.Count; i++) {
-                        if (lPageState.Value.DataSet[i] is Content) {
-                            Content lCont = (Content)lPageState.Value.DataSet[i];
+            foreach (KeyValuePair<string, PageState> lPageStateEntry in mPageStates) {
+                if (lPageStateEntry.Value.DataSet != null) {
+                    for (int i = 0; i < lPageStateEntry.Value.DataSet.Count; i++) {
+                        if (lPageStateEntry.Value.DataSet[i] is Content) {
+                            Content lCont = (Content)lPageStateEntry.Value.DataSet[i];
                             if (lCont.Id == aContentId) {
                                 for (int lj = 0; lj < lCont.Actions.Count; lj++) {
                                     if (lCont.Actions[lj].Id == aActionId) {
@@ -786,11 +786,11 @@ namespace CydeRio.Core {
             parameters.Add("action_id", aActionId.ToString());
 
             //let the current page set handle the change properly (not the best way do do this but works for a quick hack)
-            foreach (KeyValuePair<string, PageState> lPageState in mPageStates) {
-                if (lPageState.Value.DataSet != null) {
-                    for (int i = 0; i < lPageState.Value.DataSet.Count; i++) {
-                        if (lPageState.Value.DataSet[i] is Content) {
-                            Content lCont = (Content)lPageState.Value.DataSet[i];
+            foreach (KeyValuePair<string, PageState> lPageStateEntry in mPageStates) {
+                if (lPageStateEntry.Value.DataSet != null) {
+                    for (int i = 0; i < lPageStateEntry.Value.DataSet.Count; i++) {
+                        if (lPageStateEntry.Value.DataSet[i] is Content) {
+                            Content lCont = (Content)lPageStateEntry.Value.DataSet[i];
                             if (lCont.Id == aContentId) {
                                 for (int lj = 0; lj < lCont.Actions.Count; lj++) {
                                     if (lCont.Actions[lj].Id == aActionId) {
@@ -2006,11 +2006,11 @@ namespace CydeRio.Core {
                 if ((string)response["success"] == "true") {
                     CHThread lThread = new CHThread(response["thread"]);
 
-                    foreach (KeyValuePair<string, PageState> lPageState in mPageStates) {
-                        if (lPageState.Value.DataSet != null) {
-                            for (int i = 0; i < lPageState.Value.DataSet.Count; i++) {
-                                if (lPageState.Value.DataSet[i] is Content) {
-                                    Content lCont = (Content)lPageState.Value.DataSet[i];
+                    foreach (KeyValuePair<string, PageState> lPageStateEntry in mPageStates) {
+                        if (lPageStateEntry.Value.DataSet != null) {
+                            for (int i = 0; i < lPageStateEntry.Value.DataSet.Count; i++) {
+                                if (lPageStateEntry.Value.DataSet[i] is Content) {
+                                    Content lCont = (Content)lPageStateEntry.Value.DataSet[i];
                                     if (lCont.Id == lThread.Link) {
                                         lCont.NumResponses++;
                                         lCont.Commented = true;
@@ -2039,11 +2039,11 @@ namespace CydeRio.Core {
                 if ((string)response["success"] == "true") {
                     CHThread lThread = new CHThread(response["thread"]);
 
-                    foreach (KeyValuePair<string, PageState> lPageState in mPageStates) {
-                        if (lPageState.Value.DataSet != null) {
-                            for (int i = 0; i < lPageState.Value.DataSet.Count; i++) {
-                                if (lPageState.Value.DataSet[i] is Content) {
-                                    Content lCont = (Content)lPageState.Value.DataSet[i];
+                    foreach (KeyValuePair<string, PageState> lPageStateEntry in mPageStates) {
+                        if (lPageStateEntry.Value.DataSet != null) {
+                            for (int i = 0; i < lPageStateEntry.Value.DataSet.Count; i++) {
+                                if (lPageStateEntry.Value.DataSet[i] is Content) {
+                                    Content lCont = (Content)lPageStateEntry.Value.DataSet[i];
                                     if (lCont.Id == lThread.Link) {
                                         lCont.NumResponses++;
                                         lCont.Commented = true;
@@ -2074,11 +2074,11 @@ namespace CydeRio.Core {
                 if ((string)response["success"] == "true") {
                     CHThread lThread = new CHThread(response["thread"]);
 
-                    foreach (KeyValuePair<string, PageState> lPageState in mPageStates) {
-                        if (lPageState.Value.DataSet != null) {
-                            for (int i = 0; i < lPageState.Value.DataSet.Count; i++) {
-                                if (lPageState.Value.DataSet[i] is Content) {
-                                    Content lCont = (Content)lPageState.Value.DataSet[i];
+                    foreach (KeyValuePair<string, PageState> lPageStateEntry in mPageStates) {
+                        if (lPageStateEntry.Value.DataSet != null) {
+                            for (int i = 0; i < lPageStateEntry.Value.DataSet.Count; i++) {
+                                if (lPageStateEntry.Value.DataSet[i] is Content) {
+                                    Content lCont = (Content)lPageStateEntry.Value.DataSet[i];
                                     if (lCont.Id == lThread.Link) {
                                         lCont.NumResponses++;
                                         lCont.Commented = true;
