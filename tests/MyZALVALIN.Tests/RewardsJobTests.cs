@@ -127,7 +127,7 @@ public class RewardsJobTests : AppTest
 		Phone.Tap("Show Newest");
 		See("Verse Wallpaper");
 		Phone.Tap("Verse Wallpaper");
-		string files = Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create); // the app's files folder, always there on Android
+		string files = Environment.GetFolderPath(Environment.SpecialFolder.Personal); // the app's files folder, made by the phone when it started the app
 		Phone.Tap("Buy");
 		See("Saved wallpaper.png");
 		Assert.True(File.Exists(Path.Combine(files, "wallpaper.png")));

@@ -43,6 +43,7 @@ namespace StandIn.Device
         public void Start(Assembly aApp)
         {
             App = aApp;
+            System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal, System.Environment.SpecialFolderOption.Create); // the app's files folder, there on Android before the app starts
             LaunchMain();
             Idle();
         }
